@@ -998,7 +998,7 @@ namespace ObjectTypeWizard
                         IPCMNavigatorStructureObject[] nsoNodeObjects = nsoTemp.GetAllNodesOnObject();
                         foreach (IPCMNavigatorStructureObject nsoObject in nsoNodeObjects)
                         {
-                            if (nsoObject.PCMObjectType.Type == DRAVEVIO.PCM.Data.EnumTypes.ObjectType.Device)
+                            if (nsoObject.PCMObjectType.Type == DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.Module)
                             {
                                 string strFunctionID = string.Empty;
 
@@ -1249,7 +1249,7 @@ namespace ObjectTypeWizard
 
             foreach (IPCMNavigatorStructure structure in structures)
             {
-                if (structure.StructureType.Equals(DataStructureType.CommunicationBus))
+                if (structure.StructureType.Equals(DataStructureType.CommunicationStructure))
                 {
                     commStructure = structure;
                 }
@@ -2032,7 +2032,7 @@ namespace ObjectTypeWizard
 
             foreach (IPCMNavigatorStructure structure in structures)
             {
-                if (structure.StructureType.Equals(DataStructureType.CommunicationBus))
+                if (structure.StructureType.Equals(DataStructureType.CommunicationStructure))
                 {
                     commStructure = structure;
                 }
@@ -2046,7 +2046,7 @@ namespace ObjectTypeWizard
 
                     if (null != dso)
                     {
-                        IPCMNavigatorStructureObject comBus = commStructure.GetObject(dso.GetParent(DataStructureType.CommunicationBus));
+                        IPCMNavigatorStructureObject comBus = commStructure.GetObject(dso.GetParent(DataStructureType.CommunicationStructure));
                         // The gateway is found by its type caption. The first child whose parent
                         // on the communication bus has this caption wins.
                         if (comBus.PCMObjectType.Caption == "IEC61850 GW IED")
@@ -2173,7 +2173,7 @@ namespace ObjectTypeWizard
                 IPCMNavigatorStructureObject commStrObj = null;
                 foreach (IPCMNavigatorStructure structure in structures)
                 {
-                    if (structure.StructureType.Equals(DataStructureType.CommunicationBus))
+                    if (structure.StructureType.Equals(DataStructureType.CommunicationStructure))
                     {
                         commStructure = structure;
                     }
@@ -2184,7 +2184,7 @@ namespace ObjectTypeWizard
                 }
 
                 //delete the child modules of the node
-                if (((ArrayList)((DataStructureObject)this.nso.Dso).DataStructureTypeCollection).Contains(DataStructureType.CommunicationBus))
+                if (((ArrayList)((DataStructureObject)this.nso.Dso).DataStructureTypeCollection).Contains(DataStructureType.CommunicationStructure))
                 {
                     commStrObj = commStructure.GetObject(this.nso.Dso);
                     if (commStrObj.GetAllNodesOnObject().Length > 0)
@@ -2567,7 +2567,7 @@ namespace ObjectTypeWizard
 
             foreach (IPCMNavigatorStructure structure in structures)
             {
-                if (structure.StructureType.Equals(DataStructureType.CommunicationBus))
+                if (structure.StructureType.Equals(DataStructureType.CommunicationStructure))
                 {
                     commStructure = structure;
                 }
@@ -2620,7 +2620,7 @@ namespace ObjectTypeWizard
             if (null != commStructure)
             {
                 //need to insert SPAtcpDevice first
-                if (((ArrayList)((DataStructureObject)this.nso.Dso).DataStructureTypeCollection).Contains(DataStructureType.CommunicationBus))
+                if (((ArrayList)((DataStructureObject)this.nso.Dso).DataStructureTypeCollection).Contains(DataStructureType.CommunicationStructure))
                 {
                     commStrObj = commStructure.GetObject(SPACOMRackNso.Dso);
                 }
@@ -3849,7 +3849,7 @@ namespace ObjectTypeWizard
                                 throw new System.Exception(com);
                             }
                         //Send the identification object to the structure properly.
-                        case ParameterJobStatus.JobDone:
+                        case ParameterJobStatus.Done:
                             {
                                 strValue = this.jobDesc[0].Value.ToString().Trim();
                                 trueValue = true;

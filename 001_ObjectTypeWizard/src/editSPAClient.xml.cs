@@ -11,7 +11,6 @@ using System.Xml.XPath;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.CommunicationWizardCommon;
 
 namespace ObjectTypeWizard
 {

@@ -1,14 +1,8 @@
-using DRAVEVIO.FI.DRBI.SPCD15x;
-using DRAVEVIO.FI.DRBI.SPCD2D56;
-using DRAVEVIO.FI.DRBI.SPCD3D55;
-using DRAVEVIO.FI.DRBI.SPCUx5x;
 using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.LoggingUtilities;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
-using DRAVEVIO.PCM.ProjectDataServer;
-using DRAVEVIO.PCM.SPCD15x.DRBI;
 using DRAVEVIO.PCM.Utility;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
@@ -53,7 +47,7 @@ namespace DRAVEVIO.PCM.DRCON
 
         #region Event Handlers
         /// <summary>
-        /// Handles status reports. For the one-by-one upload, any status other than JobReady ends
+        /// Handles status reports. For the one-by-one upload, any status other than Completed ends
         /// the session and raises an error. For a manual trigger, the first status report ends the
         /// session and notifies the listener.
         /// </summary>
@@ -65,7 +59,7 @@ namespace DRAVEVIO.PCM.DRCON
             {
                 if (drJobType == DRJobType.UploadRecordingNext)
                 {
-                    if (status != DRJobStatus.JobReady)
+                    if (status != DRJobStatus.Completed)
                     {
                         state.CommunicationWrapper.EndSession();
                         throw new PCMToolException("Failed to upload the Disturbance: CommunicationInterrupted");
@@ -73,8 +67,8 @@ namespace DRAVEVIO.PCM.DRCON
                     else
                     {
                         // This always holds here, because the branch above takes every status
-                        // other than JobReady.
-                        if (status == DRJobStatus.JobReady)
+                        // other than Completed.
+                        if (status == DRJobStatus.Completed)
                         {
                             state.CommunicationWrapper.EndSession();
                         }
@@ -229,7 +223,7 @@ namespace DRAVEVIO.PCM.DRCON
                         IPCMNavigatorStructureObject[] children = childNode.GetAllNodesOnObject();
                         foreach (IPCMNavigatorStructureObject child in children)
                         {
-                            if (child.PCMObjectType.Type == PCMObjectTypes.MODULEMAP_INST)
+                            if (child.PCMObjectType.Type == DataStructureObjectType.Module)
                             {
                                 string functionName = string.Empty;
                                 if (child.Dso.HasProperty("FunctionID"))
@@ -318,7 +312,7 @@ namespace DRAVEVIO.PCM.DRCON
                 mre.Reset();
                 state.CommunicationWrapper.RetryCount = 30;
                 state.CommunicationWrapper.RetryDelay = 2000;
-                state.CommunicationWrapper.StartParameterReadJob(inputParameters, ParameterJobControl.StartExecute);
+                state.CommunicationWrapper.StartParameterReadJob(inputParameters, ParameterJobControl.Direct);
                 // Waits up to 60 seconds, which matches the 30 retries of 2 seconds set just
                 // above. A false result means neither job handler released the event in time.
                 bool connectRetVal = mre.WaitOne(60000, false);

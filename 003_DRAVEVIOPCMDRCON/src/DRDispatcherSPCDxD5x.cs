@@ -98,7 +98,7 @@ namespace DRAVEVIO.PCM.DRCON
 			singleShotEvent.Reset();	// Set the event to nonsignaled state.
 			state.CommunicationWrapper.RetryCount = 6;
 			state.CommunicationWrapper.RetryDelay = 3000;
-			state.CommunicationWrapper.StartParameterReadJob(pdata, ParameterJobControl.ParameterJobStart);
+			state.CommunicationWrapper.StartParameterReadJob(pdata, ParameterJobControl.Direct);
 
 			// Waits at most 60 seconds; with 6 retries spaced 3 seconds apart the retries alone
 			// take about 18 seconds.
@@ -108,7 +108,7 @@ namespace DRAVEVIO.PCM.DRCON
 				{
 					case ParameterJobStatus.CommunicationError:
 						throw new PCMToolException("Communication error: CommunicationStatus-" + jobStatus.ToString());
-					case ParameterJobStatus.JobInProgress:
+					case ParameterJobStatus.Done:
 						if (jobDesc.LongLength > 0)
 						{
                             try
@@ -167,7 +167,7 @@ namespace DRAVEVIO.PCM.DRCON
 
             readEvent.Reset();
 
-            cw.StartParameterWriteJob(pcmSetDescParam, ParameterJobControl.ParameterJobStart);
+            cw.StartParameterWriteJob(pcmSetDescParam, ParameterJobControl.Direct);
 
             // This wait has no timeout, and WriteParameterStatus does not signal on failure, so a
             // failed write leaves the caller blocked.
@@ -195,7 +195,7 @@ namespace DRAVEVIO.PCM.DRCON
 
                 readEvent.Reset();
 
-                cw.StartParameterReadJob(pcmGetDescParam, ParameterJobControl.ParameterJobStart);
+                cw.StartParameterReadJob(pcmGetDescParam, ParameterJobControl.Direct);
 
                 boolTimeOuted = readEvent.WaitOne(60000, false);
 
@@ -205,7 +205,7 @@ namespace DRAVEVIO.PCM.DRCON
                     {
                         case ParameterJobStatus.CommunicationError:
                             throw new PCMToolException("Communication error!");
-                        case ParameterJobStatus.JobInProgress:
+                        case ParameterJobStatus.Done:
                             recordingInformationCollection.Clear();
 
                             recordingInformationSPCDxD5x = new RecordingInformationSPCDxD5x();
@@ -225,11 +225,11 @@ namespace DRAVEVIO.PCM.DRCON
                                 dataItem = dataItem.GetParent();
                             }
 
-                            // The caption of the station column goes into ObjectName and the
-                            // caption of the selected node into StationName.
-                            recordingInformationSPCDxD5x.ObjectName = dataItem.Caption;
+                            // The caption of the station column goes into StationName and the
+                            // caption of the selected node into ObjectName.
+                            recordingInformationSPCDxD5x.ObjectName = currentNso.Caption;
 
-                            recordingInformationSPCDxD5x.StationName = currentNso.Caption;
+                            recordingInformationSPCDxD5x.StationName = dataItem.Caption;
 
                             recordingInformationSPCDxD5x.TotalRecordingTime = (String) parameterTable["V245"];
 
@@ -289,7 +289,7 @@ namespace DRAVEVIO.PCM.DRCON
         {
             parameterJobStatus = status;
 
-            if (status == ParameterJobStatus.JobInProgress)
+            if (status == ParameterJobStatus.Done)
             {
                 for (int i = 0; i < data.Length; i++)
                 {
@@ -444,7 +444,7 @@ namespace DRAVEVIO.PCM.DRCON
             pdata[0] = new PCMParameterDescription("V246", "0");
 
             cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(this.deleteReadingReady);
-            cw.StartParameterWriteJob(pdata, ParameterJobControl.ParameterJobStart);
+            cw.StartParameterWriteJob(pdata, ParameterJobControl.Direct);
         }
 
         /// <summary>
@@ -457,6 +457,7 @@ namespace DRAVEVIO.PCM.DRCON
             LoggerObject lgObj = new LoggerObject("Disturbance in the Relay Deleted",
                                                     Category.infoToolWindow, userName, moduleName);
             lgObj.LogToOutputWindow();
+            sendReadyEvent(DRJobStatus.Completed);
        }
 
         /// <summary>
@@ -468,6 +469,7 @@ namespace DRAVEVIO.PCM.DRCON
             // V247/V248 reads, and finally removal.
             comtrade = new COMTRADEData();
             comtrade.COMTRADEDataFileType = DataFileType.ASCIIFile;
+            stopRequest = false;
             defineChannels();
             // Data reads start on V247 and then alternate with V248 after each successful read.
             currentParameter = pdV247;
@@ -653,7 +655,7 @@ namespace DRAVEVIO.PCM.DRCON
             pdata[5] = new PCMParameterDescription("V249");
 
             cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(readInformationReady);
-            cw.StartParameterReadJob(pdata, ParameterJobControl.ParameterJobStart);
+            cw.StartParameterReadJob(pdata, ParameterJobControl.Direct);
         }
 
         /// <summary>
@@ -680,6 +682,7 @@ namespace DRAVEVIO.PCM.DRCON
                 // reports that the recorder was not triggered.
                 if (recordingInformation == 1)
                 {
+                    ActiveRecordID = recordingInformation.ToString();
                     // Decode the timing information and put the values in place
                     decodeInformation((string)data[0].Value);
 
@@ -719,9 +722,9 @@ namespace DRAVEVIO.PCM.DRCON
 
                     mre.Reset();
 
-                    cw.StartParameterWriteJob(pdata, ParameterJobControl.ParameterJobStart);
+                    cw.StartParameterWriteJob(pdata, ParameterJobControl.Direct);
 
-                    // Only a JobInProgress callback signals this event; any other status ends in
+                    // Only a Done callback signals this event; any other status ends in
                     // the 20-second timeout and an exception.
                     if (mre.WaitOne(20000, false))
                     {
@@ -748,14 +751,14 @@ namespace DRAVEVIO.PCM.DRCON
         }
 
         /// <summary>
-        /// Callback method after the second parameter has been written.  Only a status of job in progress
+        /// Callback method after the second parameter has been written.  Only a status of Done
         /// releases the waiting reader.
         /// </summary>
         /// <param name="status">status of the operation</param>
         /// <param name="data">parameter data read.</param>
         protected void readInformationOneReady(ParameterJobStatus status, PCMParameterDescription[] data)
         {
-            if (status == ParameterJobStatus.JobInProgress)
+            if (status == ParameterJobStatus.Done)
             {
                 mre.Set();
             }
@@ -772,7 +775,7 @@ namespace DRAVEVIO.PCM.DRCON
 
             cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(restartReadingReady);
 
-            cw.StartParameterReadJob(pdata, ParameterJobControl.ParameterJobStart);
+            cw.StartParameterReadJob(pdata, ParameterJobControl.Direct);
         }
 
         /// <summary>
@@ -803,7 +806,7 @@ namespace DRAVEVIO.PCM.DRCON
             {
                 pdata[0] = currentParameter;
 
-                cw.StartParameterReadJob(pdata, ParameterJobControl.ParameterJobStart);
+                cw.StartParameterReadJob(pdata, ParameterJobControl.Direct);
             }
             else
             {
@@ -903,7 +906,7 @@ namespace DRAVEVIO.PCM.DRCON
 
             cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(removeRecordingReady);
 
-            cw.StartParameterWriteJob(pdata, ParameterJobControl.ParameterJobStart);
+            cw.StartParameterWriteJob(pdata, ParameterJobControl.Direct);
         }
 
         /// <summary>

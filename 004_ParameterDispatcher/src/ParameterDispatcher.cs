@@ -100,18 +100,18 @@ namespace ParameterDispatcher
                 // allows 30000 ms for it to finish.
                 communicationWrapper.RetryCount = 30;
                 communicationWrapper.RetryDelay = 1000;
-                communicationWrapper.StartParameterReadJob(parameterData, ParameterJobControl.Synchronous);
+                communicationWrapper.StartParameterReadJob(parameterData, ParameterJobControl.Direct);
                 bool signal = mre.WaitOne(30000, false);
                 if (signal)
                 {
                     switch (jobStatus)
                     {
-                        case ParameterJobStatus.FAIL:
+                        case ParameterJobStatus.Failed:
                             communicationWrapper.EndSession();
                             string str = resourceManager.GetString("communicationError");
                             throw new Exception(str);
 
-                        case ParameterJobStatus.DONE:
+                        case ParameterJobStatus.Done:
                             // The identification job reads parameter "F" and its value is the
                             // module name; spaces are stripped so it can be compared with the name
                             // held in the project tree (for example "SPAM 150 C" becomes
@@ -219,25 +219,25 @@ namespace ParameterDispatcher
                         {
                             if (Convert.ToInt32(password) == 1)
                             {
-                                communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Synchronous);
+                                communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Direct);
                             }
                             else
                             {
                                 password = GetIEDPassword(iedNavigatorStructureObject, m_newSession);
                                 parameterData[0] = new PCMParameterDescription(parameter, password);
-                                communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Synchronous);
+                                communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Direct);
                             }
                             m_newSession = false;
                         }
                         else
                         {
-                            communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Synchronous);
+                            communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Direct);
                         }
 
                         bool signal = mre.WaitOne(10000, false);
                         if (signal)
                         {
-                            if (jobStatus == ParameterJobStatus.DONE)
+                            if (jobStatus == ParameterJobStatus.Done)
                             {
                                 askPassAgain = false;
                                 break;
@@ -254,11 +254,11 @@ namespace ParameterDispatcher
                                     // before asking for password, try the open password with 1. 
                                     password = "1";
                                     parameterData[0] = new PCMParameterDescription(parameter, password);
-                                    communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Synchronous);
+                                    communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Direct);
                                     bool recall = mre.WaitOne(10000, false);
                                     if (recall)
                                     {
-                                        if (jobStatus == ParameterJobStatus.DONE)
+                                        if (jobStatus == ParameterJobStatus.Done)
                                             askPassAgain = false;
                                     }
                                 }
@@ -326,7 +326,7 @@ namespace ParameterDispatcher
         private void WriteParameters(object obj)
         {
             PCMParameterDescription[] desc = (PCMParameterDescription[])obj;
-            ParameterJobStatus status = ParameterJobStatus.DONE;
+            ParameterJobStatus status = ParameterJobStatus.Done;
             for (int i = 0; i < desc.Length; i++)
             {
                 // Populate the progress bar
@@ -386,7 +386,7 @@ namespace ParameterDispatcher
                     {
                         communicationWrapper.PCMParameterJobReadyEventHandler = ClosePasswordJobReadyEvent;
                         communicationWrapper.PCMParameterJobStatusEventHandler = ClosePasswordStatusEvent;
-                        communicationWrapper.StartParameterWriteJob(desc, ParameterJobControl.Synchronous);
+                        communicationWrapper.StartParameterWriteJob(desc, ParameterJobControl.Direct);
                     }
                     catch (NullReferenceException)
                     {
@@ -485,7 +485,7 @@ namespace ParameterDispatcher
         {
             // Failures are ignored here and are signalled by IdentificationStatusEvent instead, so
             // each path sets mre only once.
-            if (status != ParameterJobStatus.FAIL)
+            if (status != ParameterJobStatus.Failed)
             {
                 jobStatus = status;
                 jobDesc = description;
@@ -496,7 +496,7 @@ namespace ParameterDispatcher
         // Indentification status event
         private void IdentificationStatusEvent(ParameterJobStatus status, PCMParameterDescription[] description, int count, int totalCount)
         {
-            if (status == ParameterJobStatus.FAIL)
+            if (status == ParameterJobStatus.Failed)
             {
                 jobStatus = status;
                 jobDesc = description;
@@ -581,7 +581,7 @@ namespace ParameterDispatcher
                 temparr.AddRange(description);
                 PCMParameterDescription replacing = (PCMParameterDescription)exclParams[count];
                 // build teh description for statur avent as done in the framework
-                replacing.Status = ParameterJobStatus.DONE;
+                replacing.Status = ParameterJobStatus.Done;
                 temparr.Insert(count, replacing);
                 description = (PCMParameterDescription[])temparr.ToArray(typeof(PCMParameterDescription));
                 ParameterJobStatusEvent(replacing.Status, description, count + m_ind, description.Length);
@@ -609,7 +609,7 @@ namespace ParameterDispatcher
                         PCMParameterDescription replacing;
                         replacing = (PCMParameterDescription)exclParams[i];
                         // build teh description for statur avent as done in the framework
-                        replacing.Status = ParameterJobStatus.DONE;
+                        replacing.Status = ParameterJobStatus.Done;
                         temparr.Insert(i, replacing);
                     }
                 }
@@ -1006,7 +1006,7 @@ namespace ParameterDispatcher
                 ParameterJobReadyEvent += internalJobReadyEvent;
                 ParameterJobStatusEvent += internalStatusEvent;
                 mre.Reset();
-                StartParameterWriteJob(desc, ParameterJobControl.Synchronous);
+                StartParameterWriteJob(desc, ParameterJobControl.Direct);
 
                 bool signal = mre.WaitOne(10000, false);
                 ParameterJobReadyEvent -= internalJobReadyEvent;
@@ -1015,7 +1015,7 @@ namespace ParameterDispatcher
 
                 if (signal)
                 {
-                    if (jobStatus == ParameterJobStatus.DONE)
+                    if (jobStatus == ParameterJobStatus.Done)
                     {
                         string project = GetParentIEDNso(e.Nso).Caption;
                         string message = resourceManager.GetString("settingGroupChanged") + "[" + project + "].";
@@ -1145,7 +1145,7 @@ namespace ParameterDispatcher
                     // The store goes straight to the wrapper, bypassing StartParameterWriteJob, so
                     // no password is opened and no excludes are applied; its job-ready is routed
                     // through the handlers added above.
-                    communicationWrapper.StartParameterWriteJob(desc, ParameterJobControl.Synchronous);
+                    communicationWrapper.StartParameterWriteJob(desc, ParameterJobControl.Direct);
 
                     bool signal = mre.WaitOne(10000, false);
                     ParameterJobReadyEvent -= internalJobReadyEvent;
@@ -1154,7 +1154,7 @@ namespace ParameterDispatcher
 
                     if (signal)
                     {
-                        if (jobStatus != ParameterJobStatus.DONE)
+                        if (jobStatus != ParameterJobStatus.Done)
                         {
                             string tempstr = resourceManager.GetString("storeFailed");
                             MessageBox.Show(tempstr, caption, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -94,7 +94,7 @@ namespace SCLFileGenerator
                         ePrivateSection = aTargetSCL.CreateElement("Private", base.m_sTargetNameSpaceURI);
                         ePrivateSection.SetAttribute("type", "DRAVEVIO_CommonSA_FBDescription");
                         eElementToInsertBefor = null;
-                        asElementsToFind = new string[] { "AccessPoint" };
+                        asElementsToFind = new string[] { "Services", "AccessPoint" };
                         eElementToInsertBefor = XmlUtils.GetElement(ref eIED, ref asElementsToFind, ref base.m_TargetNamespaceManager, ref base.m_sTargetNSPrefix);
                         eIED.InsertBefore(ePrivateSection, eElementToInsertBefor);
                     }
@@ -208,8 +208,8 @@ namespace SCLFileGenerator
 
         /// <summary>
         /// Writes three Private elements holding the object type name, the parent type name and the
-        /// parent name. They are inserted before AccessPoint in that fixed order, and each
-        /// InsertAfter anchors on the element placed just before it. Null parent names produce
+        /// parent name. They are inserted before Services (or AccessPoint) in that fixed order, and
+        /// each InsertAfter anchors on the element placed just before it. Null parent names produce
         /// empty elements. Every call adds a new set.
         /// </summary>
         public bool AddPCMObjectTypeName(ref XmlDocument aTargetSCL, string sPCMObjectTypeName, string sPCMObjectTypeParentName, string sPCMParentName)
@@ -238,7 +238,7 @@ namespace SCLFileGenerator
                     ePCMObjectTypeName.InnerText = sPCMObjectTypeName;
                     ePCMObjectTypeName.SetAttribute("type", "DRAVEVIO_PCMObjectTypeName");
                     eElementToInsertBefor = null;
-                    asElementsToFind = new string[] { "AccessPoint" };
+                    asElementsToFind = new string[] { "Services", "AccessPoint" };
                     eElementToInsertBefor = XmlUtils.GetElement(ref eIED, ref asElementsToFind, ref base.m_TargetNamespaceManager, ref base.m_sTargetNSPrefix);
                     eIED.InsertBefore(ePCMObjectTypeName, eElementToInsertBefor);
                     eIED.InsertAfter(eOldPCMObjectTypeParentName, ePCMObjectTypeName);
@@ -288,7 +288,7 @@ namespace SCLFileGenerator
                     ePrivate = dSCLDocument.CreateElement("Private", base.m_sTargetNameSpaceURI);
                     ePrivate.SetAttribute("type", "DRAVEVIO_CommonSA_FunctionListDescriptions");
                     eElementToInsertBefor = null;
-                    asElementsToFind = new string[] { "AccessPoint" };
+                    asElementsToFind = new string[] { "Services", "AccessPoint" };
                     eElementToInsertBefor = XmlUtils.GetElement(ref eIED, ref asElementsToFind, ref base.m_TargetNamespaceManager, ref base.m_sTargetNSPrefix);
                     eIED.InsertBefore(ePrivate, eElementToInsertBefor);
 
@@ -409,13 +409,12 @@ namespace SCLFileGenerator
             {
                 dSCLDocument.DocumentElement.SetAttribute("xmlns:commonSA", "commonSA.dravevio.com");
 
-                // GetAttribute with a qualified name matches on the literal "xsi" prefix. A
-                // missing attribute yields an empty string, which leaves a leading space in the
+                // A missing attribute yields an empty string, which leaves a leading space in the
                 // new value.
-                sSchemaLocationValue = dSCLDocument.DocumentElement.GetAttribute("xsi:schemaLocation");
+                sSchemaLocationValue = dSCLDocument.DocumentElement.GetAttribute("schemaLocation", "http://www.w3.org/2001/XMLSchema-instance");
                 sbSchemaLocationValue.Append(sSchemaLocationValue);
                 sbSchemaLocationValue.Append(" commonSA.dravevio.com " + sSchemaLocation + "commonSA.xsd");
-                dSCLDocument.DocumentElement.SetAttribute("xsi:schemaLocation", sbSchemaLocationValue.ToString());
+                dSCLDocument.DocumentElement.SetAttribute("schemaLocation", "http://www.w3.org/2001/XMLSchema-instance", sbSchemaLocationValue.ToString());
 
                 bReturnValue = true;
             }

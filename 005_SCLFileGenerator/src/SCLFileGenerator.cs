@@ -74,9 +74,9 @@ namespace SCLFileGenerator
             {
                 // The check is safe because the string is known to be non-empty. For example,
                 // "C:\Schemas" becomes "C:\Schemas\".
-                if (sSchemaLocation[sSchemaLocation.Length-1] != '\\')
+                if (sSchemaLocation[sSchemaLocation.Length-1] != Path.DirectorySeparatorChar)
                 {
-                    sSchemaLocation = sSchemaLocation + "\\";
+                    sSchemaLocation = sSchemaLocation + Path.DirectorySeparatorChar;
                 }
             }
 
@@ -85,7 +85,7 @@ namespace SCLFileGenerator
                 && aApplicationFunctionFilePaths.Length > 0
                 && aApplicationFunctionFilePaths[0] != null)
             {
-                separator                       = "\\".ToCharArray(); //Path separator
+                separator                       = new char[] { Path.DirectorySeparatorChar }; //Path separator
                 arrParts                        = null;
                 arrParts                        = aApplicationFunctionFilePaths[0].Split(separator);
                 string sProductType             = string.Empty;
@@ -94,15 +94,15 @@ namespace SCLFileGenerator
                 // first null or at the end of the array.
                 for(int n = 0; n < aApplicationFunctionFilePaths.Length - 1 && aApplicationFunctionFilePaths[++n] != null; )
                 {
-                    sProductType = aApplicationFunctionFilePaths[1].Substring(aApplicationFunctionFilePaths[n].LastIndexOf("\\") + 1);
+                    sProductType = Path.GetFileName(aApplicationFunctionFilePaths[n]);
                 }
 
                 string  rootPath                = "";
                 if (arrParts.Length > 5)
-                    rootPath = string.Join(@"\",arrParts, 0, arrParts.Length - 5);
+                    rootPath = string.Join(Path.DirectorySeparatorChar.ToString(),arrParts, 0, arrParts.Length - 5);
                 
                 // The parent folder name of the first application file is used as the protocol
-                // name. A path with no "\" gives a one-part array, and index -1 throws.
+                // name. A path with no separator gives a one-part array, and index -1 throws.
                 string sProtocolName            = arrParts[arrParts.Length - 2];
                 string sfileName                = @"SPACOM.xml";
 
@@ -118,7 +118,7 @@ namespace SCLFileGenerator
                 }
 
                 //Create a complete dir path + filename for xml file
-                m_sMandatoryPath = rootPath + @"\FI IED Common\Mandatory Elements\SCL_MandatoryElements" + sProtocolName + sfileName;
+                m_sMandatoryPath = rootPath + Path.DirectorySeparatorChar + Path.Combine("FI IED Common", "Mandatory Elements", "SCL_MandatoryElements" + sProtocolName + sfileName);
 
                 // support for loading mandatory elements
                 if (m_MandatoryPart != null)

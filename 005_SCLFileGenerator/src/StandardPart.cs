@@ -498,11 +498,12 @@ namespace SCLFileGenerator
                         if (nlSourceLNodeTypes != null && nlSourceLNodeTypes.Count > 0)
                         {
                             string[] saDOAndEnumTypes = {"DOType",
+                                                                "DAType",
                                                                 "EnumType"}; 
 
-                            // New LNodeTypes go before the first DOType or EnumType so the type
-                            // order in DataTypeTemplates is kept. A null reference element makes
-                            // InsertBefore append.
+                            // New LNodeTypes go before the first DOType, DAType or EnumType so the
+                            // type order in DataTypeTemplates is kept. A null reference element
+                            // makes InsertBefore append.
                             elTargetDOType = (XmlElement)XmlUtils.GetElement(ref elTargetDataTypeTemplates, //target SCL XML element
                                                                  ref saDOAndEnumTypes, //XML element names to compare with
                                                                  ref m_TargetNamespaceManager, //Document NS
@@ -547,7 +548,7 @@ namespace SCLFileGenerator
 
                         if (nlSourceDOTypes != null && nlSourceDOTypes.Count > 0)
                         {
-                            string[] saDOAndEnumTypes = {"EnumType"};
+                            string[] saDOAndEnumTypes = {"DAType", "EnumType"};
 
                             elTargetDOType = (XmlElement)XmlUtils.GetElement(ref elTargetDataTypeTemplates, //target SCL XML element
                                                                              ref saDOAndEnumTypes, //XML element names to compare with
@@ -970,7 +971,7 @@ namespace SCLFileGenerator
 
                 // sSchemaLocation is used as a directory prefix and must end with a separator, so
                 // "schemas/" gives "schemas/SCL.xsd".
-                dSCLDocument.DocumentElement.SetAttribute("xsi:schemaLocation", 
+                dSCLDocument.DocumentElement.SetAttribute("schemaLocation", "http://www.w3.org/2001/XMLSchema-instance", 
                                                           "http://www.iec.ch/61850/2003/SCL " + sSchemaLocation + "SCL.xsd");
 
                 bReturn = true;
@@ -1398,13 +1399,19 @@ namespace SCLFileGenerator
 
                         if (elTargetDOType != null)
                         {
+                            // A DOType goes before the first DAType or EnumType and a DAType before the
+                            // first EnumType, the order the schema asks for. EnumTypes are appended.
+                            string[] saNextTypes = elTargetDOType.LocalName == "DOType" ? new string[] {"DAType", "EnumType"} :
+                                                   elTargetDOType.LocalName == "DAType" ? new string[] {"EnumType"} : new string[0];
+                            XmlElement elNextType = XmlUtils.GetElement(ref elTargetDataTypeTemplates, ref saNextTypes, ref m_TargetNamespaceManager, ref m_sTargetNSPrefix);
+
                             // When both DEL_simple and WYE_simple are used, every type is copied.
                             // Otherwise those three named DOTypes are copied only when an
                             // LNodeType DO refers to them, and all other types are always copied.
                             if (bDEL_simple == true && bWYE_simple == true)
                             {
-                                elTargetDataTypeTemplates.AppendChild(aTargetSCL.ImportNode(elTargetDOType, 
-                                                                                     true));
+                                elTargetDataTypeTemplates.InsertBefore(aTargetSCL.ImportNode(elTargetDOType, 
+                                                                                     true), elNextType);
                             }
                             else
                             {
@@ -1417,26 +1424,26 @@ namespace SCLFileGenerator
                                     if (bDEL_simple == true && 
                                         sResultString.CompareTo("DEL_simple") == 0)
                                     {
-                                        elTargetDataTypeTemplates.AppendChild(aTargetSCL.ImportNode(elTargetDOType, 
-                                                                                             true));
+                                        elTargetDataTypeTemplates.InsertBefore(aTargetSCL.ImportNode(elTargetDOType, 
+                                                                                             true), elNextType);
                                     }
                                     else if (bWYE_simple == true && 
                                         sResultString.CompareTo("WYE_simple") == 0)
                                     {
-                                        elTargetDataTypeTemplates.AppendChild(aTargetSCL.ImportNode(elTargetDOType, 
-                                                                                             true));                    
+                                        elTargetDataTypeTemplates.InsertBefore(aTargetSCL.ImportNode(elTargetDOType, 
+                                                                                             true), elNextType);                    
                                     }
                                     else if (bDEL_limit == true && 
                                         sResultString.CompareTo("DEL_limit") == 0)
                                     {
-                                        elTargetDataTypeTemplates.AppendChild(aTargetSCL.ImportNode(elTargetDOType, 
-                                                                                             true));                    
+                                        elTargetDataTypeTemplates.InsertBefore(aTargetSCL.ImportNode(elTargetDOType, 
+                                                                                             true), elNextType);                    
                                     }
                                 }
                                 else
                                 {
-                                    elTargetDataTypeTemplates.AppendChild(aTargetSCL.ImportNode(elTargetDOType, 
-                                                                                                true));
+                                    elTargetDataTypeTemplates.InsertBefore(aTargetSCL.ImportNode(elTargetDOType, 
+                                                                                                true), elNextType);
                                 }
                             }
                         }

@@ -12,7 +12,6 @@ using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility;
 using System.Resources;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.Data.Interfaces;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Utility.Logging;
 
@@ -241,7 +240,7 @@ namespace SPACOMSignalMonitoringDispatcher
         /// <param name="description"></param>
         private void ParameterOnlineJobReadyEvent(ParameterJobStatus status, PCMParameterDescription[] description)
         {
-            if (status != (ParameterJobStatus.WaitForMoreParameters))
+            if (status != (ParameterJobStatus.ParameterProgressStatus))
             {
                 onlineStatus = status;
                 onlineDesc = description;
@@ -591,7 +590,7 @@ namespace SPACOMSignalMonitoringDispatcher
                                 mre.Reset();
                                 communicationWrapper.RetryCount = 30; //Retry Value based on testing the EIt's and Noies.
                                 communicationWrapper.RetryDelay = 1000;
-                                communicationWrapper.StartParameterReadJob(SPAReadParams, ParameterJobControl.WriteWholeConfig);
+                                communicationWrapper.StartParameterReadJob(SPAReadParams, ParameterJobControl.Direct);
                                 flag = mre.WaitOne(30000, false);//Time out of 30 seconds.
                             }
                             else
@@ -599,14 +598,14 @@ namespace SPACOMSignalMonitoringDispatcher
                                 mre.Reset();
                                 communicationWrapper.RetryCount = 3; //Retry Value based on testing the EIt's and Noies.
                                 communicationWrapper.RetryDelay = 10000;
-                                communicationWrapper.StartParameterReadJob(SPAReadParams, ParameterJobControl.WriteWholeConfig);
+                                communicationWrapper.StartParameterReadJob(SPAReadParams, ParameterJobControl.Direct);
                                 flag = mre.WaitOne(30000, false);//Time out of 30 seconds.
                             }
 
                             if (flag)
                             {
                                 ParameterJobStatus status = jobStatus;
-                                if (status == ParameterJobStatus.Ready)
+                                if (status == ParameterJobStatus.Done)
                                 {
                                     for (int ss = 0; ss < SPAValue.Length; ss++)
                                     {
@@ -864,7 +863,7 @@ namespace SPACOMSignalMonitoringDispatcher
         {
             // Intermediate WaitForMoreParameters results are ignored here, so the waiter wakes
             // only on a final status.
-            if (status != ParameterJobStatus.WaitForMoreParameters)
+            if (status != ParameterJobStatus.ParameterProgressStatus)
             {
                 jobStatus = status;
                 jobDesc = description;
@@ -885,7 +884,7 @@ namespace SPACOMSignalMonitoringDispatcher
             // Unlike ParameterJobReadyEvent, this releases the waiter only on
             // WaitForMoreParameters. In that case jobStatus is not Ready, and ReadIEDParameters
             // throws.
-            if (status == ParameterJobStatus.WaitForMoreParameters)
+            if (status == ParameterJobStatus.ParameterProgressStatus)
             {
                 jobStatus = status;
                 jobDesc = description;

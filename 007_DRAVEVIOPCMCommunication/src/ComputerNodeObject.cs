@@ -1,6 +1,7 @@
 using System;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Data;
+using EnumTypes = DRAVEVIO.PCM.Data.EnumTypes;
 
 namespace DRAVEVIO.PCM.Communication
 {
@@ -62,7 +63,7 @@ namespace DRAVEVIO.PCM.Communication
             // Get all OPC server nodes. Then only select the one 
             // with the given protocol and matching ProgID kind.
             System.Collections.ArrayList allNodes = null;
-            allNodes = nso.Dso.GetAllNodesOnObject(EnumTypes.DataStructureType.CommunicationStructure, EnumTypes.DataStructureObjectType.OPC_Server);
+            allNodes = nso.Dso.GetAllNodesOnObject(EnumTypes.DataStructureType.CommunicationStructure, EnumTypes.DataStructureObjectType.OPCServer);
             if (allNodes != null)
             {
                 if (allNodes.Count > 0)

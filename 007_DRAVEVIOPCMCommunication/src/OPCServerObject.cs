@@ -1,5 +1,6 @@
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Data;
+using EnumTypes = DRAVEVIO.PCM.Data.EnumTypes;
 
 namespace DRAVEVIO.PCM.Communication
 {

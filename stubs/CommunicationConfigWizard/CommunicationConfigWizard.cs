@@ -1,0 +1,48 @@
+// Stand-in for the host's communication configuration wizard
+// (DRAVEVIO.PCM.PCMConfigurationWizard): its page is the target's address page for the
+// protocol the target is reached by, got through IPCMSPACOMCommunication.
+using Crownwood.DotNetMagic.Controls;
+using DRAVEVIO.PCM.Communication;
+using DRAVEVIO.PCM.PCMInterfaces;
+
+namespace DRAVEVIO.PCM.PCMConfigurationWizard
+{
+    /// <summary>
+    /// The communication part of a configuration wizard.
+    /// </summary>
+    public class CommunicationConfigWizard : IPCMConfigurationWizard
+    {
+        private IPCMNavigatorStructureObject m_nso;
+
+        public void SetWizardControl(IPCMConfigurationWizardControl wizardControl)
+        {
+        }
+
+        public void SetTargetObject(IPCMNavigatorStructureObject nso)
+        {
+            m_nso = nso;
+        }
+
+        /// <summary>
+        /// The target's address page: "IEC61850" below an IEC 61850 gateway, "SPA" otherwise.
+        /// </summary>
+        public WizardPage[] GetWizardPages()
+        {
+            IPCMSPACOMCommunication communication = m_nso == null ? null : m_nso.PCMObjectType as IPCMSPACOMCommunication;
+            if (communication == null)
+            {
+                return new WizardPage[0];
+            }
+            string protocol = "SPA";
+            for (IPCMNavigatorStructureObject node = m_nso.GetParent(); node != null; node = node.GetParent())
+            {
+                if (node.PCMObjectType.Name.Contains("IEC61850"))
+                {
+                    protocol = "IEC61850";
+                }
+            }
+            WizardPage page = communication.GetSPAAddressPage(protocol);
+            return page == null ? new WizardPage[0] : new WizardPage[] { page };
+        }
+    }
+}

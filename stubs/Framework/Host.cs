@@ -1,0 +1,470 @@
+// Stand-in for the host framework itself: the kernel, its project structures of nodes, the
+// object-type registry and the tools by name. Object types are made as the host makes them
+// (public constructor, then Initialize(kernel)); their public properties are published as the
+// node's data-object properties, and their structure hooks are called on create, delete and
+// property change.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+
+namespace DRAVEVIO.PCM.Framework
+{
+    /// <summary>
+    /// The host kernel: structures, object types and tools of one project.
+    /// </summary>
+    public class PCMKernel : IPCMKernel, IPCMNavigator, IDataObjectIndex
+    {
+        private List<PCMNavigatorStructure> m_structures = new List<PCMNavigatorStructure>();
+        private Dictionary<string, IPCMObjectType> m_objectTypes = new Dictionary<string, IPCMObjectType>();
+        private Dictionary<string, object> m_tools = new Dictionary<string, object>();
+        private List<IPCMTool> m_runningTools = new List<IPCMTool>();
+
+        public PCMKernel(string productID, string dataLocation)
+        {
+            ProductID = productID;
+            PCMDataLocation = dataLocation;
+            Directory.CreateDirectory(dataLocation);
+            m_tools["UMS"] = new UserManagement();
+        }
+
+        public string ProductID { get; set; }
+        public string PCMDataLocation { get; private set; }
+        public IPCMNavigator Navigator { get { return this; } }
+        public IPCMNavigatorStructure ActiveStructure { get; set; }
+
+        /// <summary>Makes an object type as the host does and registers it by its Name.</summary>
+        public IPCMObjectType RegisterObjectType(Type type)
+        {
+            IPCMObjectType objectType = (IPCMObjectType)Activator.CreateInstance(type);
+            objectType.Initialize(this);
+            m_objectTypes[objectType.Name] = objectType;
+            return objectType;
+        }
+
+        /// <summary>Registers an object type instance by its Name.</summary>
+        public void RegisterObjectType(IPCMObjectType objectType)
+        {
+            m_objectTypes[objectType.Name] = objectType;
+        }
+
+        public IPCMObjectType GetObjectType(string name)
+        {
+            IPCMObjectType objectType;
+            if (!m_objectTypes.TryGetValue(name, out objectType))
+            {
+                throw new ArgumentException("Unknown object type " + name);
+            }
+            return objectType;
+        }
+
+        public PCMNavigatorStructure AddStructure(DataStructureType structureType)
+        {
+            PCMNavigatorStructure structure = new PCMNavigatorStructure(this, structureType);
+            m_structures.Add(structure);
+            if (ActiveStructure == null)
+            {
+                ActiveStructure = structure;
+            }
+            return structure;
+        }
+
+        public IPCMNavigatorStructure GetStructure(DataStructureType structureType)
+        {
+            return m_structures.Find(s => s.StructureType == structureType);
+        }
+
+        public IPCMNavigatorStructure[] GetStructures()
+        {
+            return m_structures.ToArray();
+        }
+
+        /// <summary>Registers a tool (or service) instance under its name.</summary>
+        public void RegisterTool(string name, object tool)
+        {
+            m_tools[name] = tool;
+        }
+
+        public object GetToolDescriptorInstance(string name)
+        {
+            object tool;
+            return m_tools.TryGetValue(name, out tool) ? tool : null;
+        }
+
+        public IPCMTool GetServiceTool(string name)
+        {
+            return GetToolDescriptorInstance(name) as IPCMTool;
+        }
+
+        /// <summary>The tools the user has open.</summary>
+        public List<IPCMTool> RunningTools { get { return m_runningTools; } }
+
+        public IPCMTool[] GetRunningTools()
+        {
+            return m_runningTools.ToArray();
+        }
+
+        public IEnumerable<IDataStructureObject> Descendants(IDataStructureObject dso, DataStructureType structureType)
+        {
+            PCMNavigatorStructure structure = (PCMNavigatorStructure)GetStructure(structureType);
+            PCMNavigatorStructureObject start = structure == null ? null : structure.Find(dso);
+            if (start == null)
+            {
+                yield break;
+            }
+            foreach (PCMNavigatorStructureObject nso in start.Descendants())
+            {
+                yield return nso.Dso;
+            }
+        }
+    }
+
+    /// <summary>
+    /// One tree of the project.
+    /// </summary>
+    public class PCMNavigatorStructure : IPCMNavigatorStructure
+    {
+        private PCMKernel m_kernel;
+        private PCMNavigatorStructureObject m_root;
+
+        public PCMNavigatorStructure(PCMKernel kernel, DataStructureType structureType)
+        {
+            m_kernel = kernel;
+            StructureType = structureType;
+        }
+
+        public DataStructureType StructureType { get; private set; }
+        public IPCMNavigatorStructureObject SelectedObject { get; set; }
+
+        /// <summary>Raised after a node was added, deleted or moved.</summary>
+        public event EventHandler Changed;
+
+        public IPCMNavigatorStructureObject GetRoot()
+        {
+            return m_root;
+        }
+
+        /// <summary>Makes the root node of the structure.</summary>
+        public PCMNavigatorStructureObject CreateRoot(IPCMObjectType objectType, string caption)
+        {
+            m_root = new PCMNavigatorStructureObject(m_kernel, this, objectType, caption, null);
+            return m_root;
+        }
+
+        internal PCMNavigatorStructureObject Find(IDataStructureObject dso)
+        {
+            if (m_root == null)
+            {
+                return null;
+            }
+            foreach (PCMNavigatorStructureObject nso in m_root.Descendants())
+            {
+                if (nso.Dso == dso)
+                {
+                    return nso;
+                }
+            }
+            return m_root.Dso == dso ? m_root : null;
+        }
+
+        public IPCMNavigatorStructureObject GetObject(IDataStructureObject dso)
+        {
+            return Find(dso);
+        }
+
+        public IPCMNavigatorStructureObject GetObject(Guid id)
+        {
+            if (m_root == null)
+            {
+                return null;
+            }
+            if (m_root.Id == id)
+            {
+                return m_root;
+            }
+            foreach (PCMNavigatorStructureObject nso in m_root.Descendants())
+            {
+                if (nso.Id == id)
+                {
+                    return nso;
+                }
+            }
+            return null;
+        }
+
+        public IPCMNavigatorStructureObject CreateObject(IPCMNavigatorStructureObject parent, string objectTypeName)
+        {
+            return CreateObject(parent, objectTypeName, null);
+        }
+
+        public IPCMNavigatorStructureObject CreateObject(IPCMNavigatorStructureObject parent, string objectTypeName, string caption)
+        {
+            IPCMObjectType objectType = m_kernel.GetObjectType(objectTypeName);
+            PCMNavigatorStructureObject nso = new PCMNavigatorStructureObject(m_kernel, this, objectType, caption ?? objectType.Caption, (PCMNavigatorStructureObject)parent);
+            IPCMStructureHooks hooks = objectType as IPCMStructureHooks;
+            if (hooks != null)
+            {
+                hooks.ObjectCreate(parent, nso, HookPhase.PostWork);
+            }
+            OnChanged();
+            return nso;
+        }
+
+        public IPCMNavigatorStructureObject InsertObject(IPCMNavigatorStructureObject obj, IPCMNavigatorStructureObject parent)
+        {
+            ((PCMNavigatorStructureObject)obj).SetParent((PCMNavigatorStructureObject)parent);
+            OnChanged();
+            return obj;
+        }
+
+        public void DeleteObject(IPCMNavigatorStructureObject nso)
+        {
+            PCMNavigatorStructureObject node = (PCMNavigatorStructureObject)nso;
+            IPCMNavigatorStructureObject parent = node.GetParent();
+            IPCMStructureHooks hooks = node.PCMObjectType as IPCMStructureHooks;
+            if (hooks != null)
+            {
+                hooks.ObjectDelete(parent, nso, HookPhase.PreWork);
+            }
+            node.SetParent(null);
+            if (SelectedObject == nso)
+            {
+                SelectedObject = parent;
+            }
+            if (hooks != null)
+            {
+                hooks.ObjectDelete(parent, nso, HookPhase.PostWork);
+            }
+            OnChanged();
+        }
+
+        public void MoveObject(IPCMNavigatorStructureObject nso, IPCMNavigatorStructureObject newParent)
+        {
+            PCMNavigatorStructureObject node = (PCMNavigatorStructureObject)nso;
+            IPCMNavigatorStructureObject oldParent = node.GetParent();
+            node.SetParent((PCMNavigatorStructureObject)newParent);
+            IPCMStructureHooks hooks = node.PCMObjectType as IPCMStructureHooks;
+            if (hooks != null)
+            {
+                hooks.ObjectMove(nso, oldParent, newParent, HookPhase.PostWork);
+            }
+            OnChanged();
+        }
+
+        private void OnChanged()
+        {
+            if (Changed != null)
+            {
+                Changed(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A node of a structure with its data object.
+    /// </summary>
+    public class PCMNavigatorStructureObject : IPCMNavigatorStructureObject
+    {
+        private PCMKernel m_kernel;
+        private PCMNavigatorStructure m_structure;
+        private PCMNavigatorStructureObject m_parent;
+        private List<PCMNavigatorStructureObject> m_children = new List<PCMNavigatorStructureObject>();
+        private string m_caption;
+
+        public PCMNavigatorStructureObject(PCMKernel kernel, PCMNavigatorStructure structure, IPCMObjectType objectType, string caption, PCMNavigatorStructureObject parent)
+        {
+            m_kernel = kernel;
+            m_structure = structure;
+            PCMObjectType = objectType;
+            m_caption = caption;
+            Id = Guid.NewGuid();
+            DataStructureObject dso = new DataStructureObject(objectType.Type);
+            dso.Navigator = kernel;
+            dso.DataStructureTypeCollection.Add(structure.StructureType);
+            Dso = dso;
+            PublishProperties(objectType, dso);
+            dso.PropertyChanged += OnPropertyChanged;
+            SetParent(parent);
+        }
+
+        public Guid Id { get; private set; }
+        public IDataStructureObject Dso { get; private set; }
+        public IPCMKernel Kernel { get { return m_kernel; } }
+        public IPCMObjectType PCMObjectType { get; private set; }
+        public DataStructureType StructureType { get { return m_structure.StructureType; } }
+
+        public string Caption
+        {
+            get { return m_caption; }
+            set
+            {
+                string old = m_caption;
+                m_caption = value;
+                IPCMStructureHooks hooks = PCMObjectType as IPCMStructureHooks;
+                if (hooks != null && old != value)
+                {
+                    hooks.ObjectCaptionChange(this, old, value);
+                }
+            }
+        }
+
+        public IPCMNavigatorStructureObject GetParent()
+        {
+            return m_parent;
+        }
+
+        public IPCMNavigatorStructureObject[] GetAllNodesOnObject()
+        {
+            return m_children.ToArray();
+        }
+
+        /// <summary>All nodes below this one, depth first.</summary>
+        public IEnumerable<PCMNavigatorStructureObject> Descendants()
+        {
+            foreach (PCMNavigatorStructureObject child in m_children.ToArray())
+            {
+                yield return child;
+                foreach (PCMNavigatorStructureObject grandChild in child.Descendants())
+                {
+                    yield return grandChild;
+                }
+            }
+        }
+
+        internal void SetParent(PCMNavigatorStructureObject parent)
+        {
+            if (m_parent != null)
+            {
+                m_parent.m_children.Remove(this);
+            }
+            m_parent = parent;
+            DataStructureObject dso = (DataStructureObject)Dso;
+            dso.Parents.Remove(StructureType);
+            if (parent != null)
+            {
+                parent.m_children.Add(this);
+                dso.Parents[StructureType] = parent.Dso;
+            }
+        }
+
+        /// <summary>
+        /// Publishes the object type's own public properties as data-object properties, with
+        /// their attributes and the object type's current values as defaults.
+        /// </summary>
+        private static void PublishProperties(IPCMObjectType objectType, DataStructureObject dso)
+        {
+            List<string> interfaceProperties = new List<string>();
+            foreach (Type itf in objectType.GetType().GetInterfaces())
+            {
+                foreach (PropertyInfo pi in itf.GetProperties())
+                {
+                    interfaceProperties.Add(pi.Name);
+                }
+            }
+            foreach (PropertyInfo pi in objectType.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (interfaceProperties.Contains(pi.Name) || !pi.CanRead || pi.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+                object value = pi.GetValue(objectType, null);
+                PropertySpec spec = new PropertySpec(pi.Name, pi.PropertyType);
+                spec.DefaultValue = value;
+                List<Attribute> attributes = new List<Attribute>();
+                foreach (Attribute attribute in pi.GetCustomAttributes(true))
+                {
+                    attributes.Add(attribute);
+                    DisplayNameAttribute displayName = attribute as DisplayNameAttribute;
+                    if (displayName != null)
+                    {
+                        spec.DisplayName = displayName.DisplayName;
+                    }
+                }
+                spec.Attributes = attributes.ToArray();
+                dso.CreatePropertySpec(spec, DataStructureObject.DefaultTable, value);
+            }
+        }
+
+        private void OnPropertyChanged(string table, string name, object oldValue, object newValue)
+        {
+            IPCMStructureHooks hooks = PCMObjectType as IPCMStructureHooks;
+            if (hooks != null)
+            {
+                hooks.PropertyChange(table, name, oldValue, newValue, this);
+            }
+        }
+
+        public override string ToString()
+        {
+            return m_caption;
+        }
+    }
+
+    /// <summary>
+    /// An object type of the host's own (bay, substation, servers, function nodes): a name, a
+    /// caption and a data-object type.
+    /// </summary>
+    public class PlainObjectType : IPCMObjectType
+    {
+        public PlainObjectType(string name, DataStructureObjectType type)
+        {
+            Name = name;
+            Caption = name;
+            Type = type;
+        }
+
+        public void Initialize(IPCMKernel kernel) { }
+        public string[] DataServers { get { return null; } }
+        public string Description { get { return Name; } }
+        public bool Visible { get { return true; } }
+        public string Caption { get; set; }
+        public string Name { get; private set; }
+        public string[] ObjectTools { get { return null; } }
+        public DataStructureObjectType Type { get; private set; }
+        public string Group { get { return "Host"; } }
+        public Image Icon { get { return null; } }
+        public bool ParentControlByTypeEnabled { get { return false; } }
+        public bool ParentControlByNameEnabled { get { return false; } }
+        public PropertyDescriptorCollection GetProperties(IPCMNavigatorStructureObject nso) { return new PropertyDescriptorCollection(null); }
+        public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return new PCMVerbCollection(); }
+        public string GetMemberObjectType(IPCMNavigatorStructureObject nso) { return Name; }
+        public DataStructureObjectType[] GetAcceptedParentsByType(DataStructureType structureType) { return null; }
+        public string[] GetAcceptedParentsByName(DataStructureType structureType) { return null; }
+    }
+
+    /// <summary>
+    /// The user-management tool ("UMS"): the current user and culture.
+    /// </summary>
+    public class UserManagement : IPCMUserManagement
+    {
+        public CultureInfo GetCurrentCulture()
+        {
+            return new CultureInfo("en-US");
+        }
+
+        public string GetUserName()
+        {
+            return Environment.UserName;
+        }
+    }
+
+    /// <summary>
+    /// A running tool, known by its name.
+    /// </summary>
+    public class RunningTool : IPCMTool
+    {
+        public RunningTool(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+    }
+}
