@@ -48,8 +48,8 @@ namespace DRAVEVIO.PCM.DRCON
         #region Event Handlers
         /// <summary>
         /// Handles status reports. For the one-by-one upload, any status other than Completed ends
-        /// the session and raises an error. For a manual trigger, the first status report ends the
-        /// session and notifies the listener.
+        /// the session, reports an error and releases the caller. For a manual trigger, the first
+        /// status report ends the session and notifies the listener.
         /// </summary>
         private void JobStatusHandler(DRJobStatus status)
         {
@@ -62,7 +62,7 @@ namespace DRAVEVIO.PCM.DRCON
                     if (status != DRJobStatus.Completed)
                     {
                         state.CommunicationWrapper.EndSession();
-                        throw new PCMToolException("Failed to upload the Disturbance: CommunicationInterrupted");
+                        PCMToolException exp = new PCMToolException("Failed to upload the Disturbance: CommunicationInterrupted");
                     }
                     else
                     {

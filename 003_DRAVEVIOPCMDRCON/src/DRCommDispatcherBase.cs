@@ -305,7 +305,7 @@ namespace DRAVEVIO.PCM.DRCON
 		/// </summary>
 		protected void readStatusReady(ParameterJobStatus status, PCMParameterDescription[] description, int index, int totalCount)
 		{
-			if (status == ParameterJobStatus.ParameterProgressStatus)
+			if (status != ParameterJobStatus.ParameterProgressStatus)
 			{
 				jobStatus = status;
 				jobDesc = description;

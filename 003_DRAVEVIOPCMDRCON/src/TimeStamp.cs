@@ -171,9 +171,9 @@ namespace DRAVEVIO.PCM.DRCON
 	    {
 		    string ret = "";
 
-			// Day, month and year are not zero padded, while the time parts are; the string ends
-			// with a CR LF pair.
-			ret = day + "/" + month + "/" + year + "," + hour.ToString("00") + ":" + minutes.ToString("00") + ":" + seconds.ToString("00.000000") + "\r\n";
+			// Day, month and the time parts are zero padded (dd/mm/yyyy); the string ends with a
+			// CR LF pair.
+			ret = day.ToString("00") + "/" + month.ToString("00") + "/" + year + "," + hour.ToString("00") + ":" + minutes.ToString("00") + ":" + seconds.ToString("00.000000") + "\r\n";
 
 			return ret;
 	    }

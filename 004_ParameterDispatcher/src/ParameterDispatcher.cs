@@ -2,15 +2,10 @@ using System;
 using System.Collections;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.Data.DataServer.Services;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Data.TypeObject;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
-using DRAVEVIO.PCM.PCMInterfaces.Component.Behavior;
-using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
@@ -60,7 +55,7 @@ namespace ParameterDispatcher
             CallingAssemblyPath = path;
             SetupCommunication();
             m_Check = true;
-            ConnectivityPackagePath = Path.Combine(CallingAssemblyPath, "Parameters\\");
+            ConnectivityPackagePath = Path.Combine(CallingAssemblyPath, "Parameters");
             mre = new ManualResetEvent(false);
             newMre = new ManualResetEvent(false);
             xmlParser = new ParameterXMLParser();
@@ -246,14 +241,14 @@ namespace ParameterDispatcher
                             {
                                 askPassAgain = true;
                                 // After the first failure with a password other than 1, one
-                                // attempt is made with "1". Even if that attempt succeeds,
-                                // askPassAgain goes false only after the dialog and count++ below
-                                // have run, and then the loop ends.
+                                // attempt is made with "1". If that attempt succeeds, no dialog is
+                                // shown and the loop ends.
                                 if (count == 0 && Convert.ToInt32(password) != 1)
                                 {
                                     // before asking for password, try the open password with 1. 
                                     password = "1";
                                     parameterData[0] = new PCMParameterDescription(parameter, password);
+                                    mre.Reset();
                                     communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Direct);
                                     bool recall = mre.WaitOne(10000, false);
                                     if (recall)
@@ -262,8 +257,10 @@ namespace ParameterDispatcher
                                             askPassAgain = false;
                                     }
                                 }
-                                password = GetIEDPassword(iedNavigatorStructureObject, askPassAgain);
                                 count++;
+                                if (count >= 4)
+                                    break;
+                                password = GetIEDPassword(iedNavigatorStructureObject, askPassAgain);
                                 // An empty password means the dialog was cancelled; the
                                 // NotImplementedException is caught below, which ends the session
                                 // and rethrows the message as a plain Exception.
@@ -293,6 +290,9 @@ namespace ParameterDispatcher
                 }
                 #endregion
 
+                // The open-password job has set mre; it is cleared so that a caller waiting for
+                // this write's job-ready (the setting-group selection) waits for the write itself.
+                mre.Reset();
                 communicationWrapper.PCMParameterJobReadyEventHandler = ExternalWriteJobReadyEvent;
                 communicationWrapper.PCMParameterJobStatusEventHandler = ExternalWriteStatusEvent;
                 // Parameters whose value matches an entry in SPAExcludes.xml are left out of the
@@ -362,14 +362,13 @@ namespace ParameterDispatcher
         }
 
         /// <summary>
-        /// Closes the level-2 password after a write. closeFlag makes this run only once per
-        /// BeginSession; newMre is set every time so that waiting reads are released.
+        /// Closes the level-2 password after every write of a session begun with BeginSession;
+        /// newMre is set every time so that waiting reads are released.
         /// </summary>
         private void ClosePassword()
         {
             if (closeFlag)
             {
-                closeFlag = false;
                 PCMParameterDescription[] desc = new PCMParameterDescription[1];
                 string closepasswd = String.Empty;
                 // close level 2 password
@@ -600,9 +599,9 @@ namespace ParameterDispatcher
                 ArrayList temparr = new ArrayList();
                 temparr.AddRange(description);
                 // Walking up by index after each insert keeps excluded entries at their original
-                // positions. For example, a sent list [a, c] with b excluded at index 1 becomes
-                // [a, b, c].
-                for (int i = 0; i < temparr.Count; i++)
+                // positions, up to the end of the list. For example, a sent list [a, c] with b
+                // excluded at index 1 becomes [a, b, c], and [a] with b and c excluded as well.
+                for (int i = 0; i <= temparr.Count; i++)
                 {
                     if (exclParams.ContainsKey(i))
                     {
@@ -752,12 +751,13 @@ namespace ParameterDispatcher
             XmlTextReader xReader = null;
             try
             {
-                xReader = new XmlTextReader(Path.Combine(Path.Combine(CallingAssemblyPath, ENUM_PATH), module + ".xml"));
+                xReader = new XmlTextReader(File.OpenRead(Path.Combine(Path.Combine(CallingAssemblyPath, ENUM_PATH), module + ".xml")));
                 xReader.XmlResolver = null;
             }
             catch (Exception)
             {
                 new PCMToolException("Unable to find the Enum file at the given location", Category.Warning);
+                return retVals;
             }
             while (xReader.Read())
             {

@@ -33,9 +33,9 @@ namespace ParameterDispatcher
             try
             {
                 // Only a missing file is turned into empty text; a missing folder, unreadable file
-                // or malformed XML still throws to the caller. The file name is the path, a
-                // backslash and the block name plus ".xml".
-                m_XMLDoc.Load(m_XMLFilePath + "\\" + fbName + ".xml");
+                // or malformed XML still throws to the caller. The file is the block name plus
+                // ".xml" in the folder m_XMLFilePath.
+                m_XMLDoc.Load(System.IO.Path.Combine(m_XMLFilePath, fbName + ".xml"));
             }
             catch (System.IO.FileNotFoundException)
             {

@@ -11,7 +11,6 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility;
 using System.Resources;
-using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Utility.Logging;
 
@@ -198,13 +197,11 @@ namespace SPACOMSignalMonitoringDispatcher
                         // offline event; the result is simply false.
                         if (iedModuleName[0].Length > 7)
                         {
-                            new PCMToolException(m_ResManager.GetString("moduleMismatch"), Constants.COMM_CAT);
-                            MessageBox.Show(m_ResManager.GetString("moduleMismatch"), ToString(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            new PCMToolException(string.Format(m_ResManager.GetString("moduleMismatch"), refNso.Dso.GetPropertyValue("StationAddress"), m_ModuleName), Constants.COMM_CAT);
                             if (OnDeviceOffline != null)
                             {
                                 OnDeviceOffline();
                             }
-                            timerPollInterval.Enabled = false;                           
 
                             isDeviceOnline = false;
                         }
@@ -419,6 +416,7 @@ namespace SPACOMSignalMonitoringDispatcher
                                     {
                                         sig.Value = val[i];
                                     }
+                                    sig.IsValid = true;
 
                                     i++;
                                 }
@@ -777,7 +775,7 @@ namespace SPACOMSignalMonitoringDispatcher
             pages[0].Modules[0].Channels = new Channel[1];
             pages[0].Modules[0].Channels[0] = new Channel(pages[0].Modules[0], 1, ChannelType.Unknown, false, (m_ResManager.GetString("defaul")));
             pages[0].Modules[0].Channels[0].Signals = new Signal[1];
-            pages[0].Modules[0].Channels[0].Signals[0] = new Signal((m_ResManager.GetString("defaul")), pages[0].Modules[0].Channels[0], (m_ResManager.GetString("default")));
+            pages[0].Modules[0].Channels[0].Signals[0] = new Signal((m_ResManager.GetString("defaul")), pages[0].Modules[0].Channels[0], (m_ResManager.GetString("defaul")));
             pages[0].Modules[0].Channels[0].Signals[0].IsValid = false;
             pages[0].Modules[0].Channels[0].Signals[0].ConfigReference = ((object)(m_ResManager.GetString("defaul")));
             pages[0].Modules[0].Channels[0].Signals[0].Unit = "-";
@@ -881,10 +879,9 @@ namespace SPACOMSignalMonitoringDispatcher
         private void ParameterStatusEvent(ParameterJobStatus status, PCMParameterDescription[] description, int count, int totalCount)
         {
 
-            // Unlike ParameterJobReadyEvent, this releases the waiter only on
-            // WaitForMoreParameters. In that case jobStatus is not Ready, and ReadIEDParameters
-            // throws.
-            if (status == ParameterJobStatus.ParameterProgressStatus)
+            // Progress reports (ParameterProgressStatus) do not release the waiter; the final
+            // status comes through ParameterJobReadyEvent.
+            if (status != ParameterJobStatus.ParameterProgressStatus)
             {
                 jobStatus = status;
                 jobDesc = description;
@@ -1032,7 +1029,7 @@ namespace SPACOMSignalMonitoringDispatcher
                 isDeviceOnline = IsDeviceOnline();
                 if (isDeviceOnline)
                 {
-                    new PCMToolMessage(m_ResManager.GetString("deviceOnline"), 0);
+                    new PCMToolMessage(string.Format(m_ResManager.GetString("deviceOnline"), nso.Dso.GetPropertyValue("StationAddress")), 0);
                     displayStruct = xmlHandler.GetPages();
                     int pageNo = 1;
                     foreach (Page page in displayStruct)
@@ -1129,13 +1126,13 @@ namespace SPACOMSignalMonitoringDispatcher
                         {
                             OnDeviceOffline();
                         }
-                        new PCMToolMessage(m_ResManager.GetString("deviceOffline") + "Some signals cannot be read", 0);
+                        new PCMToolMessage(string.Format(m_ResManager.GetString("deviceOffline"), nso.Dso.GetPropertyValue("StationAddress")) + "Some signals cannot be read", 0);
                         Pages = CreateDefaultPage();
                     }
                 }
                 else
                 {
-                    new PCMToolMessage(m_ResManager.GetString("deviceOffline"), 0);
+                    new PCMToolMessage(string.Format(m_ResManager.GetString("deviceOffline"), nso.Dso.GetPropertyValue("StationAddress")), 0);
                     Pages = CreateDefaultPage();
                 }
             }
@@ -1161,7 +1158,7 @@ namespace SPACOMSignalMonitoringDispatcher
                 en.Reset();
                 while (en.MoveNext())
                 {
-                    if (en.Key.ToString() == "MinRate")
+                    if (en.Key.ToString() == "MinValue")
                         minRateInMilliSecond = Convert.ToDouble(en.Value.ToString());
                     else
                         maxRateInMilliSecond = Convert.ToDouble(en.Value.ToString());
@@ -1186,7 +1183,6 @@ namespace SPACOMSignalMonitoringDispatcher
         {
             try
             {
-                m_check = true;
                 // Assumes at least one module is present; an empty array throws. That exception is
                 // caught and reported, and the method still returns true.
                 if (allSignalSupervised[0].Name.ToUpperInvariant() == m_ResManager.GetString("defaul").ToUpperInvariant())
@@ -1204,7 +1200,7 @@ namespace SPACOMSignalMonitoringDispatcher
                 }
                 else
                 {
-                    new PCMToolMessage(m_ResManager.GetString("deviceOffline"), 0);
+                    new PCMToolMessage(string.Format(m_ResManager.GetString("deviceOffline"), refNso.Dso.GetPropertyValue("StationAddress")), 0);
                 }
             }
             catch (Exception ex)
@@ -1226,15 +1222,13 @@ namespace SPACOMSignalMonitoringDispatcher
             if ((milliseconds < 500) || (milliseconds > 10000))
             {
                 new PCMToolMessage(m_ResManager.GetString("failedRefRate"), 0);
+                if (OnCriticalErrorReport != null)
+                {
+                    OnCriticalErrorReport(new CriticalErrorReportEventArgs(string.Format(m_ResManager.GetString("refRateFast"), 500 / 1000.0, 10000 / 1000.0)));
+                }
                 return false;
             }
             timerPollInterval.Interval = (int)milliseconds;
-
-            // The "refRateFast" notice is raised on every accepted change, whatever the value.
-            if (OnCriticalErrorReport != null)
-            {
-                OnCriticalErrorReport(new CriticalErrorReportEventArgs(m_ResManager.GetString("refRateFast")));
-            }
             return true;
         }
 

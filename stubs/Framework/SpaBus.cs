@@ -24,6 +24,15 @@ namespace DRAVEVIO.PCM.Communication
     }
 
     /// <summary>
+    /// A relay feature that can refuse a write: the relay answers it with an error.
+    /// </summary>
+    public interface IRelayWriteCheck
+    {
+        /// <summary>False when the relay refuses the write.</summary>
+        bool Accepts(SimulatedRelay relay, string name, string value);
+    }
+
+    /// <summary>
     /// The relays of the bus by SPA address.
     /// </summary>
     public static class SpaBus
@@ -34,7 +43,7 @@ namespace DRAVEVIO.PCM.Communication
         /// <summary>The bus file: SpaBus.txt beside the framework assembly.</summary>
         public static string FilePath
         {
-            get { return Path.Combine(Path.GetDirectoryName(typeof(SpaBus).Assembly.Location), "SpaBus.txt"); }
+            get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(SpaBus).Assembly.CodeBase).LocalPath), "SpaBus.txt"); }
         }
 
         /// <summary>(Re)loads the relays listed in the bus file: "address type designation" lines.</summary>
@@ -192,6 +201,14 @@ namespace DRAVEVIO.PCM.Communication
             if (!Online)
             {
                 return false;
+            }
+            foreach (IRelayFeature feature in Features())
+            {
+                IRelayWriteCheck check = feature as IRelayWriteCheck;
+                if (check != null && !check.Accepts(this, name, value))
+                {
+                    return false;
+                }
             }
             foreach (IRelayFeature feature in Features())
             {

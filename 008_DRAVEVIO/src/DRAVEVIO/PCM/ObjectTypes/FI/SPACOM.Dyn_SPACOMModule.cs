@@ -11,11 +11,8 @@ using System.Xml;
 using System.IO;
 
 using DRAVEVIO.PCM.Utility;
-using DRAVEVIO.PCM.Access;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.MultiTool;
-using DRAVEVIO.PCM.Utility.Base;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.PCMInterfaces;
@@ -1347,11 +1344,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 		private string GetAssemblyFolderPath()
 		{
-			string asmPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
-			// Example: "file:\C:\Tools\PCMFrame\Bin" becomes "C:\Tools\PCMFrame\Bin" here and
-			// "C:\Tools\" after the PCMFrame cut. If the path has no backslash, IndexOf returns -1
-			// and nothing is removed.
-			asmPath = asmPath.Remove(0, asmPath.IndexOf(@"\") + 1);
+			// Example: "C:\Tools\PCMFrame\Bin" here becomes "C:\Tools\" after the PCMFrame cut.
+			string asmPath = System.IO.Path.GetDirectoryName(new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath);
 			// The match is case sensitive, and when "PCMFrame" occurs more than once, only the
 			// first occurrence and everything after it is dropped.
 			if (asmPath.Contains("PCMFrame"))

@@ -870,18 +870,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 }
                 SetPropertyValue(objType, propertyName, newPropertyValue, selectedNso);
             }
-            // The Browsable state of every non-rack property is snapshotted back into the object,
-            // so GetProperties can restore it the next time the object is shown. The rack-specific
-            // names are left out of this snapshot.
+            // The Browsable state of every property is snapshotted back into the object, so
+            // GetProperties can restore it the next time the object is shown.
             if (propertyName.ToUpperInvariant() != "VISIBLEPROPERTIES")
             {
                 string VisibleProperties = string.Empty;
                 foreach (PropertySpec ps in selectedNso.Dso.GetPropertyTable().Properties)
                 {
-                    string handlePropName = ps.Name.ToUpperInvariant();
-                    if (!(handlePropName == "SPACOM300" || handlePropName == "SPACOM100" || handlePropName == "SPACOM500" || handlePropName == "SACO" ||
-                            handlePropName == "SPACOM600" || handlePropName.EndsWith("NUMBEROFMODULES") || handlePropName == "TYPEOFMODULE" ||
-                            handlePropName.StartsWith("SPACOMMODULE") || handlePropName.StartsWith("SACOMODULE")))
                     {
                         if (ps.Attributes != null)
                         {
@@ -912,10 +907,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 string HiddenProperties = string.Empty;
                 foreach (PropertySpec ps in selectedNso.Dso.GetPropertyTable().Properties)
                 {
-                    string handlePropName = ps.Name.ToUpperInvariant();
-                    if (!(handlePropName == "SPACOM300" || handlePropName == "SPACOM100" || handlePropName == "SPACOM500" || handlePropName == "SACO" ||
-                            handlePropName == "SPACOM600" || handlePropName.EndsWith("NUMBEROFMODULES") || handlePropName == "TYPEOFMODULE" ||
-                            handlePropName.StartsWith("SPACOMMODULE") || handlePropName.StartsWith("SACOMODULE")))
                     {
                         if (ps.Attributes != null)
                         {
@@ -1617,8 +1608,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
         private string GetAssemblyFolderPath()
         {
-            string codeBase = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
-            codeBase = codeBase.Remove(0, codeBase.IndexOf(@"\") + 1);
+            string codeBase = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             if(codeBase.Contains("PCMFrame"))
             {
                 codeBase = codeBase.Remove(codeBase.IndexOf("PCMFrame"), codeBase.Length - codeBase.IndexOf("PCMFrame"));
@@ -1636,12 +1626,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             // localized file is missing, it falls back to the EN copy, and that copy is added even
             // if it does not exist either.
             string fileName = Path.Combine(Path.Combine(Path.Combine(this.GetAssemblyFolderPath(), PATH_DOC_FILES), language), GetStandard()
-                + @"\FI_ConnPack_755312" + language + "g_IEC_200307.pdf");
+                + Path.DirectorySeparatorChar + "FI_ConnPack_755312" + language + "g_IEC_200307.pdf");
             if (!File.Exists(fileName))
             {
                 language = "EN";
                 fileName = Path.Combine(Path.Combine(Path.Combine(this.GetAssemblyFolderPath(), PATH_DOC_FILES), language), GetStandard()
-                    + @"\FI_ConnPack_755312" + language + "g_IEC_200307.pdf");
+                    + Path.DirectorySeparatorChar + "FI_ConnPack_755312" + language + "g_IEC_200307.pdf");
             }
             PCMDocumentVerb userGuideverb = new PCMDocumentVerb("Connectivity Package User's Guide", fileName);
             verbCollection.Add(userGuideverb);
@@ -1660,11 +1650,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             if (rackName != string.Empty && isConfiguredRack)
             {
                 language = GetLanguage();
-                fileName = Path.Combine(Path.Combine(Path.Combine(this.GetAssemblyFolderPath(), PATH_DOC_FILES), language), GetStandard() + @"\" + rackName + language + @".pdf");
+                fileName = Path.Combine(Path.Combine(Path.Combine(this.GetAssemblyFolderPath(), PATH_DOC_FILES), language), GetStandard() + Path.DirectorySeparatorChar + rackName + language + @".pdf");
                 if (!File.Exists(fileName))
                 {
                     language = "EN";
-                    fileName = Path.Combine(Path.Combine(Path.Combine(this.GetAssemblyFolderPath(), PATH_DOC_FILES), language), GetStandard() + @"\" + rackName + language + @".pdf");
+                    fileName = Path.Combine(Path.Combine(Path.Combine(this.GetAssemblyFolderPath(), PATH_DOC_FILES), language), GetStandard() + Path.DirectorySeparatorChar + rackName + language + @".pdf");
                     if (File.Exists(fileName))
                     {
                         PCMDocumentVerb deviceverb = new PCMDocumentVerb("IED Manual", fileName);

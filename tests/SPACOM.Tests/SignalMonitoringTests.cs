@@ -1,0 +1,349 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using DRAVEVIO.PCM.Communication;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Framework;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
+using Xunit;
+
+namespace SPACOM.Tests
+{
+    /// <summary>
+    /// Tests that switch the simulated relays off or give them another type run alone.
+    /// </summary>
+    [CollectionDefinition("SPA bus relays", DisableParallelization = true)]
+    public class SpaBusRelaysCollection
+    {
+    }
+
+    /// <summary>
+    /// The signal monitoring of a module as the host's monitoring window drives it: the window's
+    /// thread runs a message loop (the dispatcher polls with a WinForms timer) and every call is
+    /// made on it; the events are recorded as they come.
+    /// </summary>
+    [Collection("SPA bus relays")]
+    public class SignalMonitoringTests
+    {
+        /// <summary>The monitoring window's thread with its message loop.</summary>
+        private sealed class WindowThread : IDisposable
+        {
+            private Form m_form;
+            private Thread m_thread;
+
+            public WindowThread()
+            {
+                Console.WriteLine("window " + DateTime.Now.ToString("ss.fff"));
+                ManualResetEvent ready = new ManualResetEvent(false);
+                m_thread = new Thread(delegate()
+                {
+                    m_form = new Form();
+                    IntPtr handle = m_form.Handle;
+                    ready.Set();
+                    Application.Run();
+                    Console.WriteLine("loop ended " + DateTime.Now.ToString("ss.fff"));
+                    m_form.Dispose();
+                    Console.WriteLine("form disposed " + DateTime.Now.ToString("ss.fff"));
+                });
+                m_thread.SetApartmentState(ApartmentState.STA);
+                m_thread.IsBackground = true;
+                m_thread.Start();
+                ready.WaitOne();
+            }
+
+            public int ThreadId { get { return m_thread.ManagedThreadId; } }
+
+            public T Run<T>(Func<T> call)
+            {
+                Console.WriteLine("run " + call.Method.Name + " " + DateTime.Now.ToString("ss.fff"));
+                try { return (T)m_form.Invoke(call); } finally { Console.WriteLine("  done " + DateTime.Now.ToString("ss.fff")); }
+            }
+
+            public void Dispose()
+            {
+                m_form.Invoke(new MethodInvoker(Application.ExitThread));
+                m_thread.Join(5000);
+                Console.WriteLine("joined " + DateTime.Now.ToString("ss.fff"));
+            }
+        }
+
+        /// <summary>What the window saw: events in order, with the values as they were then.</summary>
+        private sealed class Seen
+        {
+            public readonly List<string> Events = new List<string>();
+            public readonly List<DateTime> ReadTimes = new List<DateTime>();
+            public readonly List<Dictionary<string, Signal>> Reads = new List<Dictionary<string, Signal>>();
+            public readonly List<string> Reports = new List<string>();
+
+            public Seen(IPCMSignalMonitoringDispatcher dispatcher, int windowThread)
+            {
+                dispatcher.OnDeviceOnline += delegate { Add("online"); };
+                dispatcher.OnDeviceOffline += delegate { Add("offline"); };
+                dispatcher.OnCriticalErrorReport += delegate(CriticalErrorReportEventArgs e) { lock (this) { Reports.Add(e.Message); } };
+                dispatcher.OnNewValuesAvailable += delegate(UpdatedValuesEventArgs e)
+                {
+                    // The read thread reports the values it has just read.
+                    if (Thread.CurrentThread.ManagedThreadId != windowThread && e.Modules != null)
+                    {
+                        Dictionary<string, Signal> values = Snapshot(e.Modules);
+                        lock (this)
+                        {
+                            Reads.Add(values);
+                            ReadTimes.Add(DateTime.UtcNow);
+                            Console.WriteLine("read " + DateTime.Now.ToString("ss.fff"));
+                            Events.Add("values");
+                            Monitor.PulseAll(this);
+                        }
+                    }
+                };
+            }
+
+            private void Add(string name)
+            {
+                lock (this)
+                {
+                    Events.Add(name);
+                    Monitor.PulseAll(this);
+                }
+            }
+
+            /// <summary>Waits until the events since <paramref name="from"/> hold <paramref name="name"/> <paramref name="count"/> times.</summary>
+            public int WaitFor(string name, int from, int count)
+            {
+                DateTime end = DateTime.UtcNow.AddSeconds(6);
+                lock (this)
+                {
+                    while (true)
+                    {
+                        int found = 0;
+                        for (int i = from; i < Events.Count; i++)
+                        {
+                            if (Events[i] == name && ++found == count)
+                            {
+                                return i;
+                            }
+                        }
+                        TimeSpan left = end - DateTime.UtcNow;
+                        Assert.True(left > TimeSpan.Zero, "no " + name + " event");
+                        Monitor.Wait(this, left);
+                    }
+                }
+            }
+
+            public int Count { get { lock (this) { return Events.Count; } } }
+        }
+
+        /// <summary>Copies each signal (by its shown name) with its value and validity at this moment.</summary>
+        private static Dictionary<string, Signal> Snapshot(Module[] modules)
+        {
+            Dictionary<string, Signal> values = new Dictionary<string, Signal>();
+            foreach (Module module in modules)
+            {
+                foreach (Channel channel in module.Channels)
+                {
+                    foreach (Signal signal in channel.Signals)
+                    {
+                        Signal copy = new Signal(signal.Name, channel, null);
+                        copy.Value = signal.Value;
+                        copy.IsValid = signal.IsValid;
+                        copy.Unit = signal.Unit;
+                        values[signal.Name] = copy;
+                    }
+                }
+            }
+            return values;
+        }
+
+        /// <summary>The package root: the test assembly's folder cut before "PCMFrame".</summary>
+        private static string PackageRoot()
+        {
+            string folder = Path.GetDirectoryName(new Uri(typeof(SignalMonitoringTests).Assembly.CodeBase).LocalPath);
+            return folder.Substring(0, folder.IndexOf("PCMFrame"));
+        }
+
+        /// <summary>
+        /// A project with a bay (carrying the protocol the dispatcher looks for) holding a rack
+        /// with one module at an SPA address.
+        /// </summary>
+        private static IPCMNavigatorStructureObject ModuleNode(string moduleName, int address)
+        {
+            PCMKernel kernel = new PCMKernel("PCM600", Path.Combine(Path.GetTempPath(), "SignalMonitoringTests"));
+            kernel.RegisterObjectType(new PlainObjectType("SPACOM Rack", DataStructureObjectType.Rack));
+            kernel.RegisterObjectType(new PlainObjectType("SPACOM_module", DataStructureObjectType.Module));
+            PCMNavigatorStructure plant = kernel.AddStructure(DataStructureType.Bay);
+            IPCMNavigatorStructureObject bay = plant.CreateRoot(new PlainObjectType("Bay", DataStructureObjectType.Bay), "Bay 1");
+            bay.Dso.SetPropertyValue("ProtocolName", "SPA");
+            IPCMNavigatorStructureObject rack = plant.CreateObject(bay, "SPACOM Rack");
+            IPCMNavigatorStructureObject module = plant.CreateObject(rack, "SPACOM_module", moduleName);
+            module.Dso.SetPropertyValue("Module-Name", moduleName);
+            module.Dso.SetPropertyValue("StationAddress", address);
+            module.Dso.SetPropertyValue("FolderPath", PackageRoot());
+            plant.SelectedObject = module;
+            return module;
+        }
+
+        /// <summary>Opens the monitoring of a module as the window does; returns its pages.</summary>
+        private static Page[] Open(WindowThread window, IPCMSignalMonitoringDispatcher dispatcher, IPCMNavigatorStructureObject nso, out bool online)
+        {
+            Page[] pages = null;
+            bool isOnline = false;
+            Assert.True(window.Run(() => dispatcher.InitSignalMonitoringHandling(nso)));
+            bool opened = window.Run(delegate
+            {
+                ValueMode mode = ValueMode.Secondary;
+                int capability = 0;
+                return dispatcher.GetPagesAndDefaultConfiguration(nso, ref pages, ref mode, ref capability, ref isOnline);
+            });
+            Assert.Equal(isOnline, opened);
+            online = isOnline;
+            return pages;
+        }
+
+        private static Module[] ModulesOf(Page[] pages)
+        {
+            List<Module> modules = new List<Module>();
+            foreach (Page page in pages)
+            {
+                modules.AddRange(page.Modules);
+            }
+            return modules.ToArray();
+        }
+
+        private static string Currents(Dictionary<string, Signal> read)
+        {
+            return read["Differential current IL1"].Value + " " + read["Differential current IL2"].Value + " " + read["Differential current IL3"].Value;
+        }
+
+        private static double Number(object value)
+        {
+            return double.Parse((string)value, CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void OpenShowsPagesSignalsFirstValuesAndDeviceOnline()
+        {
+            using (WindowThread window = new WindowThread())
+            {
+                IPCMNavigatorStructureObject nso = ModuleNode("SPCJ4D28", 2);
+                IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
+                Seen seen = new Seen(dispatcher, window.ThreadId);
+                bool online;
+                Page[] pages = Open(window, dispatcher, nso, out online);
+
+                Assert.True(online);
+                seen.WaitFor("online", 0, 1);
+                Assert.Equal(new[] { "Measured values", "Output signals" }, Array.ConvertAll(pages, p => p.Name));
+                Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(pages, p => p.Number));
+                Dictionary<string, Signal> first = Snapshot(ModulesOf(pages));
+                Assert.Equal(new[] { "Phase current IL1", "Phase current IL2", "Phase current IL3", "Residual current I0",
+                    "Start of stage I>", "Trip of stage I>", "Start of stage I0>", "Trip of stage I0>" }, first.Keys);
+                Assert.Equal(ChannelType.AI, pages[0].Modules[0].Channels[0].Type);
+                Assert.Equal("1I1", pages[0].Modules[0].Channels[0].Signals[0].ConfigReference);
+                Assert.Equal("xIn", first["Phase current IL1"].Unit);
+                Assert.InRange(Number(first["Phase current IL1"].Value), 0.6, 1.0);
+                Assert.InRange(Number(first["Residual current I0"].Value), 0.5, 3.5);
+                Assert.IsType<bool>(first["Start of stage I>"].Value);
+                window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
+            }
+        }
+
+        [Fact]
+        public void MonitoringRefreshesAtFileRateUntilStopped()
+        {
+            using (WindowThread window = new WindowThread())
+            {
+                IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+                IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
+                Seen seen = new Seen(dispatcher, window.ThreadId);
+                bool online;
+                Page[] pages = Open(window, dispatcher, nso, out online);
+                Assert.True(online);
+
+                Assert.True(window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages))));
+                seen.WaitFor("values", 0, 2);
+                Assert.True(window.Run(() => dispatcher.StopSignalMonitoringHandling(nso)));
+                int stoppedAt = seen.Count;
+
+                // The file's RefRate is 1000 ms.
+                Assert.InRange((seen.ReadTimes[1] - seen.ReadTimes[0]).TotalMilliseconds, 800, 1400);
+                Assert.NotEqual(Currents(seen.Reads[0]), Currents(seen.Reads[1]));
+                Thread.Sleep(1300);
+                Assert.Equal(stoppedAt, seen.Count);
+            }
+        }
+
+        [Fact]
+        public void RefreshRateInsideFileBoundsTakenOutsideRefused()
+        {
+            using (WindowThread window = new WindowThread())
+            {
+                IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+                IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
+                Seen seen = new Seen(dispatcher, window.ThreadId);
+                bool online;
+                Page[] pages = Open(window, dispatcher, nso, out online);
+
+                double min = -1, max = -1;
+                Assert.True(window.Run(() => dispatcher.GetRefreshingRateBoundaries(ref min, ref max)));
+                Assert.Equal(500, min);
+                Assert.Equal(10000, max);
+
+                double tooSlow = 20000;
+                Assert.False(window.Run(() => dispatcher.SetRefreshingRate(ref tooSlow)));
+                Assert.Single(seen.Reports);
+                Assert.Contains("between0.5 and 10 seconds", seen.Reports[0]);
+
+                double rate = 500;
+                Assert.True(window.Run(() => dispatcher.SetRefreshingRate(ref rate)));
+                Assert.Single(seen.Reports);
+                window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages)));
+                seen.WaitFor("values", 0, 2);
+                window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
+                Assert.InRange((seen.ReadTimes[1] - seen.ReadTimes[0]).TotalMilliseconds, 300, 800);
+            }
+        }
+
+        [Fact]
+        public void OfflineRelayReportedAndMonitoringResumes()
+        {
+            SimulatedRelay relay = SpaBus.Relay(1);
+            using (WindowThread window = new WindowThread())
+            {
+                try
+                {
+                    IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+                    IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
+                    Seen seen = new Seen(dispatcher, window.ThreadId);
+                    bool online;
+                    Module[] modules = ModulesOf(Open(window, dispatcher, nso, out online));
+                    window.Run(() => dispatcher.SetValuesToBeMonitored(modules));
+                    seen.WaitFor("values", 0, 1);
+
+                    // The address does not answer; the window asks for values meanwhile.
+                    relay.Online = false;
+                    int off = seen.WaitFor("offline", seen.Count, 1);
+                    window.Run(() => dispatcher.GetSignalValues(ref modules));
+                    relay.Online = true;
+                    int back = seen.WaitFor("values", seen.WaitFor("online", seen.Count, 1), 1);
+
+                    // The address answers with another module type.
+                    relay.TypeDesignation = "SPCJ 4D28";
+                    off = seen.WaitFor("offline", back + 1, 1);
+                    relay.TypeDesignation = "SPCD 3D53";
+                    seen.WaitFor("values", seen.WaitFor("online", seen.Count, 1), 1);
+                    window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
+                    Assert.All(seen.Reads[seen.Reads.Count - 1].Values, s => Assert.True(s.IsValid));
+                }
+                finally
+                {
+                    relay.Online = true;
+                    relay.TypeDesignation = "SPCD 3D53";
+                }
+            }
+        }
+    }
+}
