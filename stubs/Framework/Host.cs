@@ -22,7 +22,7 @@ namespace DRAVEVIO.PCM.Framework
     /// </summary>
     public class PCMKernel : IPCMKernel, IPCMNavigator, IDataObjectIndex
     {
-        private List<PCMNavigatorStructure> m_structures = new List<PCMNavigatorStructure>();
+        private List<IPCMNavigatorStructure> m_structures = new List<IPCMNavigatorStructure>();
         private Dictionary<string, IPCMObjectType> m_objectTypes = new Dictionary<string, IPCMObjectType>();
         private Dictionary<string, object> m_tools = new Dictionary<string, object>();
         private List<IPCMTool> m_runningTools = new List<IPCMTool>();
@@ -76,6 +76,27 @@ namespace DRAVEVIO.PCM.Framework
             return structure;
         }
 
+        /// <summary>Adds a view: another structure showing the nodes of a source structure.</summary>
+        public PCMViewStructure AddView(PCMNavigatorStructure source, DataStructureType structureType)
+        {
+            PCMViewStructure view = new PCMViewStructure(source, structureType);
+            m_structures.Add(view);
+            return view;
+        }
+
+        /// <summary>The types of the views on a structure.</summary>
+        internal IEnumerable<DataStructureType> ViewTypesOf(PCMNavigatorStructure source)
+        {
+            foreach (IPCMNavigatorStructure structure in m_structures)
+            {
+                PCMViewStructure view = structure as PCMViewStructure;
+                if (view != null && view.Source == source)
+                {
+                    yield return view.StructureType;
+                }
+            }
+        }
+
         public IPCMNavigatorStructure GetStructure(DataStructureType structureType)
         {
             return m_structures.Find(s => s.StructureType == structureType);
@@ -113,7 +134,8 @@ namespace DRAVEVIO.PCM.Framework
 
         public IEnumerable<IDataStructureObject> Descendants(IDataStructureObject dso, DataStructureType structureType)
         {
-            PCMNavigatorStructure structure = (PCMNavigatorStructure)GetStructure(structureType);
+            IPCMNavigatorStructure found = GetStructure(structureType);
+            PCMNavigatorStructure structure = found is PCMViewStructure ? ((PCMViewStructure)found).Source : (PCMNavigatorStructure)found;
             PCMNavigatorStructureObject start = structure == null ? null : structure.Find(dso);
             if (start == null)
             {
@@ -207,7 +229,7 @@ namespace DRAVEVIO.PCM.Framework
         public IPCMNavigatorStructureObject CreateObject(IPCMNavigatorStructureObject parent, string objectTypeName, string caption)
         {
             IPCMObjectType objectType = m_kernel.GetObjectType(objectTypeName);
-            PCMNavigatorStructureObject nso = new PCMNavigatorStructureObject(m_kernel, this, objectType, caption ?? objectType.Caption, (PCMNavigatorStructureObject)parent);
+            PCMNavigatorStructureObject nso = new PCMNavigatorStructureObject(m_kernel, this, objectType, caption ?? objectType.Caption, Source(parent));
             IPCMStructureHooks hooks = objectType as IPCMStructureHooks;
             if (hooks != null)
             {
@@ -219,14 +241,14 @@ namespace DRAVEVIO.PCM.Framework
 
         public IPCMNavigatorStructureObject InsertObject(IPCMNavigatorStructureObject obj, IPCMNavigatorStructureObject parent)
         {
-            ((PCMNavigatorStructureObject)obj).SetParent((PCMNavigatorStructureObject)parent);
+            Source(obj).SetParent(Source(parent));
             OnChanged();
             return obj;
         }
 
         public void DeleteObject(IPCMNavigatorStructureObject nso)
         {
-            PCMNavigatorStructureObject node = (PCMNavigatorStructureObject)nso;
+            PCMNavigatorStructureObject node = Source(nso);
             IPCMNavigatorStructureObject parent = node.GetParent();
             IPCMStructureHooks hooks = node.PCMObjectType as IPCMStructureHooks;
             if (hooks != null)
@@ -234,7 +256,7 @@ namespace DRAVEVIO.PCM.Framework
                 hooks.ObjectDelete(parent, nso, HookPhase.PreWork);
             }
             node.SetParent(null);
-            if (SelectedObject == nso)
+            if (SelectedObject == node)
             {
                 SelectedObject = parent;
             }
@@ -247,15 +269,22 @@ namespace DRAVEVIO.PCM.Framework
 
         public void MoveObject(IPCMNavigatorStructureObject nso, IPCMNavigatorStructureObject newParent)
         {
-            PCMNavigatorStructureObject node = (PCMNavigatorStructureObject)nso;
+            PCMNavigatorStructureObject node = Source(nso);
             IPCMNavigatorStructureObject oldParent = node.GetParent();
-            node.SetParent((PCMNavigatorStructureObject)newParent);
+            node.SetParent(Source(newParent));
             IPCMStructureHooks hooks = node.PCMObjectType as IPCMStructureHooks;
             if (hooks != null)
             {
                 hooks.ObjectMove(nso, oldParent, newParent, HookPhase.PostWork);
             }
             OnChanged();
+        }
+
+        /// <summary>The node of this structure behind a node or its view.</summary>
+        internal static PCMNavigatorStructureObject Source(IPCMNavigatorStructureObject nso)
+        {
+            PCMViewNode view = nso as PCMViewNode;
+            return view != null ? view.Source : (PCMNavigatorStructureObject)nso;
         }
 
         private void OnChanged()
@@ -288,6 +317,7 @@ namespace DRAVEVIO.PCM.Framework
             DataStructureObject dso = new DataStructureObject(objectType.Type);
             dso.Navigator = kernel;
             dso.DataStructureTypeCollection.Add(structure.StructureType);
+            dso.DataStructureTypeCollection.AddRange(new List<DataStructureType>(kernel.ViewTypesOf(structure)));
             Dso = dso;
             PublishProperties(objectType, dso);
             dso.PropertyChanged += OnPropertyChanged;
@@ -404,6 +434,89 @@ namespace DRAVEVIO.PCM.Framework
         public override string ToString()
         {
             return m_caption;
+        }
+    }
+
+    /// <summary>
+    /// A view of a structure: the same nodes and data objects, seen as another structure type.
+    /// </summary>
+    public class PCMViewStructure : IPCMNavigatorStructure
+    {
+        private Dictionary<PCMNavigatorStructureObject, PCMViewNode> m_nodes = new Dictionary<PCMNavigatorStructureObject, PCMViewNode>();
+
+        public PCMViewStructure(PCMNavigatorStructure source, DataStructureType structureType)
+        {
+            Source = source;
+            StructureType = structureType;
+        }
+
+        public PCMNavigatorStructure Source { get; private set; }
+        public DataStructureType StructureType { get; private set; }
+        public IPCMNavigatorStructureObject SelectedObject { get; set; }
+
+        /// <summary>The view's node for a node of the source structure.</summary>
+        public PCMViewNode Wrap(IPCMNavigatorStructureObject nso)
+        {
+            if (nso == null)
+            {
+                return null;
+            }
+            PCMNavigatorStructureObject source = PCMNavigatorStructure.Source(nso);
+            PCMViewNode node;
+            lock (m_nodes)
+            {
+                if (!m_nodes.TryGetValue(source, out node))
+                {
+                    node = new PCMViewNode(this, source);
+                    m_nodes[source] = node;
+                }
+            }
+            return node;
+        }
+
+        public IPCMNavigatorStructureObject GetRoot() { return Wrap(Source.GetRoot()); }
+        public IPCMNavigatorStructureObject GetObject(IDataStructureObject dso) { return Wrap(Source.GetObject(dso)); }
+        public IPCMNavigatorStructureObject GetObject(Guid id) { return Wrap(Source.GetObject(id)); }
+        public IPCMNavigatorStructureObject CreateObject(IPCMNavigatorStructureObject parent, string objectTypeName) { return Wrap(Source.CreateObject(parent, objectTypeName)); }
+        public IPCMNavigatorStructureObject CreateObject(IPCMNavigatorStructureObject parent, string objectTypeName, string caption) { return Wrap(Source.CreateObject(parent, objectTypeName, caption)); }
+        public IPCMNavigatorStructureObject InsertObject(IPCMNavigatorStructureObject obj, IPCMNavigatorStructureObject parent) { return Wrap(Source.InsertObject(obj, parent)); }
+        public void DeleteObject(IPCMNavigatorStructureObject nso) { Source.DeleteObject(nso); }
+        public void MoveObject(IPCMNavigatorStructureObject nso, IPCMNavigatorStructureObject newParent) { Source.MoveObject(nso, newParent); }
+    }
+
+    /// <summary>
+    /// A node of a view: a node of the source structure seen in the view.
+    /// </summary>
+    public class PCMViewNode : IPCMNavigatorStructureObject
+    {
+        private PCMViewStructure m_view;
+
+        public PCMViewNode(PCMViewStructure view, PCMNavigatorStructureObject source)
+        {
+            m_view = view;
+            Source = source;
+        }
+
+        public PCMNavigatorStructureObject Source { get; private set; }
+        public IDataStructureObject Dso { get { return Source.Dso; } }
+        public IPCMKernel Kernel { get { return Source.Kernel; } }
+        public string Caption { get { return Source.Caption; } set { Source.Caption = value; } }
+        public IPCMObjectType PCMObjectType { get { return Source.PCMObjectType; } }
+        public DataStructureType StructureType { get { return m_view.StructureType; } }
+
+        public IPCMNavigatorStructureObject GetParent()
+        {
+            return m_view.Wrap(Source.GetParent());
+        }
+
+        public IPCMNavigatorStructureObject[] GetAllNodesOnObject()
+        {
+            return Array.ConvertAll(Source.GetAllNodesOnObject(), n => (IPCMNavigatorStructureObject)m_view.Wrap(n));
+        }
+
+        public override string ToString()
+        {
+            return Caption;
         }
     }
 

@@ -1,7 +1,8 @@
 // Host program stand-in: the example project the start program opens. It registers the host's
 // own object types and the package's (made as the host makes them), the host tools, and builds a
 // substation with one bay holding a "SPACOM Rack", and the communication structure's computer
-// node with its "SPA OPC Server" and "SPA Subnetwork", made through the package's helpers.
+// node with its "SPA OPC Server" and "SPA Subnetwork", made through the package's helpers. The
+// plant is also seen as the node type view, where the user works, and as the bay view.
 using System.IO;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Data.EnumTypes;
@@ -36,19 +37,25 @@ namespace PCM
             IPCMNavigatorStructureObject project = Plant.CreateRoot(Kernel.GetObjectType("Project"), "Example project");
             IPCMNavigatorStructureObject substation = Plant.CreateObject(project, "Substation", "Substation");
             Bay = Plant.CreateObject(substation, "Bay", "Bay 1");
-            Rack = Plant.CreateObject(Bay, "SPACOM Rack", "SPACOM");
+            NodeTypeView = Kernel.AddView(Plant, DataStructureType.NodeTypeViewStructure);
+            Kernel.AddView(Plant, DataStructureType.Bay);
+            Rack = NodeTypeView.CreateObject(Bay, "SPACOM Rack", "SPACOM");
 
             Communication = Kernel.AddStructure(DataStructureType.CommunicationStructure);
             IPCMNavigatorStructureObject root = Communication.CreateRoot(Kernel.GetObjectType("Project"), "Communication");
             IPCMNavigatorStructureObject computer = Communication.CreateObject(root, "Computer Node", "Computer");
             OPCServer = new ComputerNode(computer).Install("SPA");
             Subnetwork = new OPCServerNode(OPCServer).Install("SPA Subnetwork");
-            Plant.SelectedObject = Rack;
+            NodeTypeView.SelectedObject = Rack;
+            Kernel.ActiveStructure = NodeTypeView;
         }
 
         public PCMKernel Kernel { get; private set; }
         public PCMNavigatorStructure Plant { get; private set; }
         public PCMNavigatorStructure Communication { get; private set; }
+
+        /// <summary>The view of the plant the user works in: the IED (node type) view.</summary>
+        public PCMViewStructure NodeTypeView { get; private set; }
         public IPCMNavigatorStructureObject Bay { get; private set; }
         public IPCMNavigatorStructureObject Rack { get; private set; }
         public IPCMNavigatorStructureObject OPCServer { get; private set; }

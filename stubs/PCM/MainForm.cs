@@ -52,7 +52,7 @@ namespace PCM
             m_tree.AfterSelect += delegate { Select(Selected); };
             m_tree.NodeMouseClick += OnNodeMouseClick;
             m_grid.PropertyValueChanged += delegate { m_grid.Refresh(); };
-            foreach (PCMNavigatorStructure structure in project.Kernel.GetStructures())
+            foreach (PCMNavigatorStructure structure in new PCMNavigatorStructure[] { project.Plant, project.Communication })
             {
                 structure.Changed += delegate { if (IsHandleCreated) BeginInvoke((MethodInvoker)FillTree); };
             }
@@ -72,7 +72,7 @@ namespace PCM
             {
                 return;
             }
-            PCMNavigatorStructure structure = (PCMNavigatorStructure)m_project.Kernel.GetStructure(nso.StructureType);
+            IPCMNavigatorStructure structure = m_project.Kernel.GetStructure(nso.StructureType);
             structure.SelectedObject = nso;
             m_project.Kernel.ActiveStructure = structure;
             m_grid.SelectedObject = new NodeProperties(nso);
@@ -86,7 +86,7 @@ namespace PCM
             m_tree.Nodes.Clear();
             m_icons.Images.Clear();
             m_icons.Images.Add(new Bitmap(16, 16));
-            foreach (IPCMNavigatorStructure structure in m_project.Kernel.GetStructures())
+            foreach (IPCMNavigatorStructure structure in new IPCMNavigatorStructure[] { m_project.NodeTypeView, m_project.Communication })
             {
                 AddNode(m_tree.Nodes, structure.GetRoot(), selected);
             }
@@ -104,7 +104,7 @@ namespace PCM
                 node.ImageIndex = node.SelectedImageIndex = m_icons.Images.Count - 1;
             }
             node.Tag = nso;
-            if (nso == selected)
+            if (selected != null && nso.Dso == selected.Dso && nso.StructureType == selected.StructureType)
             {
                 m_tree.SelectedNode = node;
             }
