@@ -121,13 +121,12 @@ namespace DRAVEVIO.FI.ConfigurationWizard
             return null;
         }
 
-        /// <summary>Creates a "SPACOM_module" node for the module under the parent, with its
-        /// Module-Name; the number is the SPA address it is given.</summary>
-        public IPCMNavigatorStructureObject insertSPACOMModule(IPCMNavigatorStructureObject parent, string module, int address)
+        /// <summary>Creates a "SPACOM_module" node for the module under the parent, captioned
+        /// and with the Module-Name of the module.</summary>
+        public IPCMNavigatorStructureObject insertSPACOMModule(IPCMNavigatorStructureObject parent, string module, int instance)
         {
             IPCMNavigatorStructureObject nso = Structure().CreateObject(parent, "SPACOM_module", module);
             nso.Dso.CreatePropertySpec(new DRAVEVIO.PCM.Data.PropertySpec("Module-Name", typeof(string)), "General", module);
-            nso.Dso.CreatePropertySpec(new DRAVEVIO.PCM.Data.PropertySpec("StationAddress", typeof(int)), "General", address);
             return nso;
         }
 

@@ -1,10 +1,13 @@
 // Stand-in for the host's tool contracts (DRAVEVIO.PCM.PCMInterfaces.Tools) and the host tools
 // the package calls by name: the document viewer's verbs and the SCL import ("SCLImport",
-// "SCLHandler"), which places under the node one function node per function the SCL file lists.
+// "SCLHandler"), which places under the node one function node per function the SCL file lists
+// and makes the node an activated IED.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
+using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Tools
@@ -65,6 +68,8 @@ namespace DRAVEVIO.PCM.Framework
             XmlDocument doc = new XmlDocument();
             doc.Load(file);
             Imported.Add(new KeyValuePair<string, IPCMNavigatorStructureObject>(file, nso));
+            // A node configured from an SCL file becomes an activated IED of the project.
+            ((DataStructureObject)nso.Dso).DataStructureObjectType = DataStructureObjectType.PRIMAIR_MC_IED_ACTIVATED;
             IPCMNavigatorStructure structure = Structure(nso);
             foreach (IPCMNavigatorStructureObject child in nso.GetAllNodesOnObject())
             {

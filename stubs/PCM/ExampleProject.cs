@@ -32,11 +32,13 @@ namespace PCM
             SCLImportTool sclImport = new SCLImportTool();
             Kernel.RegisterTool("SCLImport", sclImport);
             Kernel.RegisterTool("SCLHandler", sclImport);
+            Kernel.RegisterTool("ParameterDataServer", new ParameterDataServer());
 
             Plant = Kernel.AddStructure(DataStructureType.Plant);
             IPCMNavigatorStructureObject project = Plant.CreateRoot(Kernel.GetObjectType("Project"), "Example project");
             IPCMNavigatorStructureObject substation = Plant.CreateObject(project, "Substation", "Substation");
             Bay = Plant.CreateObject(substation, "Bay", "Bay 1");
+            Bay.Dso.SetPropertyValue("ProtocolName", "SPA");
             NodeTypeView = Kernel.AddView(Plant, DataStructureType.NodeTypeViewStructure);
             Kernel.AddView(Plant, DataStructureType.Bay);
             Rack = NodeTypeView.CreateObject(Bay, "SPACOM Rack", "SPACOM");

@@ -17,7 +17,11 @@ namespace PCM
     public class MainForm : Form
     {
         /// <summary>The tool windows by tool name; each opens for the selected node.</summary>
-        public static Dictionary<string, Func<IPCMNavigatorStructureObject, Form>> ToolWindows = new Dictionary<string, Func<IPCMNavigatorStructureObject, Form>>();
+        public static Dictionary<string, Func<IPCMNavigatorStructureObject, Form>> ToolWindows = new Dictionary<string, Func<IPCMNavigatorStructureObject, Form>>
+        {
+            { "DRHToolPCM600", nso => new DRToolWindow(nso) },
+            { "PST", nso => new ParameterToolWindow(nso) }
+        };
 
         private ExampleProject m_project;
         private TreeView m_tree = new TreeView();
@@ -25,6 +29,7 @@ namespace PCM
         private ToolStripMenuItem m_tools = new ToolStripMenuItem("Tools");
         private ToolStripStatusLabel m_status = new ToolStripStatusLabel();
         private ImageList m_icons = new ImageList();
+        private List<IPCMNavigatorStructure> m_shown = new List<IPCMNavigatorStructure>();
 
         public MainForm(ExampleProject project)
         {
@@ -32,6 +37,23 @@ namespace PCM
             Text = "PCM - " + project.Kernel.ProductID;
             Size = new Size(900, 600);
             MenuStrip menu = new MenuStrip();
+            ToolStripMenuItem view = new ToolStripMenuItem("View");
+            m_shown.Add(project.NodeTypeView);
+            m_shown.Add(project.Communication);
+            foreach (IPCMNavigatorStructure structure in project.Kernel.GetStructures())
+            {
+                IPCMNavigatorStructure shown = structure;
+                ToolStripMenuItem item = new ToolStripMenuItem(shown.StructureType.ToString());
+                item.Checked = m_shown.Contains(shown);
+                item.Click += delegate
+                {
+                    item.Checked = !item.Checked;
+                    if (item.Checked) m_shown.Add(shown); else m_shown.Remove(shown);
+                    FillTree();
+                };
+                view.DropDownItems.Add(item);
+            }
+            menu.Items.Add(view);
             menu.Items.Add(m_tools);
             m_tools.DropDownOpening += delegate { FillTools(); };
             SplitContainer split = new SplitContainer();
@@ -86,7 +108,7 @@ namespace PCM
             m_tree.Nodes.Clear();
             m_icons.Images.Clear();
             m_icons.Images.Add(new Bitmap(16, 16));
-            foreach (IPCMNavigatorStructure structure in new IPCMNavigatorStructure[] { m_project.NodeTypeView, m_project.Communication })
+            foreach (IPCMNavigatorStructure structure in m_shown)
             {
                 AddNode(m_tree.Nodes, structure.GetRoot(), selected);
             }

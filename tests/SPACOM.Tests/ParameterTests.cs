@@ -109,9 +109,9 @@ namespace SPACOM.Tests
         }
 
         /// <summary>
-        /// Answers the modal dialogs shown on the test's thread as a user would: the password
-        /// dialog with the given password and OK, a message box with Yes (or OK). A WinForms timer
-        /// made on this thread ticks inside the dialogs' modal loops.
+        /// Answers the modal dialogs shown on the test's thread (not those of other tests) as a
+        /// user would: the password dialog with the given password and OK, a message box with Yes
+        /// (or OK). A WinForms timer made on this thread ticks inside the dialogs' modal loops.
         /// </summary>
         private sealed class User : IDisposable
         {
@@ -133,7 +133,7 @@ namespace SPACOM.Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    if (!form.Visible || !form.Modal)
+                    if (form.InvokeRequired || !form.Visible || !form.Modal)
                     {
                         continue;
                     }
