@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Windows.Forms;
 using System.IO;
 using System.Xml;
 using System.Xml.Schema;
-using System.Xml.XPath;
-using System.Xml.Xsl;
 using System.Reflection;
 
 using DRAVEVIO.PCM.PCMInterfaces;
@@ -46,7 +43,7 @@ namespace ObjectTypeWizard
 
             // Only the empty string is checked here. A null name goes on to the import.
             if (iedName == "") {
-                MessageBox.Show("operationWasCanceled");
+                MessageBox.Show(ObjectTypeWizardMain.resourceManager.GetString("operationWasCanceled"));
                 return;
             }
 
@@ -99,7 +96,7 @@ namespace ObjectTypeWizard
                     // The message does not stop execution. With a null handler the InvokeMember
                     // call below throws and lands in the inner catch, which returns.
                     if (SCLHandler == null) {
-                        MessageBox.Show("OperationWasCanceled");
+                        MessageBox.Show(ObjectTypeWizardMain.resourceManager.GetString("operationWasCanceled"));
                     }
 
                     // Failures inside the import itself return here with a message instead of
@@ -125,7 +122,7 @@ namespace ObjectTypeWizard
                                                   methodParameters);
                     } 
                     catch (Exception) {
-                        MessageBox.Show("operationWasCanceled");
+                        MessageBox.Show(ObjectTypeWizardMain.resourceManager.GetString("operationWasCanceled"));
                         return;
                     }
 
@@ -143,7 +140,7 @@ namespace ObjectTypeWizard
                     // here, and that exception is not caught in this method.
                     IPCMSCLHandler sclHandler = (IPCMSCLHandler)nso.Kernel.GetToolDescriptorInstance("SCLHandler");
                     if (sclHandler == null) {
-                        MessageBox.Show("operationWasCanceled");
+                        MessageBox.Show(ObjectTypeWizardMain.resourceManager.GetString("operationWasCanceled"));
                         return;
                     }
 
@@ -151,7 +148,7 @@ namespace ObjectTypeWizard
                         sclHandler.ImportSCL(nso, sclFileName);
                     }
                     catch (Exception) {
-                        MessageBox.Show("operationWasCanceled");
+                        MessageBox.Show(ObjectTypeWizardMain.resourceManager.GetString("operationWasCanceled"));
                     }
                 }
             }

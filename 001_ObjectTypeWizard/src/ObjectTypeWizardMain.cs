@@ -31,8 +31,8 @@ namespace ObjectTypeWizard
         #region Constants
 
         private const string SACO = "SACO";
-        private const string PATH_RELAY_IMAGES = @"Images\RelayImages\";
-        private const string PATH_MODULE_IMAGES = @"Images\ModuleImages\";
+        private static readonly string PATH_RELAY_IMAGES = Path.Combine("Images", "RelayImages") + Path.DirectorySeparatorChar;
+        private static readonly string PATH_MODULE_IMAGES = Path.Combine("Images", "ModuleImages") + Path.DirectorySeparatorChar;
         private const string PATH_HELP_FILES = @"Help\";
         private const string FILE_NAME = "SPAZC40x.cid";
 
@@ -1079,7 +1079,7 @@ namespace ObjectTypeWizard
             {
                 // Online path: the next page index is the current index plus the per-page online
                 // offset plus one. With no offset the wizard moves one page forward.
-                nextPage = this.wizardControl.SelectedIndex + m_WizardPageOnlineOffsetValues[this.wizardControl.SelectedIndex] + 1;
+                nextPage = WC.SelectedIndex + m_WizardPageOnlineOffsetValues[WC.SelectedIndex] + 1;
                 // Targets from index 2 up to the imported page count lie inside the communication
                 // wizard's pages. The control moves there itself, so the event is not cancelled.
                 if (nextPage > 1 && nextPage <= importedWizardPages.GetLength(0))
@@ -1090,23 +1090,23 @@ namespace ObjectTypeWizard
                 {
                     // The page being left is pushed so that Back can pop it. This lets Back
                     // retrace a jump that skipped pages instead of stepping back one index.
-                    this.BackIndex.Push(this.wizardControl.SelectedIndex);
+                    this.BackIndex.Push(WC.SelectedIndex);
                     // Cancelling the event stops the control's own one-page advance after the jump
                     // has been set here.
-                    WC.SelectedIndex += m_WizardPageOnlineOffsetValues[this.wizardControl.SelectedIndex] + 1;
+                    WC.SelectedIndex += m_WizardPageOnlineOffsetValues[WC.SelectedIndex] + 1;
                     e.Cancel = true;
                 }
             }
             else
             {
-                nextPage = this.wizardControl.SelectedIndex + m_WizardPageOfflineOffsetValues[this.wizardControl.SelectedIndex] + 1;
+                nextPage = WC.SelectedIndex + m_WizardPageOfflineOffsetValues[WC.SelectedIndex] + 1;
                 if (nextPage > 1 && nextPage <= importedWizardPages.GetLength(0))
                 {
                     //the communication wizard pages are navigated by the wizard control itself
                 }
                 else
                 {
-                    this.BackIndex.Push(this.wizardControl.SelectedIndex);
+                    this.BackIndex.Push(WC.SelectedIndex);
                     // This offset is read after WC.SelectedIndex has changed, but only as part of
                     // one compound assignment. The index still holds the pre-jump value when it is
                     // read.
@@ -1351,7 +1351,7 @@ namespace ObjectTypeWizard
         {
             this.ConnectivityPackagePath = this.GetAssemblyFolderPath();
             Image image;
-            image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, @"Images\ModuleImages\PowerSupply.jpg"));
+            image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "PowerSupply.jpg"));
             this.powerModuleImage.Image = image.GetThumbnailImage(112, 200, null, new System.IntPtr());
             this.ConfigurationModeSelected();
             this.ReadXml = new WizardXML(this.ConnectivityPackagePath);
@@ -1611,16 +1611,16 @@ namespace ObjectTypeWizard
 
         private void SetDRAVEVIOLogo()
         {
-            string Delimiter = @"\";
+            string Delimiter = Path.DirectorySeparatorChar.ToString();
             char[] Delim = Delimiter.ToCharArray();
             string[] SplittedFolderPath = null;
             SplittedFolderPath = this.ConnectivityPackagePath.Split(Delim);
             string BackFolderPath = string.Empty;
             if (SplittedFolderPath.Length > 0)
-                BackFolderPath = String.Join(@"\", SplittedFolderPath, 0, SplittedFolderPath.Length - 3);
+                BackFolderPath = String.Join(Delimiter, SplittedFolderPath, 0, SplittedFolderPath.Length - 3);
             try
             {
-                Image image = Image.FromFile(BackFolderPath + @"\FI IED Common\Configuration Wizard\" + "dravevio_SPACOMlogo.gif");
+                Image image = Image.FromFile(Path.Combine(Path.Combine(Path.Combine(BackFolderPath, "FI IED Common"), "Configuration Wizard"), "dravevio_SPACOMlogo.gif"));
                 parentWizard.Picture = image.GetThumbnailImage(64, 64, null, new System.IntPtr());
             }
             catch
@@ -2361,7 +2361,7 @@ namespace ObjectTypeWizard
                 List<string> lstCidModuleNames = this.m_iecConfiguration.GetCidModNameFromSCL(cidFilePath);
                 IPCMNavigatorStructureObject spazcNso = null;
                 spazcNso = this.GetSPAZCNso;
-                IPCMNavigatorStructureObject[] structObject = spazcNso.GetAllNodesOnObject();
+                IPCMNavigatorStructureObject[] structObject = spazcNso != null ? spazcNso.GetAllNodesOnObject() : new IPCMNavigatorStructureObject[0];
                 int structObjectCounter = 0;
                 // Module objects under the gateway are renamed with the CID names in order. An
                 // object without Module-Name takes the next name without being checked.
@@ -2384,7 +2384,7 @@ namespace ObjectTypeWizard
                             structObjectCounter++;
                             break;
                         }
-                        lstCidCounter++;
+                        structObjectCounter++;
                     }
                 }
                 if (spazcNso != null)
@@ -3140,7 +3140,7 @@ namespace ObjectTypeWizard
                     {
                         if (modulesList[i].ToString() != string.Empty)
                         {
-                            if (modulesList[i].ToString() == modulesComboBox[i].SelectedItem.ToString())
+                            if (modulesList[i].ToString() == m_ScannedModules[i].ToString())
                                 foundRelay = true;
                             else
                             {
@@ -3284,7 +3284,7 @@ namespace ObjectTypeWizard
                     try
                     {
                         Image image;
-                        image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, @"Images\ModuleImages\BLANK.jpg"));
+                        image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "BLANK.jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
                     }
                     catch (System.Exception err)
@@ -3320,7 +3320,7 @@ namespace ObjectTypeWizard
                     try
                     {
                         Image image;
-                        image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, @"Images\ModuleImages\BLANK.jpg"));
+                        image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "BLANK.jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
                     }
                     catch (System.Exception err)
@@ -3461,7 +3461,7 @@ namespace ObjectTypeWizard
             this.m_OnlineNoOfModules = Convert.ToInt32((moduleCountComboBox.SelectedItem.ToString()));
             foreach (WizardPage w in wizardControl.WizardPages)
             {
-                if (w.Name == "SPAAdress")
+                if (w.Name == "SPAAdress" || w.Name == "IEC61850Adress")
                     this.AddControls(w);
                 if (w.Name == "scanPage")
                     this.AddControls(w);
@@ -3603,6 +3603,7 @@ namespace ObjectTypeWizard
                     Directory.CreateDirectory(fTPFilePath);
                 }
                 //start ftp communication in another thread and get the CID file
+                this.m_GotFile = false;
                 Thread ftptransferThread = new Thread(new ParameterizedThreadStart(StartFTPSession));
                 ftptransferThread.Name = "FTP Thread";
                 ftptransferThread.Priority = ThreadPriority.AboveNormal;

@@ -1,8 +1,11 @@
 // Stand-in for the host's communication configuration wizard
 // (DRAVEVIO.PCM.PCMConfigurationWizard): its page is the target's address page for the
-// protocol the target is reached by, got through IPCMSPACOMCommunication.
+// protocol the target is reached by, got through IPCMSPACOMCommunication. Below an IEC 61850
+// gateway it also tells the target which gateway (by its communication-structure node) it is behind.
 using Crownwood.DotNetMagic.Controls;
 using DRAVEVIO.PCM.Communication;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Framework;
 using DRAVEVIO.PCM.PCMInterfaces;
 
 namespace DRAVEVIO.PCM.PCMConfigurationWizard
@@ -34,13 +37,17 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
                 return new WizardPage[0];
             }
             string protocol = "SPA";
+            SPACOMModuleDefinition[] gateway = null;
             for (IPCMNavigatorStructureObject node = m_nso.GetParent(); node != null; node = node.GetParent())
             {
                 if (node.PCMObjectType.Name.Contains("IEC61850"))
                 {
                     protocol = "IEC61850";
+                    PCMNavigatorStructureObject communicationNode = (PCMNavigatorStructureObject)m_nso.Kernel.Navigator.GetStructure(DataStructureType.CommunicationStructure).GetObject(node.Dso);
+                    gateway = new SPACOMModuleDefinition[] { new SPACOMModuleDefinition { GatewayGuid = communicationNode.Id.ToString() } };
                 }
             }
+            communication.SetSPACOMModuleDefinitions(gateway);
             WizardPage page = communication.GetSPAAddressPage(protocol);
             return page == null ? new WizardPage[0] : new WizardPage[] { page };
         }

@@ -239,11 +239,44 @@ namespace DRAVEVIO.PCM.Framework
             return nso;
         }
 
+        /// <summary>
+        /// Places a node under a parent of this structure. A node of another structure is not
+        /// moved: its data object is placed in this structure too, and below a server whose
+        /// ProtocolName is "SPA" it gets the SPA address property StationAddress; directly below
+        /// an IEC 61850 gateway it gets SPATCPDevice, the SPA address behind the gateway.
+        /// </summary>
         public IPCMNavigatorStructureObject InsertObject(IPCMNavigatorStructureObject obj, IPCMNavigatorStructureObject parent)
         {
-            Source(obj).SetParent(Source(parent));
+            PCMNavigatorStructureObject node = Source(obj);
+            if (node.Structure != this)
+            {
+                node = new PCMNavigatorStructureObject(this, node, Source(parent));
+                if (ProtocolOf(parent) == "SPA" && !node.Dso.HasProperty("StationAddress"))
+                {
+                    node.Dso.CreatePropertySpec(new PropertySpec("StationAddress", typeof(int)), DataStructureObject.DefaultTable, 1);
+                }
+                if (parent.PCMObjectType.Type == DataStructureObjectType.IEC61850Dongle && !node.Dso.HasProperty("SPATCPDevice"))
+                {
+                    node.Dso.CreatePropertySpec(new PropertySpec("SPATCPDevice", typeof(int)), DataStructureObject.DefaultTable, 1);
+                }
+                OnChanged();
+                return node;
+            }
+            node.SetParent(Source(parent));
             OnChanged();
             return obj;
+        }
+
+        private static string ProtocolOf(IPCMNavigatorStructureObject nso)
+        {
+            for (; nso != null; nso = nso.GetParent())
+            {
+                if (nso.Dso.HasProperty("ProtocolName"))
+                {
+                    return nso.Dso.GetPropertyValue("ProtocolName") as string;
+                }
+            }
+            return null;
         }
 
         public void DeleteObject(IPCMNavigatorStructureObject nso)
@@ -324,6 +357,20 @@ namespace DRAVEVIO.PCM.Framework
             SetParent(parent);
         }
 
+        /// <summary>A node of this structure for the data object of a node of another structure.</summary>
+        internal PCMNavigatorStructureObject(PCMNavigatorStructure structure, PCMNavigatorStructureObject other, PCMNavigatorStructureObject parent)
+        {
+            m_kernel = other.m_kernel;
+            m_structure = structure;
+            PCMObjectType = other.PCMObjectType;
+            m_caption = other.Caption;
+            Id = Guid.NewGuid();
+            Dso = other.Dso;
+            ((DataStructureObject)Dso).DataStructureTypeCollection.Add(structure.StructureType);
+            SetParent(parent);
+        }
+
+        internal PCMNavigatorStructure Structure { get { return m_structure; } }
         public Guid Id { get; private set; }
         public IDataStructureObject Dso { get; private set; }
         public IPCMKernel Kernel { get { return m_kernel; } }

@@ -81,7 +81,8 @@ namespace DRAVEVIO.PCM.Communication
             }
         }
 
-        /// <summary>The SPA address of a node: its own StationAddress or its nearest ancestor's; -1 if none.</summary>
+        /// <summary>The SPA address of a node: its own StationAddress (or SPATCPDevice, its address
+        /// behind an IEC 61850 gateway) or its nearest ancestor's; -1 if none.</summary>
         public static int AddressOf(IPCMNavigatorStructureObject nso)
         {
             for (IPCMNavigatorStructureObject node = nso; node != null; node = node.GetParent())
@@ -89,6 +90,10 @@ namespace DRAVEVIO.PCM.Communication
                 if (node.Dso != null && node.Dso.HasProperty("StationAddress") && node.Dso.GetPropertyValue("StationAddress") != null)
                 {
                     return Convert.ToInt32(node.Dso.GetPropertyValue("StationAddress"));
+                }
+                if (node.Dso != null && node.Dso.HasProperty("SPATCPDevice") && node.Dso.GetPropertyValue("SPATCPDevice") != null)
+                {
+                    return Convert.ToInt32(node.Dso.GetPropertyValue("SPATCPDevice"));
                 }
             }
             return -1;

@@ -2,7 +2,9 @@
 // own object types and the package's (made as the host makes them), the host tools, and builds a
 // substation with one bay holding a "SPACOM Rack", and the communication structure's computer
 // node with its "SPA OPC Server" and "SPA Subnetwork", made through the package's helpers. The
-// plant is also seen as the node type view, where the user works, and as the bay view.
+// plant is also seen as the node type view, where the user works, the bay, compound and class
+// hierarchy views. The rack is also on the SPA subnetwork; a second rack sits behind an IEC 61850 gateway
+// (IP 127.0.0.1, where stubs/Gateway serves its FTP side).
 using System.IO;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Data.EnumTypes;
@@ -41,6 +43,8 @@ namespace PCM
             Bay.Dso.SetPropertyValue("ProtocolName", "SPA");
             NodeTypeView = Kernel.AddView(Plant, DataStructureType.NodeTypeViewStructure);
             Kernel.AddView(Plant, DataStructureType.Bay);
+            Kernel.AddView(Plant, DataStructureType.SACompoundObjectType);
+            Kernel.AddView(Plant, DataStructureType.ClassHierarchyStructure);
             Rack = NodeTypeView.CreateObject(Bay, "SPACOM Rack", "SPACOM");
 
             Communication = Kernel.AddStructure(DataStructureType.CommunicationStructure);
@@ -48,6 +52,10 @@ namespace PCM
             IPCMNavigatorStructureObject computer = Communication.CreateObject(root, "Computer Node", "Computer");
             OPCServer = new ComputerNode(computer).Install("SPA");
             Subnetwork = new OPCServerNode(OPCServer).Install("SPA Subnetwork");
+            Communication.InsertObject(Rack, Subnetwork);
+            Gateway = Communication.CreateObject(computer, "IEC61850 GW IED", "SPA-ZC40x");
+            Gateway.Dso.SetPropertyValue("IP", "127.0.0.1");
+            GatewayRack = NodeTypeView.CreateObject(Plant.InsertObject(Gateway, Bay), "SPACOM Rack", "SPACOM GW");
             NodeTypeView.SelectedObject = Rack;
             Kernel.ActiveStructure = NodeTypeView;
         }
@@ -62,6 +70,10 @@ namespace PCM
         public IPCMNavigatorStructureObject Rack { get; private set; }
         public IPCMNavigatorStructureObject OPCServer { get; private set; }
         public IPCMNavigatorStructureObject Subnetwork { get; private set; }
+
+        /// <summary>The IEC 61850 gateway (communication structure), with a rack behind it in the bay.</summary>
+        public IPCMNavigatorStructureObject Gateway { get; private set; }
+        public IPCMNavigatorStructureObject GatewayRack { get; private set; }
 
         /// <summary>The computer node through the package's helper: installs the protocol's OPC server once.</summary>
         private class ComputerNode : ComputerNodeObject

@@ -20,7 +20,8 @@ namespace PCM
         public static Dictionary<string, Func<IPCMNavigatorStructureObject, Form>> ToolWindows = new Dictionary<string, Func<IPCMNavigatorStructureObject, Form>>
         {
             { "DRHToolPCM600", nso => new DRToolWindow(nso) },
-            { "PST", nso => new ParameterToolWindow(nso) }
+            { "PST", nso => new ParameterToolWindow(nso) },
+            { "Signal Monitoring", nso => new MonitoringToolWindow(nso) }
         };
 
         private ExampleProject m_project;

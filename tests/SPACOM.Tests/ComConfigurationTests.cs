@@ -41,7 +41,7 @@ namespace SPACOM.Tests
             }
         }
 
-        [Fact]
+        [WindowsFact]
         public void GenerateConfigurationReplacesTheModulesAndWritesTheRack()
         {
             ExampleProject project = NewProject("COM600");
@@ -58,18 +58,18 @@ namespace SPACOM.Tests
             Assert.Equal(true, rack.Dso.GetPropertyValue("ConfiguredRack"));
         }
 
-        [Fact]
+        [WindowsFact]
         public void GenerateConfigurationForTheGatewayPutsTheModulesInPlaceOfTheRack()
         {
             ExampleProject project = NewProject("CET_SPAZC40X");
             Generate(project.Rack, "SPCD3D53");
 
-            IPCMNavigatorStructureObject module = Assert.Single(project.Bay.GetAllNodesOnObject());
-            Assert.Equal("SPACOM_module", module.PCMObjectType.Name);
+            Assert.DoesNotContain(project.Bay.GetAllNodesOnObject(), n => n.PCMObjectType.Name == "SPACOM Rack");
+            IPCMNavigatorStructureObject module = Assert.Single(project.Bay.GetAllNodesOnObject(), n => n.PCMObjectType.Name == "SPACOM_module");
             Assert.Contains(module.GetAllNodesOnObject(), f => (string)f.Dso.GetPropertyValue("FunctionID") == "SPCD3D53");
         }
 
-        [Fact]
+        [WindowsFact]
         public void ImportHandsThePickedCidToTheSclImport()
         {
             ExampleProject project = NewProject("COM600");

@@ -82,37 +82,19 @@ namespace SPACOM.Tests
         private static bool MessageShownBy(string text, Action call)
         {
             bool shown = false;
-            bool done = false;
-            Thread user = new Thread(() =>
+            using (new DialogAnswer(form =>
             {
-                while (!Volatile.Read(ref done))
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                    {
-                        FieldInfo[] fields = form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                        if (fields.Any(f => f.FieldType == typeof(string) && text.Equals(f.GetValue(form))))
-                        {
-                            Volatile.Write(ref shown, true);
-                            form.BeginInvoke(new MethodInvoker(form.Close));
-                        }
-                    }
-                    Thread.Sleep(200);
-                }
-            });
-            user.Start();
-            try
+                FieldInfo[] fields = form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+                shown |= fields.Any(f => f.FieldType == typeof(string) && text.Equals(f.GetValue(form)));
+                form.Close();
+            }))
             {
                 call();
-            }
-            finally
-            {
-                Volatile.Write(ref done, true);
-                user.Join();
             }
             return shown;
         }
 
-        [Fact]
+        [WindowsFact]
         public void ConnectIdentifiesTheRelayAndRefusesAnotherModuleType()
         {
             IPCMNavigatorStructureObject module = Module(1, "SPCD3D53");
@@ -125,7 +107,7 @@ namespace SPACOM.Tests
             Assert.False(refused.IsNumberOfRecordingsAvailable(other));
         }
 
-        [Fact]
+        [WindowsFact]
         public void CountAndListShowTheHeldRecording()
         {
             IPCMNavigatorStructureObject module = Module(1, "SPCD3D53");
@@ -148,7 +130,7 @@ namespace SPACOM.Tests
             Assert.Equal(ModuleCaption, row["ObjectId"]);
         }
 
-        [Fact]
+        [WindowsFact]
         public void UploadWritesComtradeOfTheRelayWaveformsAndClearsTheRecorder()
         {
             IPCMNavigatorStructureObject module = Module(1, "SPCD3D53");
@@ -223,7 +205,7 @@ namespace SPACOM.Tests
             }
         }
 
-        [Fact]
+        [WindowsFact]
         public void DeleteClearsTheRecorderAndRaisesTheEvent()
         {
             IPCMNavigatorStructureObject module = Module(1, "SPCD3D53");
@@ -239,7 +221,7 @@ namespace SPACOM.Tests
             Assert.Equal("0", relay.Read("V246"));
         }
 
-        [Fact]
+        [WindowsFact]
         public void UploadWithoutRecordingIsReportedAndReturns()
         {
             IPCMNavigatorStructureObject module = Module(1, "SPCD3D53");

@@ -168,7 +168,7 @@ namespace SPACOM.Tests
             return description.Select(d => d.Name + "=" + d.Value).ToArray();
         }
 
-        [Fact]
+        [WindowsFact]
         public void FunctionNodeGivesParameterListAndMenu()
         {
             IPCMNavigatorStructureObject function;
@@ -187,7 +187,7 @@ namespace SPACOM.Tests
             Assert.Equal("V150", settings.Items[2].Link);
         }
 
-        [Fact]
+        [WindowsFact]
         public void ReadShowsRelayValuesWithChoicesAsWholeNumbers()
         {
             IPCMNavigatorStructureObject function;
@@ -207,7 +207,7 @@ namespace SPACOM.Tests
             Assert.Equal(new[] { "1S1=0.000", "1S2=25.000", "V150=1" }, Values(result));
         }
 
-        [Fact]
+        [WindowsFact]
         public void WriteAsksPasswordSkipsExcludedAndClosesPassword()
         {
             IPCMNavigatorStructureObject function;
@@ -240,7 +240,7 @@ namespace SPACOM.Tests
             Assert.False(relay.Open);
         }
 
-        [Fact]
+        [WindowsFact]
         public void ExitStoresSettingsOfSacoModule()
         {
             IPCMNavigatorStructureObject function;
@@ -264,7 +264,7 @@ namespace SPACOM.Tests
             Assert.Equal("5", relay.NonVolatile["1S3"]);
         }
 
-        [Fact]
+        [WindowsFact]
         public void SettingGroupVerbChangesRelaysActiveGroup()
         {
             IPCMNavigatorStructureObject function;
@@ -291,7 +291,7 @@ namespace SPACOM.Tests
             Assert.False(relay.Open);
         }
 
-        [Fact]
+        [WindowsFact]
         public void DescriptionsComeFromPackageLanguageFiles()
         {
             IPCMNavigatorStructureObject function;
@@ -305,7 +305,7 @@ namespace SPACOM.Tests
             Assert.Equal("Second harmonic restraint Id2f/Id1f>", parameters["1S4"]);
         }
 
-        [Fact]
+        [WindowsFact]
         public void WrongPasswordIsReportedAndNothingWritten()
         {
             IPCMNavigatorStructureObject function;
@@ -327,7 +327,7 @@ namespace SPACOM.Tests
             Assert.False(relay.Open);
         }
 
-        [Fact]
+        [WindowsFact]
         public void ModuleOfAnotherTypeAtTheAddressIsReported()
         {
             IPCMNavigatorStructureObject function;
@@ -339,7 +339,7 @@ namespace SPACOM.Tests
             Assert.StartsWith("Module mismatch", error.Message);
         }
 
-        [Fact]
+        [WindowsFact]
         public void NoAnswerIsReportedAsTimeout()
         {
             IPCMNavigatorStructureObject function;

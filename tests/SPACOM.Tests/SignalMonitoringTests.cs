@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Framework;
+using DRAVEVIO.PCM.ObjectTypes.FI;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
 using Xunit;
@@ -22,22 +23,32 @@ namespace SPACOM.Tests
     }
 
     /// <summary>
-    /// The signal monitoring of a module as the host's monitoring window drives it: the window's
-    /// thread runs a message loop (the dispatcher polls with a WinForms timer) and every call is
-    /// made on it; the events are recorded as they come.
+    /// The signal monitoring of a module as the host's monitoring window drives it: the module's
+    /// object type hands out the dispatcher; the window's thread runs a message loop (the
+    /// dispatcher polls with a WinForms timer) and every call is made on it; the events are
+    /// recorded as they come.
     /// </summary>
     [Collection("SPA bus relays")]
-    public class SignalMonitoringTests
+    public class SignalMonitoringTests : IClassFixture<SignalMonitoringTests.WindowThread>
     {
-        /// <summary>The monitoring window's thread with its message loop.</summary>
-        private sealed class WindowThread : IDisposable
+        private readonly WindowThread m_window;
+
+        public SignalMonitoringTests(WindowThread window)
+        {
+            m_window = window;
+        }
+
+        /// <summary>
+        /// The monitoring window's thread with its message loop, one for all the tests (under
+        /// Mono a later loop's thread does not end its loop when told to).
+        /// </summary>
+        public sealed class WindowThread : IDisposable
         {
             private Form m_form;
             private Thread m_thread;
 
             public WindowThread()
             {
-                Console.WriteLine("window " + DateTime.Now.ToString("ss.fff"));
                 ManualResetEvent ready = new ManualResetEvent(false);
                 m_thread = new Thread(delegate()
                 {
@@ -45,9 +56,7 @@ namespace SPACOM.Tests
                     IntPtr handle = m_form.Handle;
                     ready.Set();
                     Application.Run();
-                    Console.WriteLine("loop ended " + DateTime.Now.ToString("ss.fff"));
                     m_form.Dispose();
-                    Console.WriteLine("form disposed " + DateTime.Now.ToString("ss.fff"));
                 });
                 m_thread.SetApartmentState(ApartmentState.STA);
                 m_thread.IsBackground = true;
@@ -59,15 +68,12 @@ namespace SPACOM.Tests
 
             public T Run<T>(Func<T> call)
             {
-                Console.WriteLine("run " + call.Method.Name + " " + DateTime.Now.ToString("ss.fff"));
-                try { return (T)m_form.Invoke(call); } finally { Console.WriteLine("  done " + DateTime.Now.ToString("ss.fff")); }
+                return (T)m_form.Invoke(call);
             }
 
             public void Dispose()
             {
                 m_form.Invoke(new MethodInvoker(Application.ExitThread));
-                m_thread.Join(5000);
-                Console.WriteLine("joined " + DateTime.Now.ToString("ss.fff"));
             }
         }
 
@@ -94,7 +100,6 @@ namespace SPACOM.Tests
                         {
                             Reads.Add(values);
                             ReadTimes.Add(DateTime.UtcNow);
-                            Console.WriteLine("read " + DateTime.Now.ToString("ss.fff"));
                             Events.Add("values");
                             Monitor.PulseAll(this);
                         }
@@ -158,41 +163,43 @@ namespace SPACOM.Tests
             return values;
         }
 
-        /// <summary>The package root: the test assembly's folder cut before "PCMFrame".</summary>
-        private static string PackageRoot()
-        {
-            string folder = Path.GetDirectoryName(new Uri(typeof(SignalMonitoringTests).Assembly.CodeBase).LocalPath);
-            return folder.Substring(0, folder.IndexOf("PCMFrame"));
-        }
-
         /// <summary>
-        /// A project with a bay (carrying the protocol the dispatcher looks for) holding a rack
-        /// with one module at an SPA address.
+        /// A plant with a bay (carrying the protocol the dispatcher looks for) holding a rack with
+        /// one module at an SPA address, as the wizard leaves it, selected in the node type view.
         /// </summary>
         private static IPCMNavigatorStructureObject ModuleNode(string moduleName, int address)
         {
             PCMKernel kernel = new PCMKernel("PCM600", Path.Combine(Path.GetTempPath(), "SignalMonitoringTests"));
-            kernel.RegisterObjectType(new PlainObjectType("SPACOM Rack", DataStructureObjectType.Rack));
-            kernel.RegisterObjectType(new PlainObjectType("SPACOM_module", DataStructureObjectType.Module));
-            PCMNavigatorStructure plant = kernel.AddStructure(DataStructureType.Bay);
-            IPCMNavigatorStructureObject bay = plant.CreateRoot(new PlainObjectType("Bay", DataStructureObjectType.Bay), "Bay 1");
+            kernel.RegisterObjectType(new PlainObjectType("Bay", DataStructureObjectType.Bay));
+            kernel.RegisterObjectType(new PlainObjectType("Rack", DataStructureObjectType.Rack));
+            kernel.RegisterObjectType(typeof(SPACOM_module));
+            PCMNavigatorStructure plant = kernel.AddStructure(DataStructureType.Plant);
+            PCMViewStructure nodeTypeView = kernel.AddView(plant, DataStructureType.NodeTypeViewStructure);
+            kernel.AddView(plant, DataStructureType.Bay);
+            IPCMNavigatorStructureObject bay = plant.CreateRoot(kernel.GetObjectType("Bay"), "Bay 1");
             bay.Dso.SetPropertyValue("ProtocolName", "SPA");
-            IPCMNavigatorStructureObject rack = plant.CreateObject(bay, "SPACOM Rack");
-            IPCMNavigatorStructureObject module = plant.CreateObject(rack, "SPACOM_module", moduleName);
+            IPCMNavigatorStructureObject module = nodeTypeView.CreateObject(plant.CreateObject(bay, "Rack"), "SPACOM_module", moduleName);
             module.Dso.SetPropertyValue("Module-Name", moduleName);
             module.Dso.SetPropertyValue("StationAddress", address);
-            module.Dso.SetPropertyValue("FolderPath", PackageRoot());
-            plant.SelectedObject = module;
+            kernel.ActiveStructure = nodeTypeView;
+            nodeTypeView.SelectedObject = module;
             return module;
         }
 
+        /// <summary>The dispatcher the module's object type hands out, made on the window's thread.</summary>
+        private IPCMSignalMonitoringDispatcher Dispatcher(IPCMNavigatorStructureObject nso)
+        {
+            Assert.Contains("Signal Monitoring", nso.PCMObjectType.ObjectTools);
+            return m_window.Run(() => ((IPCMSignalMonitoringDispatcherBroker)nso.PCMObjectType).GetSignalMonitoringDispatcher());
+        }
+
         /// <summary>Opens the monitoring of a module as the window does; returns its pages.</summary>
-        private static Page[] Open(WindowThread window, IPCMSignalMonitoringDispatcher dispatcher, IPCMNavigatorStructureObject nso, out bool online)
+        private Page[] Open(IPCMSignalMonitoringDispatcher dispatcher, IPCMNavigatorStructureObject nso, out bool online)
         {
             Page[] pages = null;
             bool isOnline = false;
-            Assert.True(window.Run(() => dispatcher.InitSignalMonitoringHandling(nso)));
-            bool opened = window.Run(delegate
+            Assert.True(m_window.Run(() => dispatcher.InitSignalMonitoringHandling(nso)));
+            bool opened = m_window.Run(delegate
             {
                 ValueMode mode = ValueMode.Secondary;
                 int capability = 0;
@@ -223,127 +230,114 @@ namespace SPACOM.Tests
             return double.Parse((string)value, CultureInfo.InvariantCulture);
         }
 
-        [Fact]
+        [WindowsFact]
         public void OpenShowsPagesSignalsFirstValuesAndDeviceOnline()
         {
-            using (WindowThread window = new WindowThread())
-            {
-                IPCMNavigatorStructureObject nso = ModuleNode("SPCJ4D28", 2);
-                IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
-                Seen seen = new Seen(dispatcher, window.ThreadId);
-                bool online;
-                Page[] pages = Open(window, dispatcher, nso, out online);
+            IPCMNavigatorStructureObject nso = ModuleNode("SPCJ4D28", 2);
+            IPCMSignalMonitoringDispatcher dispatcher = Dispatcher(nso);
+            Seen seen = new Seen(dispatcher, m_window.ThreadId);
+            bool online;
+            Page[] pages = Open(dispatcher, nso, out online);
+            m_window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
 
-                Assert.True(online);
-                seen.WaitFor("online", 0, 1);
-                Assert.Equal(new[] { "Measured values", "Output signals" }, Array.ConvertAll(pages, p => p.Name));
-                Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(pages, p => p.Number));
-                Dictionary<string, Signal> first = Snapshot(ModulesOf(pages));
-                Assert.Equal(new[] { "Phase current IL1", "Phase current IL2", "Phase current IL3", "Residual current I0",
-                    "Start of stage I>", "Trip of stage I>", "Start of stage I0>", "Trip of stage I0>" }, first.Keys);
-                Assert.Equal(ChannelType.AI, pages[0].Modules[0].Channels[0].Type);
-                Assert.Equal("1I1", pages[0].Modules[0].Channels[0].Signals[0].ConfigReference);
-                Assert.Equal("xIn", first["Phase current IL1"].Unit);
-                Assert.InRange(Number(first["Phase current IL1"].Value), 0.6, 1.0);
-                Assert.InRange(Number(first["Residual current I0"].Value), 0.5, 3.5);
-                Assert.IsType<bool>(first["Start of stage I>"].Value);
-                window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
-            }
+            Assert.True(online);
+            seen.WaitFor("online", 0, 1);
+            Assert.Equal(new[] { "Measured values", "Output signals" }, Array.ConvertAll(pages, p => p.Name));
+            Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(pages, p => p.Number));
+            Dictionary<string, Signal> first = Snapshot(ModulesOf(pages));
+            Assert.Equal(new[] { "Phase current IL1", "Phase current IL2", "Phase current IL3", "Residual current I0",
+                "Start of stage I>", "Trip of stage I>", "Start of stage I0>", "Trip of stage I0>" }, first.Keys);
+            Assert.Equal(ChannelType.AI, pages[0].Modules[0].Channels[0].Type);
+            Assert.Equal("1I1", pages[0].Modules[0].Channels[0].Signals[0].ConfigReference);
+            Assert.Equal("xIn", first["Phase current IL1"].Unit);
+            Assert.InRange(Number(first["Phase current IL1"].Value), 0.6, 1.0);
+            Assert.InRange(Number(first["Residual current I0"].Value), 0.5, 3.5);
+            Assert.IsType<bool>(first["Start of stage I>"].Value);
         }
 
-        [Fact]
+        [WindowsFact]
         public void MonitoringRefreshesAtFileRateUntilStopped()
         {
-            using (WindowThread window = new WindowThread())
-            {
-                IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
-                IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
-                Seen seen = new Seen(dispatcher, window.ThreadId);
-                bool online;
-                Page[] pages = Open(window, dispatcher, nso, out online);
-                Assert.True(online);
+            IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+            IPCMSignalMonitoringDispatcher dispatcher = Dispatcher(nso);
+            Seen seen = new Seen(dispatcher, m_window.ThreadId);
+            bool online;
+            Page[] pages = Open(dispatcher, nso, out online);
+            Assert.True(online);
 
-                Assert.True(window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages))));
-                seen.WaitFor("values", 0, 2);
-                Assert.True(window.Run(() => dispatcher.StopSignalMonitoringHandling(nso)));
-                int stoppedAt = seen.Count;
+            Assert.True(m_window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages))));
+            seen.WaitFor("values", 0, 2);
+            Assert.True(m_window.Run(() => dispatcher.StopSignalMonitoringHandling(nso)));
+            int stoppedAt = seen.Count;
 
-                // The file's RefRate is 1000 ms.
-                Assert.InRange((seen.ReadTimes[1] - seen.ReadTimes[0]).TotalMilliseconds, 800, 1400);
-                Assert.NotEqual(Currents(seen.Reads[0]), Currents(seen.Reads[1]));
-                Thread.Sleep(1300);
-                Assert.Equal(stoppedAt, seen.Count);
-            }
+            // The file's RefRate is 1000 ms.
+            Assert.InRange((seen.ReadTimes[1] - seen.ReadTimes[0]).TotalMilliseconds, 800, 1400);
+            Assert.NotEqual(Currents(seen.Reads[0]), Currents(seen.Reads[1]));
+            Thread.Sleep(1300);
+            Assert.Equal(stoppedAt, seen.Count);
         }
 
-        [Fact]
+        [WindowsFact]
         public void RefreshRateInsideFileBoundsTakenOutsideRefused()
         {
-            using (WindowThread window = new WindowThread())
-            {
-                IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
-                IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
-                Seen seen = new Seen(dispatcher, window.ThreadId);
-                bool online;
-                Page[] pages = Open(window, dispatcher, nso, out online);
+            IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+            IPCMSignalMonitoringDispatcher dispatcher = Dispatcher(nso);
+            Seen seen = new Seen(dispatcher, m_window.ThreadId);
+            bool online;
+            Page[] pages = Open(dispatcher, nso, out online);
 
-                double min = -1, max = -1;
-                Assert.True(window.Run(() => dispatcher.GetRefreshingRateBoundaries(ref min, ref max)));
-                Assert.Equal(500, min);
-                Assert.Equal(10000, max);
+            double min = -1, max = -1;
+            Assert.True(m_window.Run(() => dispatcher.GetRefreshingRateBoundaries(ref min, ref max)));
+            Assert.Equal(500, min);
+            Assert.Equal(10000, max);
 
-                double tooSlow = 20000;
-                Assert.False(window.Run(() => dispatcher.SetRefreshingRate(ref tooSlow)));
-                Assert.Single(seen.Reports);
-                Assert.Contains("between0.5 and 10 seconds", seen.Reports[0]);
+            double tooSlow = 20000;
+            Assert.False(m_window.Run(() => dispatcher.SetRefreshingRate(ref tooSlow)));
+            Assert.Single(seen.Reports);
+            Assert.Contains("between0.5 and 10 seconds", seen.Reports[0]);
 
-                double rate = 500;
-                Assert.True(window.Run(() => dispatcher.SetRefreshingRate(ref rate)));
-                Assert.Single(seen.Reports);
-                window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages)));
-                seen.WaitFor("values", 0, 2);
-                window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
-                Assert.InRange((seen.ReadTimes[1] - seen.ReadTimes[0]).TotalMilliseconds, 300, 800);
-            }
+            double rate = 500;
+            Assert.True(m_window.Run(() => dispatcher.SetRefreshingRate(ref rate)));
+            Assert.Single(seen.Reports);
+            m_window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages)));
+            seen.WaitFor("values", 0, 2);
+            m_window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
+            Assert.InRange((seen.ReadTimes[1] - seen.ReadTimes[0]).TotalMilliseconds, 300, 800);
         }
 
-        [Fact]
+        [WindowsFact]
         public void OfflineRelayReportedAndMonitoringResumes()
         {
             SimulatedRelay relay = SpaBus.Relay(1);
-            using (WindowThread window = new WindowThread())
+            IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+            IPCMSignalMonitoringDispatcher dispatcher = Dispatcher(nso);
+            Seen seen = new Seen(dispatcher, m_window.ThreadId);
+            bool online;
+            Module[] modules = ModulesOf(Open(dispatcher, nso, out online));
+            m_window.Run(() => dispatcher.SetValuesToBeMonitored(modules));
+            seen.WaitFor("values", 0, 1);
+            try
             {
-                try
-                {
-                    IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
-                    IPCMSignalMonitoringDispatcher dispatcher = window.Run(() => (IPCMSignalMonitoringDispatcher)new SPACOMSignalMonitoringDispatcher.SignalMonitoringDispatcher());
-                    Seen seen = new Seen(dispatcher, window.ThreadId);
-                    bool online;
-                    Module[] modules = ModulesOf(Open(window, dispatcher, nso, out online));
-                    window.Run(() => dispatcher.SetValuesToBeMonitored(modules));
-                    seen.WaitFor("values", 0, 1);
+                // The address does not answer; the window asks for values meanwhile.
+                relay.Online = false;
+                seen.WaitFor("offline", seen.Count, 1);
+                m_window.Run(() => dispatcher.GetSignalValues(ref modules));
+                relay.Online = true;
+                int back = seen.WaitFor("values", seen.WaitFor("online", seen.Count, 1), 1);
 
-                    // The address does not answer; the window asks for values meanwhile.
-                    relay.Online = false;
-                    int off = seen.WaitFor("offline", seen.Count, 1);
-                    window.Run(() => dispatcher.GetSignalValues(ref modules));
-                    relay.Online = true;
-                    int back = seen.WaitFor("values", seen.WaitFor("online", seen.Count, 1), 1);
-
-                    // The address answers with another module type.
-                    relay.TypeDesignation = "SPCJ 4D28";
-                    off = seen.WaitFor("offline", back + 1, 1);
-                    relay.TypeDesignation = "SPCD 3D53";
-                    seen.WaitFor("values", seen.WaitFor("online", seen.Count, 1), 1);
-                    window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
-                    Assert.All(seen.Reads[seen.Reads.Count - 1].Values, s => Assert.True(s.IsValid));
-                }
-                finally
-                {
-                    relay.Online = true;
-                    relay.TypeDesignation = "SPCD 3D53";
-                }
+                // The address answers with another module type.
+                relay.TypeDesignation = "SPCJ 4D28";
+                seen.WaitFor("offline", back + 1, 1);
+                relay.TypeDesignation = "SPCD 3D53";
+                seen.WaitFor("values", seen.WaitFor("online", seen.Count, 1), 1);
             }
+            finally
+            {
+                relay.Online = true;
+                relay.TypeDesignation = "SPCD 3D53";
+                m_window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
+            }
+            Assert.All(seen.Reads[seen.Reads.Count - 1].Values, s => Assert.True(s.IsValid));
         }
     }
 }

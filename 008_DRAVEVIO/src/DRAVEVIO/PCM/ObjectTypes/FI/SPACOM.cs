@@ -242,7 +242,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             /// <summary>
             /// Three modules
             /// </summary>
-            Three = 3            
+            Three = 3,
+            /// <summary>
+            /// Four modules
+            /// </summary>
+            Four = 4
         } 
 
         /// <summary>
