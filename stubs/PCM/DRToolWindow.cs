@@ -32,7 +32,7 @@ namespace PCM
             buttons.Height = 34;
             AddButton(buttons, "Connect", delegate { Run("Connect", () => { m_dispatcher.InitializeDRConn(m_nso); Log("Count available: " + m_dispatcher.IsNumberOfRecordingsAvailable(m_nso)); }); });
             AddButton(buttons, "Count", delegate { Run("Count", () => { bool more = false; Log("Recordings: " + m_dispatcher.GetNumberOfRecordings(m_nso, ref more)); }); });
-            AddButton(buttons, "List", delegate { Run("List", () => { var table = m_dispatcher.GetAvailableRecordingsData(m_nso); BeginInvoke((MethodInvoker)delegate { m_recordings.DataSource = table; }); }); });
+            AddButton(buttons, "List", delegate { Run("List", () => { var table = m_dispatcher.GetAvailableRecordingsData(m_nso); Ui.Post(this, (MethodInvoker)delegate { m_recordings.DataSource = table; }); }); });
             AddButton(buttons, "Upload...", delegate
             {
                 FolderBrowserDialog dialog = new FolderBrowserDialog();
@@ -91,7 +91,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                BeginInvoke((Action<string>)Log, text);
+                Ui.Post(this, (Action<string>)Log, text);
                 return;
             }
             m_log.AppendText(text + Environment.NewLine);

@@ -104,7 +104,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                BeginInvoke((Action)ShowValues);
+                Ui.Post(this, (Action)ShowValues);
                 return;
             }
             ShowValues();
@@ -144,7 +144,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                BeginInvoke((Action<string>)State, state);
+                Ui.Post(this, (Action<string>)State, state);
                 return;
             }
             m_state.Text = "Device " + state;
@@ -154,7 +154,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                BeginInvoke((Action<string>)Log, text);
+                Ui.Post(this, (Action<string>)Log, text);
                 return;
             }
             m_log.AppendText(text + Environment.NewLine);

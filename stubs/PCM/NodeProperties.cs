@@ -1,6 +1,7 @@
 // Host program stand-in: what the property grid shows for a node. The descriptors are the ones
-// the node's object type returns from GetProperties(nso); the values are the node's data-object
-// values, and a change is stored on the node (which calls the object type's PropertyChange hook).
+// the node's object type returns from GetProperties(nso), and the node's other properties; the
+// values are the node's data-object values, and a change is stored on the node (which calls the
+// object type's PropertyChange hook).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -24,20 +25,19 @@ namespace PCM
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
             List<PropertyDescriptor> result = new List<PropertyDescriptor>();
-            PropertyDescriptorCollection typeProperties = m_nso.PCMObjectType.GetProperties(m_nso);
-            if (typeProperties != null && typeProperties.Count > 0)
+            List<string> typeNames = new List<string>();
+            foreach (PropertyDescriptor pd in m_nso.PCMObjectType.GetProperties(m_nso) ?? new PropertyDescriptorCollection(null))
             {
-                foreach (PropertyDescriptor pd in typeProperties)
+                typeNames.Add(pd.Name);
+                if (pd.IsBrowsable && m_nso.Dso.HasProperty(pd.Name))
                 {
-                    if (pd.IsBrowsable && m_nso.Dso.HasProperty(pd.Name))
-                    {
-                        result.Add(new NodeProperty(m_nso, pd.Name, pd.DisplayName, pd.PropertyType, pd.Category));
-                    }
+                    result.Add(new NodeProperty(m_nso, pd.Name, pd.DisplayName, pd.PropertyType, pd.Category));
                 }
             }
-            else
+            // The properties other parts added to the node, which its object type does not describe.
+            foreach (PropertySpec spec in m_nso.Dso.GetPropertyTable().Properties)
             {
-                foreach (PropertySpec spec in m_nso.Dso.GetPropertyTable().Properties)
+                if (!typeNames.Contains(spec.Name) && !Array.Exists(spec.Attributes, a => a.Equals(BrowsableAttribute.No)))
                 {
                     result.Add(new NodeProperty(m_nso, spec.Name, spec.DisplayName, spec.PropertyType, spec.Category));
                 }

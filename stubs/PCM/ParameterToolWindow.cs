@@ -157,7 +157,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                BeginInvoke((ParameterJobReadyEventHandler)OnReady, status, description);
+                Ui.Post(this, (ParameterJobReadyEventHandler)OnReady, status, description);
                 return;
             }
             Log("Job " + status + ": " + string.Join(", ", description.Select(d => d.Name + "=" + d.Value + " (" + d.Status + ")")));
@@ -200,7 +200,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                BeginInvoke((Action<string>)Log, text);
+                Ui.Post(this, (Action<string>)Log, text);
                 return;
             }
             m_log.AppendText(text + Environment.NewLine);
