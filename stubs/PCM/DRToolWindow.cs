@@ -13,27 +13,28 @@ namespace PCM
     /// <summary>
     /// The disturbance-recording tool for one module.
     /// </summary>
-    public class DRToolWindow : Form
+    public class DRToolWindow : ToolWindow
     {
         private IPCMNavigatorStructureObject m_nso;
         private IPCMDRDispatcher m_dispatcher;
-        private DataGridView m_recordings = new DataGridView();
-        private TextBox m_log = new TextBox();
+        private DataGridView m_recordings;
 
         public DRToolWindow(IPCMNavigatorStructureObject nso)
+            : this(nso, new DataGridView())
+        {
+        }
+
+        private DRToolWindow(IPCMNavigatorStructureObject nso, DataGridView recordings)
+            : base("Disturbance recordings - " + nso.Caption, recordings)
         {
             m_nso = nso;
+            m_recordings = recordings;
+            m_recordings.ReadOnly = true;
             m_dispatcher = ((IPCMDRDispatcherBroker)nso.PCMObjectType).GetDRDispatcher();
-            Text = "Disturbance recordings - " + nso.Caption;
-            Width = 800;
-            Height = 500;
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.Dock = DockStyle.Top;
-            buttons.Height = 34;
-            AddButton(buttons, "Connect", delegate { Run("Connect", () => { m_dispatcher.InitializeDRConn(m_nso); Log("Count available: " + m_dispatcher.IsNumberOfRecordingsAvailable(m_nso)); }); });
-            AddButton(buttons, "Count", delegate { Run("Count", () => { bool more = false; Log("Recordings: " + m_dispatcher.GetNumberOfRecordings(m_nso, ref more)); }); });
-            AddButton(buttons, "List", delegate { Run("List", () => { var table = m_dispatcher.GetAvailableRecordingsData(m_nso); Ui.Post(this, (MethodInvoker)delegate { m_recordings.DataSource = table; }); }); });
-            AddButton(buttons, "Upload...", delegate
+            AddButton("Connect", delegate { Run("Connect", () => { m_dispatcher.InitializeDRConn(m_nso); Log("Count available: " + m_dispatcher.IsNumberOfRecordingsAvailable(m_nso)); }); });
+            AddButton("Count", delegate { Run("Count", () => { bool more = false; Log("Recordings: " + m_dispatcher.GetNumberOfRecordings(m_nso, ref more)); }); });
+            AddButton("List", delegate { Run("List", () => { var table = m_dispatcher.GetAvailableRecordingsData(m_nso); Post((MethodInvoker)delegate { m_recordings.DataSource = table; }); }); });
+            AddButton("Upload...", delegate
             {
                 FolderBrowserDialog dialog = new FolderBrowserDialog();
                 if (dialog.ShowDialog(this) == DialogResult.OK)
@@ -42,31 +43,13 @@ namespace PCM
                     Run("Upload", () => m_dispatcher.UploadIEDRecordings(m_nso, folder));
                 }
             });
-            AddButton(buttons, "Delete", delegate { Run("Delete", () => m_dispatcher.DeleteRecordings(m_nso)); });
-            AddButton(buttons, "Trigger", delegate { Log("Trigger: " + DisturbanceRecorder.Trigger(SpaBus.Relay(SpaBus.AddressOf(m_nso)))); });
-            m_recordings.Dock = DockStyle.Fill;
-            m_recordings.ReadOnly = true;
-            m_log.Dock = DockStyle.Bottom;
-            m_log.Height = 150;
-            m_log.Multiline = true;
-            m_log.ScrollBars = ScrollBars.Vertical;
-            Controls.Add(m_recordings);
-            Controls.Add(m_log);
-            Controls.Add(buttons);
+            AddButton("Delete", delegate { Run("Delete", () => m_dispatcher.DeleteRecordings(m_nso)); });
+            AddButton("Trigger", delegate { Log("Trigger: " + DisturbanceRecorder.Trigger(SpaBus.Relay(SpaBus.AddressOf(m_nso)))); });
             m_dispatcher.onUploadIEDRecording += (n, id) => Log("Upload event: recording " + (id ?? "(no more)"));
             m_dispatcher.onDeleteRecording += n => Log("Delete event");
             m_dispatcher.OnExecuteManualTrig += n => Log("Manual trigger event");
             m_dispatcher.onClearLEDs += n => Log("Clear LEDs event");
             FormClosed += delegate { IDisposable disposable = m_dispatcher as IDisposable; if (disposable != null) disposable.Dispose(); };
-        }
-
-        private static void AddButton(FlowLayoutPanel panel, string text, EventHandler click)
-        {
-            Button button = new Button();
-            button.Text = text;
-            button.AutoSize = true;
-            button.Click += click;
-            panel.Controls.Add(button);
         }
 
         /// <summary>Runs a dispatcher call off the window's thread, as the calls block.</summary>
@@ -85,16 +68,6 @@ namespace PCM
                     Log(name + " failed: " + e.Message);
                 }
             });
-        }
-
-        private void Log(string text)
-        {
-            if (InvokeRequired)
-            {
-                Ui.Post(this, (Action<string>)Log, text);
-                return;
-            }
-            m_log.AppendText(text + Environment.NewLine);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace PCM
             m_grid.PropertyValueChanged += delegate { m_grid.Refresh(); };
             foreach (PCMNavigatorStructure structure in new PCMNavigatorStructure[] { project.Plant, project.Communication })
             {
-                structure.Changed += delegate { Ui.Post(this, (MethodInvoker)FillTree); };
+                structure.Changed += delegate { if (IsHandleCreated && !IsDisposed) BeginInvoke((MethodInvoker)FillTree); };
             }
             FillTree();
         }

@@ -14,29 +14,30 @@ namespace PCM
     /// <summary>
     /// The signal-monitoring tool for one module.
     /// </summary>
-    public class MonitoringToolWindow : Form
+    public class MonitoringToolWindow : ToolWindow
     {
         private IPCMNavigatorStructureObject m_nso;
         private IPCMSignalMonitoringDispatcher m_dispatcher;
         private Page[] m_pages = new Page[0];
-        private DataGridView m_signals = new DataGridView();
+        private DataGridView m_signals;
         private TextBox m_rate = new TextBox();
         private Label m_state = new Label();
-        private TextBox m_log = new TextBox();
 
         public MonitoringToolWindow(IPCMNavigatorStructureObject nso)
+            : this(nso, new DataGridView())
+        {
+        }
+
+        private MonitoringToolWindow(IPCMNavigatorStructureObject nso, DataGridView signals)
+            : base("Signal Monitoring - " + nso.Caption, signals)
         {
             m_nso = nso;
-            Text = "Signal Monitoring - " + nso.Caption;
-            Size = new Size(760, 520);
-            FlowLayoutPanel bar = new FlowLayoutPanel();
-            bar.Dock = DockStyle.Top;
-            bar.Height = 34;
-            AddButton(bar, "Start", delegate { m_dispatcher.SetValuesToBeMonitored(Modules()); Log("Monitoring started"); });
-            AddButton(bar, "Stop", delegate { m_dispatcher.SetValuesToBeMonitored(new Module[0]); Log("Monitoring stopped"); });
+            m_signals = signals;
+            AddButton("Start", delegate { m_dispatcher.SetValuesToBeMonitored(Modules()); Log("Monitoring started"); });
+            AddButton("Stop", delegate { m_dispatcher.SetValuesToBeMonitored(new Module[0]); Log("Monitoring stopped"); });
             m_rate.Width = 80;
-            bar.Controls.Add(m_rate);
-            AddButton(bar, "Set rate (ms)", delegate
+            AddToBar(m_rate);
+            AddButton("Set rate (ms)", delegate
             {
                 double rate;
                 if (double.TryParse(m_rate.Text, out rate))
@@ -45,33 +46,17 @@ namespace PCM
                 }
             });
             m_state.AutoSize = true;
-            bar.Controls.Add(m_state);
-            m_signals.Dock = DockStyle.Fill;
+            AddToBar(m_state);
             m_signals.ReadOnly = true;
             m_signals.AllowUserToAddRows = false;
             foreach (string column in new string[] { "Page", "Signal", "Value", "Unit", "Valid" })
             {
                 m_signals.Columns.Add(column, column);
             }
-            m_log.Dock = DockStyle.Bottom;
-            m_log.Height = 110;
-            m_log.Multiline = true;
-            m_log.ScrollBars = ScrollBars.Vertical;
-            Controls.Add(m_signals);
-            Controls.Add(m_log);
-            Controls.Add(bar);
             Load += delegate { Open(); };
             FormClosing += delegate { Close(m_dispatcher); };
         }
 
-        private static void AddButton(FlowLayoutPanel panel, string text, EventHandler click)
-        {
-            Button button = new Button();
-            button.Text = text;
-            button.AutoSize = true;
-            button.Click += click;
-            panel.Controls.Add(button);
-        }
 
         /// <summary>Gets the dispatcher on this window's thread, reads the pages and the bounds.</summary>
         private void Open()
@@ -104,7 +89,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                Ui.Post(this, (Action)ShowValues);
+                Post((Action)ShowValues);
                 return;
             }
             ShowValues();
@@ -144,20 +129,11 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                Ui.Post(this, (Action<string>)State, state);
+                Post((Action<string>)State, state);
                 return;
             }
             m_state.Text = "Device " + state;
         }
 
-        private void Log(string text)
-        {
-            if (InvokeRequired)
-            {
-                Ui.Post(this, (Action<string>)Log, text);
-                return;
-            }
-            m_log.AppendText(text + Environment.NewLine);
-        }
     }
 }

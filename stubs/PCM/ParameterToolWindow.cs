@@ -17,7 +17,7 @@ namespace PCM
     /// <summary>
     /// The parameter setting tool for one module.
     /// </summary>
-    public class ParameterToolWindow : Form
+    public class ParameterToolWindow : ToolWindow
     {
         private IPCMNavigatorStructureObject m_module;
         private IPCMNavigatorStructureObject m_function;
@@ -25,20 +25,20 @@ namespace PCM
         private ComboBox m_functions = new ComboBox();
         private TreeView m_menu = new TreeView();
         private DataGridView m_parameters = new DataGridView();
-        private TextBox m_log = new TextBox();
         private ContextMenuStrip m_verbs = new ContextMenuStrip();
 
         public ParameterToolWindow(IPCMNavigatorStructureObject module)
+            : this(module, new SplitContainer())
+        {
+        }
+
+        private ParameterToolWindow(IPCMNavigatorStructureObject module, SplitContainer view)
+            : base("Parameter Setting - " + module.Caption, view)
         {
             m_module = module;
             m_dispatcher = ((IPCMParameterDispatcherBroker)module.PCMObjectType).GetParameterDispatcher();
             m_dispatcher.ParameterJobReadyEvent += OnReady;
             m_dispatcher.ParameterJobStatusEvent += (status, description, count, total) => Log("Status: " + status + " " + count + "/" + total);
-            Text = "Parameter Setting - " + module.Caption;
-            Size = new Size(900, 560);
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.Dock = DockStyle.Top;
-            buttons.Height = 34;
             m_functions.DropDownStyle = ComboBoxStyle.DropDownList;
             m_functions.Width = 200;
             foreach (IPCMNavigatorStructureObject function in module.GetAllNodesOnObject().Where(f => f.Dso.HasProperty("FunctionID")))
@@ -46,27 +46,20 @@ namespace PCM
                 m_functions.Items.Add(function);
             }
             m_functions.SelectedIndexChanged += delegate { ShowFunction((IPCMNavigatorStructureObject)m_functions.SelectedItem); };
-            buttons.Controls.Add(m_functions);
-            AddButton(buttons, "Read", delegate { Read(); });
-            AddButton(buttons, "Write", delegate { Write(); });
-            Button verbs = AddButton(buttons, "Setting group...", null);
+            AddToBar(m_functions);
+            AddButton("Read", delegate { Read(); });
+            AddButton("Write", delegate { Write(); });
+            Button verbs = AddButton("Setting group...", null);
             verbs.Click += delegate { ShowVerbs(verbs); };
-            m_menu.Dock = DockStyle.Left;
-            m_menu.Width = 220;
+            m_menu.Dock = DockStyle.Fill;
             m_parameters.Dock = DockStyle.Fill;
+            view.Panel1.Controls.Add(m_menu);
+            view.Panel2.Controls.Add(m_parameters);
             m_parameters.AllowUserToAddRows = false;
             m_parameters.Columns.Add("Caption", "Parameter");
             m_parameters.Columns.Add("Name", "SPA name");
             m_parameters.Columns.Add("Value", "Value");
             m_parameters.Columns[0].ReadOnly = m_parameters.Columns[1].ReadOnly = true;
-            m_log.Dock = DockStyle.Bottom;
-            m_log.Height = 120;
-            m_log.Multiline = true;
-            m_log.ScrollBars = ScrollBars.Vertical;
-            Controls.Add(m_parameters);
-            Controls.Add(m_menu);
-            Controls.Add(m_log);
-            Controls.Add(buttons);
             FormClosing += delegate { m_dispatcher.Exit(); };
             if (m_functions.Items.Count > 0)
             {
@@ -74,18 +67,6 @@ namespace PCM
             }
         }
 
-        private static Button AddButton(FlowLayoutPanel panel, string text, EventHandler click)
-        {
-            Button button = new Button();
-            button.Text = text;
-            button.AutoSize = true;
-            if (click != null)
-            {
-                button.Click += click;
-            }
-            panel.Controls.Add(button);
-            return button;
-        }
 
         /// <summary>Shows the function's parameters and menu, from the module's broker.</summary>
         private void ShowFunction(IPCMNavigatorStructureObject function)
@@ -157,7 +138,7 @@ namespace PCM
         {
             if (InvokeRequired)
             {
-                Ui.Post(this, (ParameterJobReadyEventHandler)OnReady, status, description);
+                Post((ParameterJobReadyEventHandler)OnReady, status, description);
                 return;
             }
             Log("Job " + status + ": " + string.Join(", ", description.Select(d => d.Name + "=" + d.Value + " (" + d.Status + ")")));
@@ -196,14 +177,5 @@ namespace PCM
             m_verbs.Show(anchor, new Point(0, anchor.Height));
         }
 
-        private void Log(string text)
-        {
-            if (InvokeRequired)
-            {
-                Ui.Post(this, (Action<string>)Log, text);
-                return;
-            }
-            m_log.AppendText(text + Environment.NewLine);
-        }
     }
 }
