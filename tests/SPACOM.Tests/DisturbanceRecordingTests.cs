@@ -7,13 +7,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Framework;
-using DRAVEVIO.PCM.ObjectTypes.FI;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
+using PCM;
 using Xunit;
 
 namespace SPACOM.Tests
@@ -27,26 +24,12 @@ namespace SPACOM.Tests
     [Collection("SPA bus relays")]
     public class DisturbanceRecordingTests
     {
-        private const string StationName = "Station A";
-        private const string ModuleCaption = "Differential relay";
+        private const string StationName = "Substation";
 
-        /// <summary>A project with Station A / Rack 1 / a module node at a SPA address.</summary>
+        /// <summary>A module of a new example project at a SPA address.</summary>
         private static IPCMNavigatorStructureObject Module(int address, string moduleName)
         {
-            PCMKernel kernel = new PCMKernel("PCM600", Path.Combine(Path.GetTempPath(), "spacom-dr-tests"));
-            kernel.RegisterObjectType(new PlainObjectType("Project", DataStructureObjectType.Project));
-            kernel.RegisterObjectType(new PlainObjectType("Station", DataStructureObjectType.StationColumn));
-            kernel.RegisterObjectType(new PlainObjectType("SPACOM Rack", DataStructureObjectType.Rack));
-            kernel.RegisterObjectType(typeof(SPACOM_module));
-            PCMNavigatorStructure plant = kernel.AddStructure(DataStructureType.Plant);
-            IPCMNavigatorStructureObject root = plant.CreateRoot(kernel.GetObjectType("Project"), "Project");
-            IPCMNavigatorStructureObject station = plant.CreateObject(root, "Station", StationName);
-            IPCMNavigatorStructureObject rack = plant.CreateObject(station, "SPACOM Rack", "Rack 1");
-            IPCMNavigatorStructureObject module = plant.CreateObject(rack, "SPACOM_module", ModuleCaption);
-            module.Dso.SetPropertyValue("StationAddress", address);
-            module.Dso.SetPropertyValue("Module-Name", moduleName);
-            plant.SelectedObject = module;
-            return module;
+            return ProjectModules.Module(new ExampleProject("PCM600", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())), address, moduleName);
         }
 
         /// <summary>The dispatcher the module's object type hands out for the selected module.</summary>
@@ -127,7 +110,7 @@ namespace SPACOM.Tests
             Assert.Equal("SPCD3D53", row["IEDid"]);
             Assert.Equal(held.TriggerRecord, row["TrigDateTime"]);
             Assert.Equal(StationName, row["StationId"]);
-            Assert.Equal(ModuleCaption, row["ObjectId"]);
+            Assert.Equal("SPCD3D53", row["ObjectId"]);
         }
 
         [WindowsFact]

@@ -7,15 +7,12 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Framework;
-using DRAVEVIO.PCM.ObjectTypes.FI;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using ParameterDispatcher;
+using PCM;
 using PST;
 using Xunit;
 
@@ -29,36 +26,14 @@ namespace SPACOM.Tests
     /// </summary>
     public class ParameterTests
     {
-        private PCMKernel m_kernel;
-        private PCMNavigatorStructure m_plant;
-        private IPCMNavigatorStructureObject m_bay;
-
-        public ParameterTests()
-        {
-            m_kernel = new PCMKernel("PCM600", Path.Combine(Path.GetTempPath(), "SPACOM.Tests.Parameters"));
-            m_kernel.RegisterObjectType(new PlainObjectType("Bay", DataStructureObjectType.Bay));
-            m_kernel.RegisterObjectType(new PlainObjectType("Module", DataStructureObjectType.Module));
-            m_kernel.RegisterObjectType(typeof(SPACOM_module));
-            m_kernel.RegisterTool("ParameterDataServer", new ParameterDataServer());
-            m_plant = m_kernel.AddStructure(DataStructureType.Plant);
-            m_bay = m_plant.CreateRoot(m_kernel.GetObjectType("Bay"), "Bay");
-        }
-
         /// <summary>
-        /// A module node (an activated IED of the project) at an SPA address, with the function
-        /// node the SCL import puts below it.
+        /// A module of a new example project at an SPA address, with the function node the SCL
+        /// import puts below it.
         /// </summary>
-        private IPCMNavigatorStructureObject Module(string name, int address, out IPCMNavigatorStructureObject function)
+        private static IPCMNavigatorStructureObject Module(string name, int address, out IPCMNavigatorStructureObject function)
         {
-            IPCMNavigatorStructureObject module = m_plant.CreateObject(m_bay, "SPACOM_module", name + " [" + address + "]");
-            ((DataStructureObject)module.Dso).DataStructureObjectType = DataStructureObjectType.PRIMAIR_MC_IED_ACTIVATED;
-            module.Dso.SetPropertyValue("Module-Name", name);
-            module.Dso.SetPropertyValue("StationAddress", address);
-            module.Dso.SetPropertyValue("PwdOpenSpaParamValue", 1);
-            function = m_plant.CreateObject(module, "Module", name);
-            function.Dso.SetPropertyValue("FunctionID", name);
-            function.Dso.SetPropertyValue("FunctionRevision", "A");
-            m_plant.SelectedObject = function;
+            IPCMNavigatorStructureObject module = ProjectModules.Module(new ExampleProject("PCM600", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())), address, name);
+            function = module.GetAllNodesOnObject().Single();
             return module;
         }
 
@@ -109,53 +84,26 @@ namespace SPACOM.Tests
         }
 
         /// <summary>
-        /// Answers the modal dialogs shown on the test's thread (not those of other tests) as a
-        /// user would: the password dialog with the given password and OK, a message box with Yes
-        /// (or OK). A WinForms timer made on this thread ticks inside the dialogs' modal loops.
+        /// Answers the modal dialogs as a user would: the password dialog with the given password
+        /// and OK, a message box with Yes (or OK); adds to the list "password" or the box's caption.
         /// </summary>
-        private sealed class User : IDisposable
+        private static DialogAnswer User(string password, List<string> dialogs)
         {
-            private readonly System.Windows.Forms.Timer m_timer = new System.Windows.Forms.Timer();
-            private readonly string m_password;
-
-            public User(string password)
+            return new DialogAnswer(form =>
             {
-                m_password = password;
-                m_timer.Interval = 100;
-                m_timer.Tick += delegate { Answer(); };
-                m_timer.Start();
-            }
-
-            /// <summary>The dialogs answered: "password" or the message box's caption.</summary>
-            public readonly List<string> Dialogs = new List<string>();
-
-            private void Answer()
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                if (form is PasswordDialog)
                 {
-                    if (form.InvokeRequired || !form.Visible || !form.Modal)
-                    {
-                        continue;
-                    }
-                    if (form is PasswordDialog)
-                    {
-                        Dialogs.Add("password");
-                        form.Controls.OfType<TextBox>().Single().Text = m_password;
-                        ((Button)form.AcceptButton).PerformClick();
-                    }
-                    else
-                    {
-                        Dialogs.Add(form.Text);
-                        bool yes = form.Controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == "Yes");
-                        form.DialogResult = yes ? DialogResult.Yes : DialogResult.OK;
-                    }
+                    dialogs.Add("password");
+                    form.Controls.OfType<TextBox>().Single().Text = password;
+                    ((Button)form.AcceptButton).PerformClick();
                 }
-            }
-
-            public void Dispose()
-            {
-                m_timer.Dispose();
-            }
+                else
+                {
+                    dialogs.Add(form.Text);
+                    bool yes = form.Controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == "Yes");
+                    form.DialogResult = yes ? DialogResult.Yes : DialogResult.OK;
+                }
+            });
         }
 
         private static PCMParameterDescription[] Names(params string[] names)
@@ -218,7 +166,8 @@ namespace SPACOM.Tests
             Job job = new Job(dispatcher);
             PCMParameterDescription[] written;
 
-            using (User user = new User("123"))
+            List<string> dialogs = new List<string>();
+            using (User("123", dialogs))
             {
                 dispatcher.BeginSession(module);
                 dispatcher.StartParameterWriteJob(new[]
@@ -228,7 +177,7 @@ namespace SPACOM.Tests
                     new PCMParameterDescription("1S5", "30")
                 }, ParameterJobControl.Direct);
                 written = job.Wait();
-                Assert.Equal(new[] { "password" }, user.Dialogs);
+                Assert.Equal(new[] { "password" }, dialogs);
             }
             dispatcher.StartParameterReadJob(Names("1S1", "1S2", "1S5"), ParameterJobControl.Direct);
             PCMParameterDescription[] read = job.Wait();
@@ -249,7 +198,8 @@ namespace SPACOM.Tests
             IPCMParameterDispatcher dispatcher = Dispatcher(module);
             Job job = new Job(dispatcher);
 
-            using (User user = new User(null))
+            List<string> dialogs = new List<string>();
+            using (User(null, dialogs))
             {
                 dispatcher.BeginSession(module);
                 dispatcher.StartParameterWriteJob(new[] { new PCMParameterDescription("1S3", "5") }, ParameterJobControl.Direct);
@@ -258,7 +208,7 @@ namespace SPACOM.Tests
                 job.Wait();
                 dispatcher.EndSession();
                 dispatcher.Exit();
-                Assert.Equal(new[] { "Settings" }, user.Dialogs);
+                Assert.Equal(new[] { "Settings" }, dialogs);
             }
 
             Assert.Equal("5", relay.NonVolatile["1S3"]);
@@ -272,16 +222,17 @@ namespace SPACOM.Tests
             RelaySettings.Memory relay = Relay(2, 1);
             IPCMParameterDispatcher dispatcher = Dispatcher(module);
             new Job(dispatcher);
-            IParameter group = ((IParameterDataServer)m_kernel.GetServiceTool("ParameterDataServer")).GetParameter(function, "V150");
+            IParameter group = ((IParameterDataServer)module.Kernel.GetServiceTool("ParameterDataServer")).GetParameter(function, "V150");
 
             PCMVerb root = (PCMVerb)dispatcher.GetVerbs(function)[0];
             root.PerformPopup(function);
             PCMVerb second = root.PCMVerbs.Cast<PCMVerb>().Single(v => v.Text == "Second settings");
             Assert.False(second.Checked);
-            using (User user = new User(null))
+            List<string> dialogs = new List<string>();
+            using (User(null, dialogs))
             {
                 second.PerformClick(function);
-                Assert.Equal(new[] { "Settings", "Settings" }, user.Dialogs);
+                Assert.Equal(new[] { "Settings", "Settings" }, dialogs);
             }
             root.PerformPopup(function);
 
@@ -315,11 +266,12 @@ namespace SPACOM.Tests
             new Job(dispatcher);
             Exception error;
 
-            using (User user = new User("5"))
+            List<string> dialogs = new List<string>();
+            using (User("5", dialogs))
             {
                 dispatcher.BeginSession(module);
                 error = Assert.ThrowsAny<Exception>(() => dispatcher.StartParameterWriteJob(new[] { new PCMParameterDescription("1S1", "7") }, ParameterJobControl.Direct));
-                Assert.Equal(new[] { "password", "password", "password" }, user.Dialogs);
+                Assert.Equal(new[] { "password", "password", "password" }, dialogs);
             }
 
             Assert.StartsWith("Number of password retries exceeded", error.Message);

@@ -5,11 +5,9 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Framework;
-using DRAVEVIO.PCM.ObjectTypes.FI;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
+using PCM;
 using Xunit;
 
 namespace SPACOM.Tests
@@ -163,27 +161,10 @@ namespace SPACOM.Tests
             return values;
         }
 
-        /// <summary>
-        /// A plant with a bay (carrying the protocol the dispatcher looks for) holding a rack with
-        /// one module at an SPA address, as the wizard leaves it, selected in the node type view.
-        /// </summary>
+        /// <summary>A module of a new example project at an SPA address.</summary>
         private static IPCMNavigatorStructureObject ModuleNode(string moduleName, int address)
         {
-            PCMKernel kernel = new PCMKernel("PCM600", Path.Combine(Path.GetTempPath(), "SignalMonitoringTests"));
-            kernel.RegisterObjectType(new PlainObjectType("Bay", DataStructureObjectType.Bay));
-            kernel.RegisterObjectType(new PlainObjectType("Rack", DataStructureObjectType.Rack));
-            kernel.RegisterObjectType(typeof(SPACOM_module));
-            PCMNavigatorStructure plant = kernel.AddStructure(DataStructureType.Plant);
-            PCMViewStructure nodeTypeView = kernel.AddView(plant, DataStructureType.NodeTypeViewStructure);
-            kernel.AddView(plant, DataStructureType.Bay);
-            IPCMNavigatorStructureObject bay = plant.CreateRoot(kernel.GetObjectType("Bay"), "Bay 1");
-            bay.Dso.SetPropertyValue("ProtocolName", "SPA");
-            IPCMNavigatorStructureObject module = nodeTypeView.CreateObject(plant.CreateObject(bay, "Rack"), "SPACOM_module", moduleName);
-            module.Dso.SetPropertyValue("Module-Name", moduleName);
-            module.Dso.SetPropertyValue("StationAddress", address);
-            kernel.ActiveStructure = nodeTypeView;
-            nodeTypeView.SelectedObject = module;
-            return module;
+            return ProjectModules.Module(new ExampleProject("PCM600", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())), address, moduleName);
         }
 
         /// <summary>The dispatcher the module's object type hands out, made on the window's thread.</summary>

@@ -1,0 +1,29 @@
+using DRAVEVIO.FI.ConfigurationWizard;
+using DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx;
+using DRAVEVIO.PCM.PCMInterfaces;
+using PCM;
+
+namespace SPACOM.Tests
+{
+    /// <summary>
+    /// Module nodes of the start program's example project, made as the package makes them.
+    /// </summary>
+    public static class ProjectModules
+    {
+        /// <summary>
+        /// Inserts a module under the project's rack as the COM path does, puts it on the SPA
+        /// subnetwork at the address, imports its pre-configuration (CID and function node) and
+        /// selects it in the node type view.
+        /// </summary>
+        public static IPCMNavigatorStructureObject Module(ExampleProject project, int address, string moduleName)
+        {
+            IPCMNavigatorStructureObject module = new COMGenerateImport(project.Rack).insertSPACOMModule(project.Rack, moduleName, 1);
+            project.Communication.InsertObject(module, project.Subnetwork);
+            module.Dso.SetPropertyValue("StationAddress", address);
+            new Import().ImportPreConfiguration(module, 0);
+            project.NodeTypeView.SelectedObject = module;
+            project.Kernel.ActiveStructure = project.NodeTypeView;
+            return module;
+        }
+    }
+}
