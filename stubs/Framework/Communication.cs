@@ -182,7 +182,6 @@ namespace DRAVEVIO.PCM.Communication
     /// </summary>
     public class PCMCommunicationWrapper
     {
-        private SimulatedRelay m_relay;
         private int m_address = -1;
 
         public PCMParameterJobReadyEvent PCMParameterJobReadyEventHandler { get; set; }
@@ -195,20 +194,18 @@ namespace DRAVEVIO.PCM.Communication
         public PCMReservationInfo BeginSession(IPCMNavigatorStructureObject nso, string host, string toolName, string user)
         {
             m_address = SpaBus.AddressOf(nso);
-            m_relay = null;
             return new PCMReservationInfo(m_address < 0 ? ReservationStatus.Refused : ReservationStatus.OK);
         }
 
         public void EndSession()
         {
-            m_relay = null;
         }
 
         private SimulatedRelay Relay()
         {
             // The relay is looked up for each job, so one that is switched off or on is seen.
-            m_relay = SpaBus.Relay(m_address);
-            return m_relay != null && m_relay.Online ? m_relay : null;
+            SimulatedRelay relay = SpaBus.Relay(m_address);
+            return relay != null && relay.Online ? relay : null;
         }
 
         public void StartParameterReadJob(PCMParameterDescription[] descriptions, ParameterJobControl control)

@@ -17,18 +17,13 @@ namespace PCM
     {
         private IPCMNavigatorStructureObject m_nso;
         private IPCMDRDispatcher m_dispatcher;
-        private DataGridView m_recordings;
+        private DataGridView m_recordings = new DataGridView();
 
         public DRToolWindow(IPCMNavigatorStructureObject nso)
-            : this(nso, new DataGridView())
-        {
-        }
-
-        private DRToolWindow(IPCMNavigatorStructureObject nso, DataGridView recordings)
-            : base("Disturbance recordings - " + nso.Caption, recordings)
+            : base("Disturbance recordings - " + nso.Caption)
         {
             m_nso = nso;
-            m_recordings = recordings;
+            SetView(m_recordings);
             m_recordings.ReadOnly = true;
             m_dispatcher = ((IPCMDRDispatcherBroker)nso.PCMObjectType).GetDRDispatcher();
             AddButton("Connect", delegate { Run("Connect", () => { m_dispatcher.InitializeDRConn(m_nso); Log("Count available: " + m_dispatcher.IsNumberOfRecordingsAvailable(m_nso)); }); });

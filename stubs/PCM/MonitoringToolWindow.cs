@@ -19,20 +19,15 @@ namespace PCM
         private IPCMNavigatorStructureObject m_nso;
         private IPCMSignalMonitoringDispatcher m_dispatcher;
         private Page[] m_pages = new Page[0];
-        private DataGridView m_signals;
+        private DataGridView m_signals = new DataGridView();
         private TextBox m_rate = new TextBox();
         private Label m_state = new Label();
 
         public MonitoringToolWindow(IPCMNavigatorStructureObject nso)
-            : this(nso, new DataGridView())
-        {
-        }
-
-        private MonitoringToolWindow(IPCMNavigatorStructureObject nso, DataGridView signals)
-            : base("Signal Monitoring - " + nso.Caption, signals)
+            : base("Signal Monitoring - " + nso.Caption)
         {
             m_nso = nso;
-            m_signals = signals;
+            SetView(m_signals);
             AddButton("Start", delegate { m_dispatcher.SetValuesToBeMonitored(Modules()); Log("Monitoring started"); });
             AddButton("Stop", delegate { m_dispatcher.SetValuesToBeMonitored(new Module[0]); Log("Monitoring stopped"); });
             m_rate.Width = 80;

@@ -28,13 +28,10 @@ namespace PCM
         private ContextMenuStrip m_verbs = new ContextMenuStrip();
 
         public ParameterToolWindow(IPCMNavigatorStructureObject module)
-            : this(module, new SplitContainer())
+            : base("Parameter Setting - " + module.Caption)
         {
-        }
-
-        private ParameterToolWindow(IPCMNavigatorStructureObject module, SplitContainer view)
-            : base("Parameter Setting - " + module.Caption, view)
-        {
+            SplitContainer view = new SplitContainer();
+            SetView(view);
             m_module = module;
             m_dispatcher = ((IPCMParameterDispatcherBroker)module.PCMObjectType).GetParameterDispatcher();
             m_dispatcher.ParameterJobReadyEvent += OnReady;

@@ -11,7 +11,7 @@ namespace PCM
         private FlowLayoutPanel m_buttons = new FlowLayoutPanel();
         private TextBox m_log = new TextBox();
 
-        protected ToolWindow(string title, Control view)
+        protected ToolWindow(string title)
         {
             Text = title;
             Size = new Size(860, 540);
@@ -21,10 +21,16 @@ namespace PCM
             m_log.Height = 120;
             m_log.Multiline = true;
             m_log.ScrollBars = ScrollBars.Vertical;
-            view.Dock = DockStyle.Fill;
-            Controls.Add(view);
             Controls.Add(m_log);
             Controls.Add(m_buttons);
+        }
+
+        /// <summary>Places the tool's main view between the bar and the log.</summary>
+        protected void SetView(Control view)
+        {
+            view.Dock = DockStyle.Fill;
+            Controls.Add(view);
+            view.BringToFront();
         }
 
         /// <summary>Adds a control to the bar at the top.</summary>
