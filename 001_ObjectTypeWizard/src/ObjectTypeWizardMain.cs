@@ -1469,7 +1469,6 @@ namespace ObjectTypeWizard
             generateButton.Text = generateButton.Name = resourceManager.GetString("generateBtnText");
             WizardPage w = (WizardPage)sender;
             w.Controls.Add(this.SPAAdressPanel);
-            if (!this.m_OnlinePathSelected)
             {
                 // sz is the right edge of the last module picture laid out by AddControls. The
                 // form is widened so that all the pictures fit.
@@ -1551,7 +1550,6 @@ namespace ObjectTypeWizard
             generateButton.Text = generateButton.Name = resourceManager.GetString("importBtnText");
             WizardPage w = (WizardPage)sender;
             w.Controls.Add(this.SPAAdressPanel);
-            if (!this.m_OnlinePathSelected)
             {
                 if (w.FindForm().Size.Width < sz)
                 {
@@ -1872,7 +1870,6 @@ namespace ObjectTypeWizard
                         labels[i].Visible = true;
                         numericModules[i] = new NumericUpDown();
                         numericModules[i].Location = new Point(190, (15 + (i * 60)));
-                        numericModules[i].TextAlign = HorizontalAlignment.Right;
                         numericModules[i].Visible = true;
                         numericModules[i].Size = new Size(64, 20);
                         numericModules[i].Name = "spaAdressNumUpDown" + (i + 1);
@@ -1915,7 +1912,6 @@ namespace ObjectTypeWizard
                     labels[moduleCounter].Name = "label" + (moduleCounter + 1);
                     labels[moduleCounter].Visible = true;
                     numericModules[moduleCounter] = new NumericUpDown();
-                    numericModules[moduleCounter].TextAlign = HorizontalAlignment.Right;
                     numericModules[moduleCounter].Visible = true;
                     numericModules[moduleCounter].Size = new Size(64, 20);
                     numericModules[moduleCounter].Name = "spaAdressNumUpDown" + (moduleCounter + 1);
@@ -3459,6 +3455,7 @@ namespace ObjectTypeWizard
         private void moduleCountComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             this.m_OnlineNoOfModules = Convert.ToInt32((moduleCountComboBox.SelectedItem.ToString()));
+            this.m_Scanned = false;
             foreach (WizardPage w in wizardControl.WizardPages)
             {
                 if (w.Name == "SPAAdress" || w.Name == "IEC61850Adress")
@@ -3544,11 +3541,10 @@ namespace ObjectTypeWizard
                     //Once we insert them we should check if the modules are mixed in that case disable the NextButton
                     bool bStatus = false;
                     // This check has to run after InsertObjects, because that is when the scan
-                    // fills the module names. Neighbours are compared only from index 2, so a
-                    // mismatch between the first two modules is not caught.
+                    // fills the module names. Each module is compared with the one before it.
                     for (int i = 0; i < this.m_ScannedModules.Count; i++)
                     {
-                        if (i > 1)
+                        if (i > 0)
                         {
                             if ((m_ScannedModules[i - 1].ToString().ToUpperInvariant().StartsWith(SACO) && m_ScannedModules[i].ToString().ToUpperInvariant().StartsWith(SACO))
                                 || ((!m_ScannedModules[i - 1].ToString().ToUpperInvariant().StartsWith(SACO)) && (!m_ScannedModules[i].ToString().ToUpperInvariant().StartsWith(SACO))))
@@ -3558,6 +3554,7 @@ namespace ObjectTypeWizard
                             else
                             {
                                 bStatus = false;
+                                break;
                             }
                         }
                         else

@@ -16,9 +16,11 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
     public class CommunicationConfigWizard : IPCMConfigurationWizard
     {
         private IPCMNavigatorStructureObject m_nso;
+        private IPCMConfigurationWizardControl m_wizardControl;
 
         public void SetWizardControl(IPCMConfigurationWizardControl wizardControl)
         {
+            m_wizardControl = wizardControl;
         }
 
         public void SetTargetObject(IPCMNavigatorStructureObject nso)
@@ -49,6 +51,11 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
             }
             communication.SetSPACOMModuleDefinitions(gateway);
             WizardPage page = communication.GetSPAAddressPage(protocol);
+            if (page != null)
+            {
+                // The addresses can always be confirmed: entering the page enables Next.
+                page.Enter += delegate { m_wizardControl.EnableNextButton = Status.Yes; };
+            }
             return page == null ? new WizardPage[0] : new WizardPage[] { page };
         }
     }

@@ -248,10 +248,14 @@ namespace DRAVEVIO.PCM.Communication
                         d.Value = answer;
                     }
                     d.Status = ok ? ParameterJobStatus.Done : ParameterJobStatus.Failed;
-                    if (ok && status != null)
+                    if (status != null)
                     {
-                        status(ParameterJobStatus.ParameterProgressStatus, descriptions, i + 1, descriptions.Length);
+                        status(ok ? ParameterJobStatus.ParameterProgressStatus : ParameterJobStatus.Failed, descriptions, i, descriptions.Length);
                     }
+                }
+                if (relay == null && status != null)
+                {
+                    status(ParameterJobStatus.Failed, descriptions, 0, descriptions.Length);
                 }
                 if (ready != null)
                 {

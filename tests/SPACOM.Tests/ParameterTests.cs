@@ -292,7 +292,7 @@ namespace SPACOM.Tests
         }
 
         [WindowsFact]
-        public void NoAnswerIsReportedAsTimeout()
+        public void NoAnswerIsReportedAsCommunicationFailure()
         {
             IPCMNavigatorStructureObject function;
             IPCMNavigatorStructureObject module = Module("SPCD3D53", 9, out function);
@@ -300,7 +300,7 @@ namespace SPACOM.Tests
 
             Exception error = Assert.ThrowsAny<Exception>(() => dispatcher.BeginSession(module));
 
-            Assert.Equal("The module did not answer in time.", error.Message);
+            Assert.Equal("Communication with the module failed.", error.Message);
         }
     }
 }

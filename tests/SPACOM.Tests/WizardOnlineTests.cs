@@ -77,6 +77,23 @@ namespace SPACOM.Tests
             return dialog;
         }
 
+        /// <summary>Runs the action and returns what the host's log printed meanwhile.</summary>
+        private static string Log(System.Action action)
+        {
+            TextWriter console = System.Console.Out;
+            StringWriter log = new StringWriter();
+            System.Console.SetOut(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            return log.ToString();
+        }
+
         private static string[] ModuleNames(IPCMNavigatorStructureObject rack)
         {
             return rack.GetAllNodesOnObject().Where(m => m.PCMObjectType.Name == "SPACOM_module").Select(m => (string)m.Dso.GetPropertyValue("Module-Name")).ToArray();
@@ -91,9 +108,12 @@ namespace SPACOM.Tests
             using (new DialogAnswer(form => { shown.Add(form.Text); form.Close(); }))
             {
                 PCMConfigurationWizard dialog = Online(rack, 1, 4);
-                Click(dialog, "scanButton");
+                Stopwatch watch = Stopwatch.StartNew();
+                string log = Log(() => Click(dialog, "scanButton"));
 
                 Assert.Single(shown);
+                Assert.Contains("Communication with the module failed.", log);
+                Assert.True(watch.Elapsed.TotalSeconds < 20, "the scan waited for the silent address");
                 Assert.Empty(rack.GetAllNodesOnObject());
 
                 Find<NumericUpDown>(dialog, "spaAdressNumUpDown2").Value = 2;
@@ -116,6 +136,37 @@ namespace SPACOM.Tests
             Assert.Equal("SPCJ4D28", rack.Dso.GetPropertyValue("spacomModule2").ToString());
             Assert.Equal("Two", rack.Dso.GetPropertyValue("SPACOMNumberOfModules").ToString());
             Assert.Equal(true, rack.Dso.GetPropertyValue("ConfiguredRack"));
+        }
+
+        [WindowsFact]
+        public void ScanPageLetsOnlyAnUnmixedScanOfTheChosenModuleCountThrough()
+        {
+            ExampleProject project = NewProject();
+            List<string> shown = new List<string>();
+            using (new DialogAnswer(form => { shown.Add(form.Text); form.Close(); }))
+            {
+                // SPCD 3D53 at 1 and SACO 16D2B at 3: the first pair is of two families.
+                PCMConfigurationWizard dialog = Online(project.Rack, 1, 3);
+                string log = Log(() => Click(dialog, "scanButton"));
+
+                Assert.Contains("SACO modules and SPACOM Modules cannot co-exist in a given rack", log);
+                Assert.False(Find<Button>(dialog, "_buttonNext").Enabled);
+
+                Find<NumericUpDown>(dialog, "spaAdressNumUpDown2").Value = 2;
+                Click(dialog, "scanButton");
+                Assert.True(Find<Button>(dialog, "_buttonNext").Enabled);
+
+                // Another module count needs another scan.
+                Click(dialog, "_buttonBack");
+                Click(dialog, "_buttonBack");
+                Find<ComboBox>(dialog, "moduleCountComboBox").SelectedItem = "1";
+                Click(dialog, "_buttonNext");
+                Click(dialog, "_buttonNext");
+                Assert.True(Find<Button>(dialog, "scanButton").Visible);
+                Assert.False(Find<Button>(dialog, "_buttonNext").Enabled);
+                dialog.Close();
+            }
+            Assert.Single(shown);
         }
 
         [WindowsFact]
