@@ -13,7 +13,8 @@ namespace DRAVEVIO.FI.ConfigurationWizard
 {
     /// <summary>
     /// Lets the user pick, in order, the modules of a rack among those the package's module
-    /// mapping file names, and writes the choice into the rack's properties.
+    /// mapping file names (of one family, SACO or SPACOM), and writes the choice into the rack's
+    /// properties.
     /// </summary>
     public class COM610Configuration : Form
     {
@@ -32,7 +33,20 @@ namespace DRAVEVIO.FI.ConfigurationWizard
             Button add = new Button();
             add.Text = ">";
             add.SetBounds(195, 100, 30, 25);
-            add.Click += delegate { if (m_available.SelectedItem != null && m_chosen.Items.Count < 4) m_chosen.Items.Add(m_available.SelectedItem); };
+            add.Click += delegate
+            {
+                if (m_available.SelectedItem == null || m_chosen.Items.Count >= 4)
+                {
+                    return;
+                }
+                // As in the rack's configuration wizard, one rack holds SACO or SPACOM modules, not both.
+                if (m_chosen.Items.Count > 0 && m_chosen.Items[0].ToString().StartsWith("SACO") != m_available.SelectedItem.ToString().StartsWith("SACO"))
+                {
+                    MessageBox.Show("SACO modules and SPACOM Modules cannot co-exist in a given rack");
+                    return;
+                }
+                m_chosen.Items.Add(m_available.SelectedItem);
+            };
             Button remove = new Button();
             remove.Text = "<";
             remove.SetBounds(195, 130, 30, 25);

@@ -289,6 +289,27 @@ namespace DRAVEVIO.PCM.Framework
                 hooks.ObjectDelete(parent, nso, HookPhase.PreWork);
             }
             node.SetParent(null);
+            // A deleted object leaves every other structure it stood in, with the objects below it.
+            List<IDataStructureObject> deleted = new List<IDataStructureObject> { node.Dso };
+            foreach (PCMNavigatorStructureObject child in node.Descendants())
+            {
+                deleted.Add(child.Dso);
+            }
+            foreach (IPCMNavigatorStructure structure in m_kernel.GetStructures())
+            {
+                PCMNavigatorStructure other = structure as PCMNavigatorStructure;
+                if (other != null && other != this && other.m_root != null)
+                {
+                    foreach (PCMNavigatorStructureObject found in other.m_root.Descendants())
+                    {
+                        if (deleted.Contains(found.Dso))
+                        {
+                            found.SetParent(null);
+                        }
+                    }
+                    other.OnChanged();
+                }
+            }
             if (SelectedObject == node)
             {
                 SelectedObject = parent;

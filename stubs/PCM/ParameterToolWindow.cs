@@ -139,6 +139,19 @@ namespace PCM
                 return;
             }
             Log("Job " + status + ": " + string.Join(", ", description.Select(d => d.Name + "=" + d.Value + " (" + d.Status + ")")));
+            // As the host's parameter tool, the parameter data server keeps the values a job read or wrote.
+            IParameterDataServer server = m_module.Kernel.GetServiceTool("ParameterDataServer") as IParameterDataServer;
+            if (status == ParameterJobStatus.Done && server != null && m_function != null)
+            {
+                foreach (PCMParameterDescription done in description.Where(d => d.Value != null))
+                {
+                    IParameter parameter = server.GetParameter(m_function, done.Name);
+                    if (parameter != null)
+                    {
+                        parameter.SetValue(done.Value);
+                    }
+                }
+            }
             foreach (DataGridViewRow row in m_parameters.Rows)
             {
                 PCMParameterDescription read = description.FirstOrDefault(d => d.Name == (string)row.Cells[1].Value);
@@ -167,7 +180,15 @@ namespace PCM
                     PCMVerb sub = verb;
                     ToolStripMenuItem item = new ToolStripMenuItem(root.Text + ": " + sub.Text);
                     item.Checked = sub.Checked;
-                    item.Click += delegate { sub.PerformClick(m_function); Log(root.Text + " set to " + sub.Text); };
+                    item.Click += delegate
+                    {
+                        sub.PerformClick(m_function);
+                        root.PerformPopup(m_function);
+                        if (!item.Checked && sub.Checked)
+                        {
+                            Log(root.Text + " set to " + sub.Text);
+                        }
+                    };
                     m_verbs.Items.Add(item);
                 }
             }

@@ -62,6 +62,10 @@ namespace SPACOM.Tests
         public void GenerateConfigurationForTheGatewayPutsTheModulesInPlaceOfTheRack()
         {
             ExampleProject project = NewProject("CET_SPAZC40X");
+            // OK with nothing picked leaves the project as it is.
+            Generate(project.Rack, null);
+            Assert.Contains(project.Bay.GetAllNodesOnObject(), n => n.PCMObjectType.Name == "SPACOM Rack");
+
             Generate(project.Rack, "SPCD3D53");
 
             Assert.DoesNotContain(project.Bay.GetAllNodesOnObject(), n => n.PCMObjectType.Name == "SPACOM Rack");

@@ -1443,7 +1443,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 // For this product, the modules are recreated under the parent of the rack. The
                 // rack and its children are then deleted, and each new module imports its CID
                 // file, which is named "<caption>_<protocol>.cid".
-                if (nso.Kernel.ProductID == "CET_SPAZC40X")
+                if (selectModules.Count > 0 && nso.Kernel.ProductID == "CET_SPAZC40X")
                 {
                     Import sclinput = new Import();
                     string importFilePath = Path.Combine(nso.Kernel.PCMDataLocation, "FIConPackImportedCID");
