@@ -38,7 +38,7 @@ namespace SPACOM.Tests
         }
 
         /// <summary>The settings memory of the relay at an address, reset to its first state.</summary>
-        private static RelaySettings.Memory Relay(int address, int password)
+        internal static RelaySettings.Memory Relay(int address, int password)
         {
             RelaySettings.Memory memory = SpaBus.Relay(address).State<RelaySettings.Memory>(RelaySettings.StateKey);
             lock (memory)
@@ -51,13 +51,13 @@ namespace SPACOM.Tests
             return memory;
         }
 
-        private static IPCMParameterDispatcher Dispatcher(IPCMNavigatorStructureObject module)
+        internal static IPCMParameterDispatcher Dispatcher(IPCMNavigatorStructureObject module)
         {
             return ((IPCMParameterDispatcherBroker)module.PCMObjectType).GetParameterDispatcher();
         }
 
         /// <summary>The dispatcher's events as the tool's window takes them.</summary>
-        private sealed class Job
+        internal sealed class Job
         {
             private readonly ManualResetEvent m_ready = new ManualResetEvent(false);
 
@@ -106,12 +106,12 @@ namespace SPACOM.Tests
             });
         }
 
-        private static PCMParameterDescription[] Names(params string[] names)
+        internal static PCMParameterDescription[] Names(params string[] names)
         {
             return names.Select(n => new PCMParameterDescription(n)).ToArray();
         }
 
-        private static string[] Values(PCMParameterDescription[] description)
+        internal static string[] Values(PCMParameterDescription[] description)
         {
             return description.Select(d => d.Name + "=" + d.Value).ToArray();
         }

@@ -137,11 +137,35 @@ namespace SPACOM.Tests
             Assert.Equal(new[] { "LD1_SPCD3D53", "LD2_SPCJ4D28" }, gateway.GetAllNodesOnObject().Select(m => m.Caption).ToArray());
             Assert.Equal("SPA-ZC402", gateway.Dso.GetPropertyValue("SCLIedType"));
             Assert.Equal("127.0.0.1", gateway.Dso.GetPropertyValue("IP"));
-            Assert.Contains(rack.GetAllNodesOnObject(), f => (string)f.Dso.GetPropertyValue("FunctionID") == "SPCJ4D28_1");
             IPCMNavigatorStructureObject module = rack.GetAllNodesOnObject()[1];
+            Assert.Equal("SPCJ4D28", module.GetAllNodesOnObject().Single().Dso.GetPropertyValue("FunctionID"));
             Assert.Equal(2, module.Dso.GetPropertyValue("SPATCPDevice"));
             Assert.Equal(1, module.Dso.GetPropertyValue("PwdOpenSpaParamValue"));
             dialog.Close();
+        }
+
+        [WindowsFact]
+        public void ParameterSettingOnAGatewayModuleReadsItsRelay()
+        {
+            ExampleProject project = NewProject();
+            IPCMNavigatorStructureObject gateway;
+            PCMConfigurationWizard dialog = Online(RackBehindGateway(project, out gateway), 1, 2);
+            Click(dialog, "scanButton");
+            Click(dialog, "_buttonNext");
+            Click(dialog, "Import");
+            dialog.Close();
+            IPCMNavigatorStructureObject module = project.GatewayRack.GetAllNodesOnObject()[0];
+            ParameterTests.Relay(1, 1).Settings["1S2"] = "25";
+            DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher dispatcher = ParameterTests.Dispatcher(module);
+            ParameterTests.Job job = new ParameterTests.Job(dispatcher);
+
+            dispatcher.BeginSession(module);
+            dispatcher.StartParameterReadJob(ParameterTests.Names("1S2"), DRAVEVIO.PCM.PCMInterfaces.Communication.ParameterJobControl.Direct);
+            string[] read = ParameterTests.Values(job.Wait());
+            dispatcher.EndSession();
+
+            Assert.NotEmpty(((DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterTypeDataBroker)module.PCMObjectType).GetParameters(module.GetAllNodesOnObject().Single()));
+            Assert.Equal(new[] { "1S2=25.000" }, read);
         }
 
         [WindowsFact]
