@@ -10,6 +10,8 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Framework;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using PCM;
 using Xunit;
 
@@ -207,15 +209,15 @@ namespace SPACOM.Tests
             dialog.Close();
             IPCMNavigatorStructureObject module = project.GatewayRack.GetAllNodesOnObject()[0];
             ParameterTests.Relay(1, 1).Settings["1S2"] = "25";
-            DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher dispatcher = ParameterTests.Dispatcher(module);
+            IPCMParameterDispatcher dispatcher = ParameterTests.Dispatcher(module);
             ParameterTests.Job job = new ParameterTests.Job(dispatcher);
 
             dispatcher.BeginSession(module);
-            dispatcher.StartParameterReadJob(ParameterTests.Names("1S2"), DRAVEVIO.PCM.PCMInterfaces.Communication.ParameterJobControl.Direct);
+            dispatcher.StartParameterReadJob(ParameterTests.Names("1S2"), ParameterJobControl.Direct);
             string[] read = ParameterTests.Values(job.Wait());
             dispatcher.EndSession();
 
-            Assert.NotEmpty(((DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterTypeDataBroker)module.PCMObjectType).GetParameters(module.GetAllNodesOnObject().Single()));
+            Assert.NotEmpty(((IPCMParameterTypeDataBroker)module.PCMObjectType).GetParameters(module.GetAllNodesOnObject().Single()));
             Assert.Equal(new[] { "1S2=25.000" }, read);
         }
 
