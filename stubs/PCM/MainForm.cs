@@ -115,6 +115,12 @@ namespace PCM
             }
             m_tree.ExpandAll();
             m_tree.EndUpdate();
+            if (Selected == null)
+            {
+                // The selected node was deleted.
+                m_grid.SelectedObject = null;
+                m_status.Text = "";
+            }
         }
 
         private void AddNode(TreeNodeCollection nodes, IPCMNavigatorStructureObject nso, IPCMNavigatorStructureObject selected)
