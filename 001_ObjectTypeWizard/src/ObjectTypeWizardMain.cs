@@ -1469,6 +1469,8 @@ namespace ObjectTypeWizard
             generateButton.Text = generateButton.Name = resourceManager.GetString("generateBtnText");
             WizardPage w = (WizardPage)sender;
             w.Controls.Add(this.SPAAdressPanel);
+            // Online, the form is sized for two address rows; more rows need the taller form.
+            if (!this.m_OnlinePathSelected || this.m_OnlineNoOfModules > 2)
             {
                 // sz is the right edge of the last module picture laid out by AddControls. The
                 // form is widened so that all the pictures fit.
@@ -1550,6 +1552,7 @@ namespace ObjectTypeWizard
             generateButton.Text = generateButton.Name = resourceManager.GetString("importBtnText");
             WizardPage w = (WizardPage)sender;
             w.Controls.Add(this.SPAAdressPanel);
+            if (!this.m_OnlinePathSelected || this.m_OnlineNoOfModules > 2)
             {
                 if (w.FindForm().Size.Width < sz)
                 {
