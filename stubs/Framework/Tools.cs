@@ -92,7 +92,14 @@ namespace DRAVEVIO.PCM.Framework
                 List<IPCMNavigatorStructureObject> holders = new List<IPCMNavigatorStructureObject>();
                 foreach (XmlAttribute device in doc.SelectNodes("//scl:LDevice[scl:LN/scl:Private[@type='DRAVEVIO_CommonSA_FunctionInstanceRef']='" + ((XmlElement)fbRef.ParentNode).GetAttribute("id") + "']/@inst", ns))
                 {
-                    holders.AddRange(nso.GetAllNodesOnObject().Where(m => communication.GetObject(m.Dso) != null && communication.GetObject(m.Dso).Caption == device.Value));
+                    foreach (IPCMNavigatorStructureObject module in nso.GetAllNodesOnObject())
+                    {
+                        IPCMNavigatorStructureObject communicationNode = communication.GetObject(module.Dso);
+                        if (communicationNode != null && communicationNode.Caption == device.Value)
+                        {
+                            holders.Add(module);
+                        }
+                    }
                 }
                 foreach (IPCMNavigatorStructureObject holder in holders.Count > 0 ? holders : new List<IPCMNavigatorStructureObject> { nso })
                 {

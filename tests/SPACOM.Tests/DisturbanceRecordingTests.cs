@@ -214,19 +214,9 @@ namespace SPACOM.Tests
             bool raised = false;
             dispatcher.onUploadIEDRecording += (nso, id) => raised = true;
             string folder = NewFolder();
-            StringWriter log = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(log));
-            try
-            {
-                Returns(() => dispatcher.UploadIEDRecordings(module, folder));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            string log = HostLog.During(() => Returns(() => dispatcher.UploadIEDRecordings(module, folder)));
 
-            Assert.Contains("Failed to upload the Disturbance", log.ToString());
+            Assert.Contains("Failed to upload the Disturbance", log);
             Assert.Empty(Directory.GetFiles(folder));
             Assert.False(raised);
         }

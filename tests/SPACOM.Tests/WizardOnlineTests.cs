@@ -79,23 +79,6 @@ namespace SPACOM.Tests
             return dialog;
         }
 
-        /// <summary>Runs the action and returns what the host's log printed meanwhile.</summary>
-        private static string Log(System.Action action)
-        {
-            TextWriter console = System.Console.Out;
-            StringWriter log = new StringWriter();
-            System.Console.SetOut(log);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                System.Console.SetOut(console);
-            }
-            return log.ToString();
-        }
-
         private static string[] ModuleNames(IPCMNavigatorStructureObject rack)
         {
             return rack.GetAllNodesOnObject().Where(m => m.PCMObjectType.Name == "SPACOM_module").Select(m => (string)m.Dso.GetPropertyValue("Module-Name")).ToArray();
@@ -111,7 +94,7 @@ namespace SPACOM.Tests
             {
                 PCMConfigurationWizard dialog = Online(rack, 1, 4);
                 Stopwatch watch = Stopwatch.StartNew();
-                string log = Log(() => Click(dialog, "scanButton"));
+                string log = HostLog.During(() => Click(dialog, "scanButton"));
 
                 Assert.Single(shown);
                 Assert.Contains("Communication with the module failed.", log);
@@ -149,7 +132,7 @@ namespace SPACOM.Tests
             {
                 // SPCD 3D53 at 1 and SACO 16D2B at 3: the first pair is of two families.
                 PCMConfigurationWizard dialog = Online(project.Rack, 1, 3);
-                string log = Log(() => Click(dialog, "scanButton"));
+                string log = HostLog.During(() => Click(dialog, "scanButton"));
 
                 Assert.Contains("SACO modules and SPACOM Modules cannot co-exist in a given rack", log);
                 Assert.False(Find<Button>(dialog, "_buttonNext").Enabled);
