@@ -166,6 +166,7 @@ namespace ObjectTypeWizard
             this.modulesSelectionPage.Enter += new EventHandler(this.ModuleSelectionPage_Enter);
             this.generatePage.Enter += new EventHandler(this.generatePage_Enter);
             this.SPAAdress.Enter += new EventHandler(this.SPAAdress_Enter);
+            this.SPAAdress.Leave += new EventHandler(this.SPAAdress_Leave);
             this.IEC61850Adress.Enter += new EventHandler(this.IEC61850Adress_Enter);
             this.onlineOffline.Enter += new EventHandler(this.OnlineOffline_Enter);
             this.finishPage.Enter += new EventHandler(this.finishPage_Enter);
@@ -1534,6 +1535,7 @@ namespace ObjectTypeWizard
                 {
                     if (this.m_OnlinePathSelected)
                     {
+                        this.m_Scanned = false;
                         foreach (WizardPage wp in wizardControl.WizardPages)
                         {
                             // Online: a changed address rebuilds the scan page controls, which
@@ -3708,7 +3710,7 @@ namespace ObjectTypeWizard
                     {
                         // Addresses come out in control order, which is the order AddControls
                         // added the boxes.
-                        addresses.Add(((NumericUpDown)c).Value);
+                        addresses.Add(ShownValue((NumericUpDown)c));
                     }
                 }
             }
@@ -3718,10 +3720,22 @@ namespace ObjectTypeWizard
                 {
                     if (c.GetType().Equals(typeof(NumericUpDown)))
                     {
-                        addresses.Add(((NumericUpDown)c).Value);
+                        addresses.Add(ShownValue((NumericUpDown)c));
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The number the box shows, within the box's limits. Under Mono the box's Value can
+        /// miss a single-keystroke edit made after the text was validated.
+        /// </summary>
+        private static decimal ShownValue(NumericUpDown box)
+        {
+            decimal shown;
+            if (!decimal.TryParse(box.Text, out shown))
+                return box.Value;
+            return Math.Max(box.Minimum, Math.Min(box.Maximum, shown));
         }
 
         private string GetTcpAddress()

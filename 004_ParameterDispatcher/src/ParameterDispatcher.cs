@@ -219,6 +219,10 @@ namespace ParameterDispatcher
                             else
                             {
                                 password = GetIEDPassword(iedNavigatorStructureObject, m_newSession);
+                                if (password.Equals(""))
+                                {
+                                    throw new NotImplementedException("Starting of Parameter write session has been cancelled");
+                                }
                                 parameterData[0] = new PCMParameterDescription(parameter, password);
                                 communicationWrapper.StartParameterWriteJob(parameterData, ParameterJobControl.Direct);
                             }

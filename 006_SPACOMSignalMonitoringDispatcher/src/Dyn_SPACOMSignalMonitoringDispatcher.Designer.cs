@@ -61,8 +61,7 @@ namespace SPACOMSignalMonitoringDispatcher {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Module at {0} is set to {1}&#xD;
-        ///.
+        ///   Looks up a localized string similar to Default.
         /// </summary>
         internal static string defaul {
             get {
@@ -134,8 +133,8 @@ namespace SPACOMSignalMonitoringDispatcher {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You have entered a periodicity value greater than the maximum permissible value&#xD;
-        ///Please specify a value only between{0} and {1} seconds
+        ///   Looks up a localized string similar to You have entered a periodicity value outside the permissible range&#xD;
+        ///Please specify a value only between {0} and {1} seconds
         ///.
         /// </summary>
         internal static string refRateFast {

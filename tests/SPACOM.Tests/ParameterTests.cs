@@ -166,6 +166,14 @@ namespace SPACOM.Tests
             Job job = new Job(dispatcher);
             PCMParameterDescription[] written;
 
+            // Cancel in the session's first password dialog ends the session.
+            dispatcher.BeginSession(module);
+            using (new DialogAnswer(form => form.DialogResult = DialogResult.Cancel))
+            {
+                Exception cancelled = Assert.ThrowsAny<Exception>(() => dispatcher.StartParameterWriteJob(new[] { new PCMParameterDescription("1S1", "7") }, ParameterJobControl.Direct));
+                Assert.Equal("Starting of Parameter write session has been cancelled", cancelled.Message);
+            }
+
             List<string> dialogs = new List<string>();
             using (User("123", dialogs))
             {

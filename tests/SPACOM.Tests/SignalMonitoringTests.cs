@@ -275,7 +275,7 @@ namespace SPACOM.Tests
             double tooSlow = 20000;
             Assert.False(m_window.Run(() => dispatcher.SetRefreshingRate(ref tooSlow)));
             Assert.Single(seen.Reports);
-            Assert.Contains("between0.5 and 10 seconds", seen.Reports[0]);
+            Assert.Contains("between 0.5 and 10 seconds", seen.Reports[0]);
 
             double rate = 500;
             Assert.True(m_window.Run(() => dispatcher.SetRefreshingRate(ref rate)));

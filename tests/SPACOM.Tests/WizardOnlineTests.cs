@@ -149,6 +149,14 @@ namespace SPACOM.Tests
                 Click(dialog, "_buttonNext");
                 Assert.True(Find<Button>(dialog, "scanButton").Visible);
                 Assert.False(Find<Button>(dialog, "_buttonNext").Enabled);
+
+                // So does an address changed after a good scan, and the module takes it.
+                Click(dialog, "scanButton");
+                Click(dialog, "_buttonBack");
+                Find<NumericUpDown>(dialog, "spaAdressNumUpDown1").Value = 2;
+                Click(dialog, "_buttonNext");
+                Assert.False(Find<Button>(dialog, "_buttonNext").Enabled);
+                Assert.Equal(2, project.Rack.GetAllNodesOnObject()[0].Dso.GetPropertyValue("StationAddress"));
                 dialog.Close();
             }
             Assert.Single(shown);
