@@ -1029,9 +1029,9 @@ namespace ObjectTypeWizard
         //Handling cancel click, deleting the created objects if are not same.
         private void wizardControl_CancelClick(object sender, EventArgs e)
         {
-            // Nothing was created and the module set is unchanged, so only the addresses that
-            // SPAAdress_Leave may have written are rolled back.
-            if (!this.m_ModulesCreated && CompareLists())
+            // Nothing was created, so only the addresses that SPAAdress_Leave may have written
+            // are rolled back, even when the module pick has changed since.
+            if (!this.m_ModulesCreated)
             {
                 int iCounter = 0;
                 //revert back to the old adress information

@@ -212,6 +212,10 @@ namespace SPACOM.Tests
                 NumericUpDown address = Find<NumericUpDown>(dialog, "spaAdressNumUpDown1");
                 Assert.Equal(12, address.Value);
                 address.Value = 13;
+                Press(dialog, "_buttonNext");
+                Press(dialog, "_buttonBack");
+                Press(dialog, "_buttonBack");
+                Find<ComboBox>(dialog, "ModuleComboBox1").SelectedItem = "";
                 Press(dialog, "_buttonCancel");
             });
 
