@@ -525,9 +525,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					// for this function and revision, so the menu still shows captions.
 					if (!(File.Exists(Path.Combine(resourceFileDir, dir))))
 					{
-						resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), GetStandard());
+						resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), GetStandard());
 						if (!(File.Exists(Path.Combine(resourceFileDir, dir))))
-							resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), "IEC");
+							resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), "IEC");
 					}
 				}
 				if (valid == true && File.Exists(paramFile) && File.Exists(Path.Combine(resourceFileDir, dir)))
@@ -619,9 +619,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + GetLanguage()), GetStandard());
 					if (!(File.Exists(Path.Combine(resourceFileDir, dir))))
 					{
-						resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), GetStandard());
+						resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), GetStandard());
 						if (!(File.Exists(Path.Combine(resourceFileDir, dir))))
-							resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), "IEC");
+							resourceFileDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), "IEC");
 					}
 				}
 
@@ -834,9 +834,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + GetLanguage()), GetStandard());
 					if (!(File.Exists(Path.Combine(resourceFileDirectory, dir))))
 					{
-						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), GetStandard());
+						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), GetStandard());
 						if (!(File.Exists(Path.Combine(resourceFileDirectory, dir))))
-							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), "IEC");
+							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), "IEC");
 					}
 				}
 
@@ -921,9 +921,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + GetLanguage()), GetStandard());
 					if (!(File.Exists(Path.Combine(resourceFileDirectory, resourceDirName))))
 					{
-						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), GetStandard());
+						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), GetStandard());
 						if (!(File.Exists(Path.Combine(resourceFileDirectory, resourceDirName))))
-							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), "IEC");
+							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), "IEC");
 					}
 				}
 
@@ -1007,9 +1007,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + GetLanguage()), GetStandard());
 					if (!(File.Exists(Path.Combine(resourceFileDirectory, dir))))
 					{
-						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), GetStandard());
+						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), GetStandard());
 						if (!(File.Exists(Path.Combine(resourceFileDirectory, dir))))
-							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), "IEC");
+							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), "IEC");
 					}
 				}
 
@@ -1096,9 +1096,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + GetLanguage()), GetStandard());
 					if (!(File.Exists(Path.Combine(resourceFileDirectory, dir))))
 					{
-						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), GetStandard());
+						resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), GetStandard());
 						if (!(File.Exists(Path.Combine(resourceFileDirectory, dir))))
-							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support" + Path.DirectorySeparatorChar + "EN"), "IEC");
+							resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), PATH_LANG_FILES + "EN"), "IEC");
 					}
 				}
 
