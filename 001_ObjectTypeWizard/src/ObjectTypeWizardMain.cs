@@ -1055,7 +1055,7 @@ namespace ObjectTypeWizard
                     iCounter++;
                 }
             }
-            else if (this.m_ModulesCreated)
+            else
             {
                 DeleteCreatedNodes();
                 if (this.nso.Dso.HasProperty("ConfiguredRack"))
