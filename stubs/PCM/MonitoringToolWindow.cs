@@ -52,7 +52,6 @@ namespace PCM
             FormClosing += delegate { Close(m_dispatcher); };
         }
 
-
         /// <summary>Gets the dispatcher on this window's thread, reads the pages and the bounds.</summary>
         private void Open()
         {
@@ -129,6 +128,5 @@ namespace PCM
             }
             m_state.Text = "Device " + state;
         }
-
     }
 }

@@ -64,7 +64,6 @@ namespace PCM
             }
         }
 
-
         /// <summary>Shows the function's parameters and menu, from the module's broker.</summary>
         private void ShowFunction(IPCMNavigatorStructureObject function)
         {
@@ -194,6 +193,5 @@ namespace PCM
             }
             m_verbs.Show(anchor, new Point(0, anchor.Height));
         }
-
     }
 }
