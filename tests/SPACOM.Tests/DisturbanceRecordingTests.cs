@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
-using PCM;
 using Xunit;
 
 namespace SPACOM.Tests
@@ -29,7 +28,7 @@ namespace SPACOM.Tests
         /// <summary>A module of a new example project at a SPA address.</summary>
         private static IPCMNavigatorStructureObject Module(int address, string moduleName)
         {
-            return ProjectModules.Module(new ExampleProject("PCM600", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())), address, moduleName);
+            return ProjectModules.Module(address, moduleName);
         }
 
         /// <summary>The dispatcher the module's object type hands out for the selected module.</summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,7 +11,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using ParameterDispatcher;
-using PCM;
 using PST;
 using Xunit;
 
@@ -32,7 +30,7 @@ namespace SPACOM.Tests
         /// </summary>
         private static IPCMNavigatorStructureObject Module(string name, int address, out IPCMNavigatorStructureObject function)
         {
-            IPCMNavigatorStructureObject module = ProjectModules.Module(new ExampleProject("PCM600", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())), address, name);
+            IPCMNavigatorStructureObject module = ProjectModules.Module(address, name);
             function = module.GetAllNodesOnObject().Single();
             return module;
         }

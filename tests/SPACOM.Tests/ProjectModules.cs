@@ -1,3 +1,4 @@
+using System.IO;
 using DRAVEVIO.FI.ConfigurationWizard;
 using DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx;
 using DRAVEVIO.PCM.PCMInterfaces;
@@ -11,12 +12,13 @@ namespace SPACOM.Tests
     public static class ProjectModules
     {
         /// <summary>
-        /// Inserts a module under the project's rack as the COM path does, puts it on the SPA
-        /// subnetwork at the address, imports its pre-configuration (CID and function node) and
-        /// selects it in the node type view.
+        /// Inserts a module under the rack of a new example project as the COM path does, puts it
+        /// on the SPA subnetwork at the address, imports its pre-configuration (CID and function
+        /// node) and selects it in the node type view.
         /// </summary>
-        public static IPCMNavigatorStructureObject Module(ExampleProject project, int address, string moduleName)
+        public static IPCMNavigatorStructureObject Module(int address, string moduleName)
         {
+            ExampleProject project = new ExampleProject("PCM600", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
             IPCMNavigatorStructureObject module = new COMGenerateImport(project.Rack).insertSPACOMModule(project.Rack, moduleName, 1);
             project.Communication.InsertObject(module, project.Subnetwork);
             module.Dso.SetPropertyValue("StationAddress", address);

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
-using PCM;
 using Xunit;
 
 namespace SPACOM.Tests
@@ -164,7 +162,7 @@ namespace SPACOM.Tests
         /// <summary>A module of a new example project at an SPA address.</summary>
         private static IPCMNavigatorStructureObject ModuleNode(string moduleName, int address)
         {
-            return ProjectModules.Module(new ExampleProject("PCM600", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())), address, moduleName);
+            return ProjectModules.Module(address, moduleName);
         }
 
         /// <summary>The dispatcher the module's object type hands out, made on the window's thread.</summary>
