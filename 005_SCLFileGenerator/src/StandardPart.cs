@@ -940,8 +940,11 @@ namespace SCLFileGenerator
                                 }
                             }
                         }
-                        else
+                        else if (aSourceSCL.SelectSingleNode(String.Format(String.Join("", saXPathElements, 0, 15), i).TrimEnd('/'), 
+                                                             m_SourceNamespaceManager) == null)
                         {
+                            // Only when the source has no DataSet[i] are there no more data sets to
+                            // search; a data set without this LN's FCDAs is passed over.
                             break;
                         }
 

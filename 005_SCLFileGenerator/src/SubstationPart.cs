@@ -114,11 +114,11 @@ namespace SCLFileGenerator
 					sFirstOne = eIED.GetAttribute("name");
 
 					//Search for LDevice-element
-					sIDs = "//" + m_sTargetNSPrefix + "LDevice";
+					sIDs = ".//" + m_sTargetNSPrefix + "LDevice";
 
-					// "//" selects LDevices anywhere in the document, not only under this IED.
-					// With several IEDs, each LDevice is processed once per IED.
-					XmlNodeList nLDevices = aTargetSCL.SelectNodes(sIDs, m_TargetNamespaceManager);
+					// ".//" selects only the LDevices under this IED, so each LDevice is
+					// processed once, with its own IED's name.
+					XmlNodeList nLDevices = eIED.SelectNodes(sIDs, m_TargetNamespaceManager);
 					foreach (XmlElement eLDevice in nLDevices)
 					{
 						sSecondOne = eLDevice.GetAttribute("inst");

@@ -23,13 +23,14 @@ namespace SPACOM.Tests
             return folder.Substring(0, folder.IndexOf("PCMFrame"));
         }
 
-        private static XmlDocument CreateCid(string module, string iedType)
+        private static XmlDocument CreateCid(string module, string iedType, params string[] templates)
         {
             string commPath = Path.Combine(Path.Combine(PackageRoot(), "Communication"), "Spa");
             string[] paramFiles = Directory.GetFiles(Path.Combine(PackageRoot(), "Parameters"), module + "*.xml");
-            string[] files = new string[paramFiles.Length + 1];
+            string[] files = new string[paramFiles.Length + 1 + templates.Length];
             files[0] = Path.Combine(commPath, module + ".xml");
             paramFiles.CopyTo(files, 1);
+            templates.CopyTo(files, paramFiles.Length + 1);
 
             XmlDocument cid = new SCLFileGenerator.SCLFileGenerator().CreateSCLFile(
                 files, new string[0], "HeaderID", module, iedType, "", commPath,
@@ -88,6 +89,51 @@ namespace SPACOM.Tests
             AssertOrder(cid.SelectSingleNode("/s:SCL", ns), "Header", "Substation", "IED", "DataTypeTemplates");
             AssertOrder(cid.SelectSingleNode("/s:SCL/s:IED", ns), "Private", "Services", "AccessPoint");
             AssertOrder(cid.SelectSingleNode("/s:SCL/s:DataTypeTemplates", ns), "LNodeType", "DOType", "DAType", "EnumType");
+        }
+
+        /// <summary>
+        /// A second function template's LN takes its data set and report control along, also when
+        /// an earlier data set of that template holds none of the LN's FCDAs.
+        /// </summary>
+        [Fact]
+        public void MergedTemplateBringsLaterDataSet()
+        {
+            string template = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(template, "<SCL xmlns='" + SclNs + "'><Header id='MOD2-A'/><IED name='T'><AccessPoint name='S1'><Server>"
+                + "<LDevice inst='LD0'><LN0 lnClass='LLN0' inst='' lnType='T_LLN0'>"
+                + "<DataSet name='dsA'><FCDA ldInst='LD0' prefix='' lnClass='PTOC' lnInst='1' doName='Op' fc='ST'/></DataSet>"
+                + "<DataSet name='dsB'><FCDA ldInst='LD0' prefix='' lnClass='PTOV' lnInst='1' doName='Op' fc='ST'/></DataSet>"
+                + "<ReportControl name='rcB' datSet='dsB'/></LN0><LN prefix='' lnClass='PTOV' inst='1' lnType='T_PTOV'/>"
+                + "</LDevice></Server></AccessPoint></IED></SCL>");
+            XmlDocument cid = CreateCid("SPCD3D53", "spacom300", template);
+            File.Delete(template);
+            XmlNamespaceManager ns = Ns(cid);
+            const string ln0 = "/s:SCL/s:IED/s:AccessPoint/s:Server/s:LDevice/s:LN0";
+
+            Assert.NotNull(cid.SelectSingleNode(ln0 + "/s:DataSet[@name='dsB']/s:FCDA[@lnClass='PTOV']", ns));
+            Assert.NotNull(cid.SelectSingleNode(ln0 + "/s:ReportControl[@name='rcB']", ns));
+        }
+
+        /// <summary>
+        /// The Bay gets one LNode per LN of each IED, named for the IED that holds it.
+        /// </summary>
+        [Fact]
+        public void SubstationNamesEachLNodeForItsIed()
+        {
+            XmlDocument scl = new XmlDocument();
+            scl.LoadXml("<SCL xmlns='" + SclNs + "'>" + Ied("A", "LD1") + Ied("B", "LD2") + "</SCL>");
+            new SCLFileGenerator.SubstationPart().AddSubstationPart(ref scl, 0);
+
+            string lnodes = "";
+            foreach (XmlElement lnode in scl.SelectNodes("//s:Bay/s:LNode", Ns(scl)))
+                lnodes += lnode.GetAttribute("iedName") + "/" + lnode.GetAttribute("ldInst") + " ";
+            Assert.Equal("A/LD1 B/LD2 ", lnodes);
+        }
+
+        private static string Ied(string name, string ldInst)
+        {
+            return "<IED name='" + name + "'><AccessPoint name='S1'><Server><LDevice inst='" + ldInst + "'>"
+                + "<LN0 lnClass='LLN0' inst='' lnType='T'/></LDevice></Server></AccessPoint></IED>";
         }
 
         private static void AssertOrder(XmlNode parent, params string[] order)
