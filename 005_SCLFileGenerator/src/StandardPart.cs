@@ -1641,8 +1641,8 @@ namespace SCLFileGenerator
                         elLNDOI.InnerText = sIEDType + "_" + sStationType;
                     }
                 }
+                bReturn = true;
             }
-            // This always returns false, even after text has been set.
             return bReturn;
         }
 
@@ -1842,9 +1842,9 @@ namespace SCLFileGenerator
                 {
                     sResultString = elPhysicalName.Value;
                     
-                    // Every occurrence of "IED" in the sAddr is replaced with "NA". Only the first
-                    // matching LPHD PhyNam is changed, and sIEDType is not used.
-                    sResultString = sResultString.Replace(REPLACE_IED,"NA");
+                    // Every occurrence of "IED" in the sAddr is replaced with sIEDType. Only the
+                    // first matching LPHD PhyNam is changed.
+                    sResultString = sResultString.Replace(REPLACE_IED,sIEDType);
 
                     elPhysicalName.Value = sResultString;
 
