@@ -64,15 +64,8 @@ namespace DRAVEVIO.PCM.DRCON
                         state.CommunicationWrapper.EndSession();
                         PCMToolException exp = new PCMToolException("Failed to upload the Disturbance: CommunicationInterrupted");
                     }
-                    else
-                    {
-                        // This always holds here, because the branch above takes every status
-                        // other than Completed.
-                        if (status == DRJobStatus.Completed)
-                        {
-                            state.CommunicationWrapper.EndSession();
-                        }
-                    }
+                    // A Completed report leaves the session open: JobReadyEventHandler continues
+                    // the chain on it and ends it when the relay reports no recordings.
                     uploadEvent.Set();
                 }
 
@@ -163,17 +156,20 @@ namespace DRAVEVIO.PCM.DRCON
                         // upload starts with the same save path.
                         if (noOfRecording > 0)
                         {
-                            onUploadIEDRecording(state.NavigatorStructureObject, activeDRDispatcher.ActiveRecordID);
+                            if (onUploadIEDRecording != null)
+                                onUploadIEDRecording(state.NavigatorStructureObject, activeDRDispatcher.ActiveRecordID);
                             activeDRDispatcher.UploadIEDRecordings(state, SavePath);
                         }
                         else
                         {
                             state.CommunicationWrapper.EndSession();
                             endSessionCalled = true;
-                            onUploadIEDRecording(state.NavigatorStructureObject, activeDRDispatcher.ActiveRecordID);
+                            if (onUploadIEDRecording != null)
+                                onUploadIEDRecording(state.NavigatorStructureObject, activeDRDispatcher.ActiveRecordID);
                             // The second call, with a null record id, tells the listener that no
                             // more recordings follow.
-                            onUploadIEDRecording(state.NavigatorStructureObject, null);
+                            if (onUploadIEDRecording != null)
+                                onUploadIEDRecording(state.NavigatorStructureObject, null);
                         }
                     }
                 }
@@ -508,11 +504,6 @@ namespace DRAVEVIO.PCM.DRCON
 
                     state.CommunicationWrapper.BeginSession(nsoSelectedObject, "127.0.0.1", "DRCommDispatcher", userName);
                     dtAvailableRec = activeDRDispatcher.GetAvailableRecordingsData(state);
-
-
-                    // The listing is synchronous, so the session is ended here once the table has
-                    // been read.
-                    state.CommunicationWrapper.EndSession();
                 }
                 catch (NullReferenceException)
                 {
@@ -528,7 +519,9 @@ namespace DRAVEVIO.PCM.DRCON
                 }
                 finally
                 {
-
+                    // The listing is synchronous, so the session is ended here once the table has
+                    // been read or the read has failed.
+                    EndCommunicationSession();
                 }
             }
 
@@ -574,9 +567,8 @@ namespace DRAVEVIO.PCM.DRCON
                 }
                 finally
                 {
-                    // The session is ended when this call returns, even though the trigger job may
-                    // still be reporting status.
-                    EndCommunicationSession();
+                    // The session stays open while the trigger job may still report status;
+                    // JobStatusHandler ends it, or else setupCommunication on the next request.
                 }
             }
         }
@@ -642,12 +634,10 @@ namespace DRAVEVIO.PCM.DRCON
                 activeDRDispatcher.RecordingName = "";
                 // A null or empty path leaves both the path and the name empty. An existing
                 // directory is used as the path with no file name. Any other path is split into
-                // its directory and file name. File.GetAttributes throws if the path does not
-                // exist.
+                // its directory and file name.
                 if (strSavePath != null && strSavePath.Equals("") == false)
                 {
-                    FileAttributes fileAttr = File.GetAttributes(strSavePath);
-                    if ((fileAttr & FileAttributes.Directory) == FileAttributes.Directory)
+                    if (Directory.Exists(strSavePath))
                     {
                         activeDRDispatcher.RecordingPath = strSavePath;
                         activeDRDispatcher.RecordingName = "";
@@ -694,7 +684,7 @@ namespace DRAVEVIO.PCM.DRCON
                 }
                 catch (NullReferenceException)
                 {
-                    PCMToolException exp = new PCMToolException("Communication interupted", Category.Debug);
+                    throw new PCMToolException("Communication interupted", Category.Debug);
                 }
                 catch (PCMToolException e)
                 {
@@ -719,8 +709,7 @@ namespace DRAVEVIO.PCM.DRCON
                 activeDRDispatcher.RecordingName = "";
                 if (strSavePath != null && strSavePath.Equals("") == false)
                 {
-                    FileAttributes fileAttr = File.GetAttributes(strSavePath);
-                    if ((fileAttr & FileAttributes.Directory) == FileAttributes.Directory)
+                    if (Directory.Exists(strSavePath))
                     {
                         activeDRDispatcher.RecordingPath = strSavePath;
                         activeDRDispatcher.RecordingName = "";
@@ -761,7 +750,7 @@ namespace DRAVEVIO.PCM.DRCON
                 }
                 catch (NullReferenceException)
                 {
-                    PCMToolException exp = new PCMToolException("Communication interupted", Category.Debug);
+                    throw new PCMToolException("Communication interupted", Category.Debug);
                 }
                 catch (PCMToolException e)
                 {
@@ -811,7 +800,7 @@ namespace DRAVEVIO.PCM.DRCON
                 }
                 catch (NullReferenceException)
                 {
-                    PCMToolException exp = new PCMToolException("Communication interupted", Category.Debug);
+                    throw new PCMToolException("Communication interupted", Category.Debug);
                 }
                 catch (PCMToolException e)
                 {
@@ -853,7 +842,7 @@ namespace DRAVEVIO.PCM.DRCON
                 }
                 catch (NullReferenceException)
                 {
-                    PCMToolException exp = new PCMToolException("Communication interupted", Category.Debug);
+                    throw new PCMToolException("Communication interupted", Category.Debug);
                 }
                 catch (PCMToolException e)
                 {

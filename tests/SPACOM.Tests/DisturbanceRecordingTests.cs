@@ -219,5 +219,18 @@ namespace SPACOM.Tests
             Assert.Empty(Directory.GetFiles(folder));
             Assert.False(raised);
         }
+
+        [WindowsFact]
+        public void UploadToANewFileNameWritesThatPair()
+        {
+            IPCMNavigatorStructureObject module = Module(1, "SPCD3D53");
+            DisturbanceRecorder.Trigger(SpaBus.Relay(1));
+            IPCMDRDispatcher dispatcher = Connect(module);
+            string folder = NewFolder();
+
+            Returns(() => dispatcher.UploadIEDRecordings(module, Path.Combine(folder, "fault1")));
+
+            Assert.Equal(new string[] { "fault1.cfg", "fault1.dat" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
+        }
     }
 }
