@@ -74,6 +74,30 @@ namespace SPACOM.Tests
         }
 
         [WindowsFact]
+        public void ModuleWhoseCidCannotBeBuiltIsNotImported()
+        {
+            ExampleProject project = NewProject("COM600");
+            Generate(project.Rack, "SPCD3D53");
+            IPCMNavigatorStructureObject module = Assert.Single(project.Rack.GetAllNodesOnObject());
+            // A package folder whose communication template of the module is empty.
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(folder, "Parameters"));
+            Directory.CreateDirectory(Path.Combine(folder, "Communication", "Spa"));
+            File.WriteAllText(Path.Combine(folder, "Communication", "Spa", "SPCD3D53.xml"), "");
+            module.Dso.SetPropertyValue("FolderPath", folder);
+            DRAVEVIO.PCM.Framework.SCLImportTool sclImport = (DRAVEVIO.PCM.Framework.SCLImportTool)project.Kernel.GetToolDescriptorInstance("SCLImport");
+            sclImport.Imported.Clear();
+
+            using (new DialogAnswer(form => form.Close()))
+            {
+                new DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx.Import().ImportPreConfiguration(module, 0);
+            }
+
+            // The CID of the earlier generation is not imported again.
+            Assert.Empty(sclImport.Imported);
+        }
+
+        [WindowsFact]
         public void ImportHandsThePickedCidToTheSclImport()
         {
             ExampleProject project = NewProject("COM600");

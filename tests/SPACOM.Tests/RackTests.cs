@@ -65,6 +65,16 @@ namespace SPACOM.Tests
         }
 
         [Fact]
+        public void ModuleToolsNameTheModuleFromAFunctionIdWithoutUnderscore()
+        {
+            IPCMNavigatorStructureObject module = ProjectModules.Module(1, "SPCD3D53");
+            // The rack has no Module-Name: the name comes from its module's function "SPCD3D53".
+            module.Kernel.Navigator.ActiveStructure.SelectedObject = module.GetParent();
+
+            Assert.Equal(new[] { "PST", "DRHToolPCM600", "Signal Monitoring" }, module.PCMObjectType.ObjectTools);
+        }
+
+        [Fact]
         public void DocumentVerbsOfferTheGuideAndOnceConfiguredTheManual()
         {
             IPCMNavigatorStructureObject rack = NewRack();

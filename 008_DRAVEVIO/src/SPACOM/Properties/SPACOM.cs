@@ -457,6 +457,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx
                                         resourceManager.GetString("import"),
                                         MessageBoxButtons.OK,
                                         MessageBoxIcon.Error);
+                    return;
                 }
 
                 // Saving the ied configuration file

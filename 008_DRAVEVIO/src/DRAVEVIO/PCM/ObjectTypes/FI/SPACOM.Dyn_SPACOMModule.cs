@@ -692,9 +692,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 {
                                     functionName = childNso.Dso.GetPropertyValue("FunctionID").ToString();
                                     // Example: FunctionID "SPCD2D55_1" gives "SPCD2D55". A
-                                    // FunctionID with no underscore makes IndexOf return -1 and
-                                    // Substring throw.
-                                    dsname = functionName.Substring(0, functionName.IndexOf("_"));
+                                    // FunctionID with no underscore is taken whole.
+                                    dsname = functionName.Split('_')[0];
                                     breakLoop = true;
                                     break;
                                 }
