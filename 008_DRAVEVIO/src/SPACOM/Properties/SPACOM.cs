@@ -201,6 +201,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx
                     resourceManager.GetString("import"),
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Error);
+                return;
             }
             protocol_type_name = GetProtocol(nso);
             //  Get the folder where the protocol structure should exist.
@@ -544,6 +545,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx
             if (sclImport == null)
             {
                 MessageBox.Show("Cannot find the SCLImport tool");
+                return;
             }
             try
             {
@@ -603,7 +605,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx
                     mySCLHandler = navObj.Kernel.GetToolDescriptorInstance("SCLHandler");
                     if (mySCLHandler == null)
                     {
-                        MessageBox.Show("OperationWasCanceled");
+                        MessageBox.Show(resourceManager.GetString("operationWasCanceled"));
                     }
 
                     try
@@ -616,7 +618,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx
                     }
                     catch (Exception)
                     {
-                        MessageBox.Show("operationWasCanceled");
+                        MessageBox.Show(resourceManager.GetString("operationWasCanceled"));
                         return;
                     }
 
@@ -722,7 +724,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.SPACOMxx
         public bool ImportFile(IPCMNavigatorStructureObject nso)
         {
             System.Windows.Forms.OpenFileDialog dlgOpen = new System.Windows.Forms.OpenFileDialog();
-            dlgOpen.DefaultExt = "icd";
+            dlgOpen.DefaultExt = "cid";
             dlgOpen.FilterIndex = 0;
             dlgOpen.Filter = "IED Configuration files (*.cid)|*.cid";
             dlgOpen.InitialDirectory = @"D:\";

@@ -551,18 +551,24 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					// Collects only elements named "commonSA:Parameter". ReadInnerXml moves the
 					// reader past the element, so a nested Parameter element is never visited
 					// separately.
-					while (reader.Read())
+					try
 					{
-						if (reader.Prefix.Equals("commonSA") && (reader.LocalName.Equals("Parameter")) && reader.NodeType != XmlNodeType.EndElement)
+						while (reader.Read())
 						{
-							// The "cases" attribute and the element's inner XML are handed to
-							// ParameterData together with the resource manager, which is used
-							// there to translate texts.
-							paramArrayList.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), rm));
+							if (reader.Prefix.Equals("commonSA") && (reader.LocalName.Equals("Parameter")) && reader.NodeType != XmlNodeType.EndElement)
+							{
+								// The "cases" attribute and the element's inner XML are handed to
+								// ParameterData together with the resource manager, which is used
+								// there to translate texts.
+								paramArrayList.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), rm));
+							}
 						}
 					}
+					finally
+					{
+						reader.Close();
+					}
 					rm = null;
-					reader.Close();
 					return (IParameterTypeData[])paramArrayList.ToArray(typeof(IParameterTypeData));
 				}
 				else
@@ -578,7 +584,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// <summary>
 		/// Builds the parameter menu tree for a Module node from the same description and resource
 		/// files as GetParameters, with the same language fallback. Returns null for any other node
-		/// type.
+		/// type or when either file is missing.
 		/// </summary>
 		public IParameterMenu GetMenu(IPCMNavigatorStructureObject nso)
 		{
@@ -642,9 +648,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				else
 				{
 					PCMToolException ex = new PCMToolException(resourceManager.GetString("invalidPath"));
+					return null;
 				}
-				// This point is also reached after the missing-file branch, and then the menu is
-				// built from an empty XmlDocument with a null resource manager.
 				PST.MenuBuilder mb = new PST.MenuBuilder();
 				IParameterMenu menu = mb.GetMenu(xml, rm);
 
@@ -939,15 +944,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 						PCMToolException ex = new PCMToolException(resourceManager.GetString("invalidPath") + e.Message);
 					}
 					ArrayList paramArrayList = new ArrayList();
-					while (reader.Read())
+					try
 					{
-						if (reader.Prefix.Equals("commonSA") && (reader.LocalName.Equals("Parameter")) && reader.NodeType != XmlNodeType.EndElement)
+						while (reader.Read())
 						{
-							paramArrayList.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), rm, nso));
+							if (reader.Prefix.Equals("commonSA") && (reader.LocalName.Equals("Parameter")) && reader.NodeType != XmlNodeType.EndElement)
+							{
+								paramArrayList.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), rm, nso));
+							}
 						}
 					}
+					finally
+					{
+						reader.Close();
+					}
 					rm = null;
-					reader.Close();
 					return (IParameterTypeData[])paramArrayList.ToArray(typeof(IParameterTypeData));
 				}
 				else
@@ -1114,15 +1125,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 						PCMToolException ex = new PCMToolException(resourceManager.GetString("invalidPath") + e.Message);
 					}
 					ArrayList paramArrayList = new ArrayList();
-					while (reader.Read())
+					try
 					{
-						if (reader.Prefix.Equals("commonSA") && (reader.LocalName.Equals("Parameter")) && reader.NodeType != XmlNodeType.EndElement)
+						while (reader.Read())
 						{
-							paramArrayList.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), null, nso));
+							if (reader.Prefix.Equals("commonSA") && (reader.LocalName.Equals("Parameter")) && reader.NodeType != XmlNodeType.EndElement)
+							{
+								paramArrayList.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), null, nso));
+							}
 						}
 					}
+					finally
+					{
+						reader.Close();
+					}
 					rm = null;
-					reader.Close();
 					return (IParameterTypeData[])paramArrayList.ToArray(typeof(IParameterTypeData));
 				}
 				else
@@ -1275,7 +1292,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					string[] filePaths = Directory.GetFiles(fName);
 					foreach (string FileName in filePaths)
 					{
-						IDictionaryEnumerator enumerator = new System.Resources.ResourceReader(FileName).GetEnumerator();
+						System.Resources.ResourceReader resourceReader = new System.Resources.ResourceReader(FileName);
+						IDictionaryEnumerator enumerator = resourceReader.GetEnumerator();
 						while (enumerator.MoveNext())
 						{
 							if (!(eventHashTable.Contains(enumerator.Key)))
@@ -1283,6 +1301,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 								eventHashTable.Add(enumerator.Key, enumerator.Value);
 							}
 						}
+						resourceReader.Close();
 					}
 				}
 				catch (Exception e)

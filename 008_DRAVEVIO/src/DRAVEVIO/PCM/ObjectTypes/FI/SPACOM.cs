@@ -474,6 +474,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             exportVerb.Click += new PCMVerbEventHandler(export_Click);
 
             pcmVerbs.Add(importVerb);
+            pcmVerbs.Add(exportVerb);
             if (nso.Kernel.ProductID == "PCM600" || nso.Kernel.ProductID == "PCMFRAME")
             {
                 importVerb.Visible = false;
@@ -782,10 +783,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             {
                 object objType = null;
                 int moduleNumbers = 0;
-                // The enum matching the current TypeOfModule is used to turn the new count into a
+                // The enum matching the changed count property is used to turn the new count into a
                 // number. The foreach has no break, but enum names are distinct, so at most one
                 // entry matches. With no match, moduleNumbers stays 0 and every slot is hidden.
-                if (selectedNso.Dso.GetPropertyValue("TypeOfModule").ToString().ToUpperInvariant() == "SPACOM")
+                if (propertyName.ToUpperInvariant().StartsWith("SPACOM"))
                 {
                     foreach (string strValue in Enum.GetNames(typeof(SPACOMModuleNumber)))  
                     {
@@ -1417,6 +1418,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 // been dismissed.
                 configWizard.ShowDialog();
                 configWizard.TopMost = true;
+                configWizard.Dispose();
             }
             else
             {
@@ -1500,6 +1502,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 
                 }
             }
+            com610_wizard.Dispose();
 
         }
 
