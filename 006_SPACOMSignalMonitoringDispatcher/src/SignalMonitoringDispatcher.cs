@@ -155,9 +155,9 @@ namespace SPACOMSignalMonitoringDispatcher
                         {
                             string XMLPath = Path.Combine(SignalPath, m_ModuleName + ".xml");
                             // The signal XML is loaded, and the tick handler attached, only on the
-                            // first successful check. This prevents the handler from being
-                            // subscribed more than once. The poll interval set here can later be
-                            // changed by SetRefreshingRate.
+                            // first successful check after InitializeSettings made the timer. This
+                            // prevents the handler from being subscribed more than once. The poll
+                            // interval set here can later be changed by SetRefreshingRate.
                             if (xmlHandler == null)
                             {
                                 xmlHandler = new XMLHandling(XMLPath);
@@ -379,6 +379,7 @@ namespace SPACOMSignalMonitoringDispatcher
                                 {
                                     // A localized tool error from the retry ends the whole read.
                                     // Modules that come after this one keep their previous values.
+                                    m_check = false;
                                     return;
                                 }
                                 catch
@@ -689,7 +690,7 @@ namespace SPACOMSignalMonitoringDispatcher
             ReadAllParameters();
             if (OnNewValuesAvailable != null)
             {
-                OnNewValuesAvailable(new UpdatedValuesEventArgs(configToBeMonitored));
+                OnNewValuesAvailable(new UpdatedValuesEventArgs(signalsToBeRead));
             }
         }
 
@@ -810,6 +811,7 @@ namespace SPACOMSignalMonitoringDispatcher
             // IsDeviceOnline attaches its tick handler.
             mre = new ManualResetEvent(false);
             configToBeMonitored = null;
+            xmlHandler = null;
         }
 
         /// <summary>
@@ -928,10 +930,12 @@ namespace SPACOMSignalMonitoringDispatcher
         {
             // Stops the timer and aborts any running read before the session is ended, so no read
             // runs against a closed session. After this call the timer is null, and
-            // SetRefreshingRate or SetValuesToBeMonitored would throw until InitializeSettings
-            // runs again.
+            // SetRefreshingRate or SetValuesToBeMonitored start and set no timer until
+            // InitializeSettings runs again.
+            System.Threading.ThreadPriority priority = System.Threading.Thread.CurrentThread.Priority;
             System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.Highest;
-            timerPollInterval.Enabled = false;
+            if (timerPollInterval != null)
+                timerPollInterval.Enabled = false;
             timerPollInterval = null;
             if (ReadThread != null)
             {
@@ -944,6 +948,7 @@ namespace SPACOMSignalMonitoringDispatcher
             ResPath = null;
             EndSession();
             iCommStatus = 0;
+            System.Threading.Thread.CurrentThread.Priority = priority;
             return true;
         }
 
@@ -1184,7 +1189,7 @@ namespace SPACOMSignalMonitoringDispatcher
             try
             {
                 // Assumes at least one module is present; an empty array throws. That exception is
-                // caught and reported, and the method still returns true.
+                // caught and reported, and the method returns false.
                 if (allSignalSupervised[0].Name.ToUpperInvariant() == m_ResManager.GetString("defaul").ToUpperInvariant())
                 {
                     return true;
@@ -1206,6 +1211,7 @@ namespace SPACOMSignalMonitoringDispatcher
             catch (Exception ex)
             {
                 new PCMToolMessage(ex.Message, Constants.EXCEPTION_CATEGORY);
+                return false;
             }
             return true;
         }
@@ -1228,7 +1234,8 @@ namespace SPACOMSignalMonitoringDispatcher
                 }
                 return false;
             }
-            timerPollInterval.Interval = (int)milliseconds;
+            if (timerPollInterval != null)
+                timerPollInterval.Interval = (int)milliseconds;
             return true;
         }
 
@@ -1243,7 +1250,7 @@ namespace SPACOMSignalMonitoringDispatcher
             // begins a new reservation.
             if (valuesToBeMonitored.Length > 0)
             {
-                if (!timerPollInterval.Enabled)
+                if (timerPollInterval != null && !timerPollInterval.Enabled)
                 {
                     timerPollInterval.Enabled = true;
                 }
@@ -1251,7 +1258,7 @@ namespace SPACOMSignalMonitoringDispatcher
             }
             else
             {
-                if (timerPollInterval.Enabled)
+                if (timerPollInterval != null && timerPollInterval.Enabled)
                 {
                     timerPollInterval.Enabled = false;
                 }
@@ -1336,10 +1343,12 @@ namespace SPACOMSignalMonitoringDispatcher
             }
             catch (Exception e)
             {
+                resManager.ReleaseAllResources();
                 resManager = null;
                 new PCMToolException(e);
                 return false;
             }
+            resManager.ReleaseAllResources();
             resManager = null;
             return true;
         }

@@ -108,15 +108,14 @@ namespace SPACOMSignalMonitoringDispatcher
                            System.Globalization.CultureInfo.InvariantCulture))
                 {
                     ch.Name = (n.ParentNode.Attributes["name"].Value).ToString();
-                    // Only the leading Type children are read. The loop stops at the first child
-                    // with another name, so a Type placed after it is ignored. If several Type
-                    // elements lead, the last one wins.
+                    // The Type child is read wherever it stands among the other children. If
+                    // there are several Type elements, the last one wins.
                     foreach (XmlNode x in n.ChildNodes)
                     {
                         string name = x.Name;
                         if (name != "Type")
                         {
-                            break;
+                            continue;
                         }
 
                         typeFromSignal = x.InnerXml;
@@ -163,7 +162,7 @@ namespace SPACOMSignalMonitoringDispatcher
         private XmlDocument GetXmlNode(string pageName)
         {
             XmlNodeList nl = xDoc.GetElementsByTagName("Module");     
-            XmlDocument Doc = null;
+            XmlDocument Doc = new XmlDocument();
             foreach (XmlNode n in nl)
             {
                 // Page names are matched case-sensitively, and the last matching Module wins. Its

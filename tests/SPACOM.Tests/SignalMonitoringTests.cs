@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
+using SPACOMSignalMonitoringDispatcher;
 using Xunit;
 
 namespace SPACOM.Tests
@@ -317,6 +319,50 @@ namespace SPACOM.Tests
                 m_window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
             }
             Assert.All(seen.Reads[seen.Reads.Count - 1].Values, s => Assert.True(s.IsValid));
+        }
+
+        [WindowsFact]
+        public void PagesReadAgainStillRefresh()
+        {
+            IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+            IPCMSignalMonitoringDispatcher dispatcher = Dispatcher(nso);
+            Seen seen = new Seen(dispatcher, m_window.ThreadId);
+            bool online;
+            Open(dispatcher, nso, out online);
+            Page[] pages = Open(dispatcher, nso, out online);
+
+            m_window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages)));
+            seen.WaitFor("values", 0, 1);
+            m_window.Run(() => dispatcher.StopSignalMonitoringHandling(nso));
+        }
+
+        [WindowsFact]
+        public void ModuleWithoutProtocolShowsPlaceholderAndStops()
+        {
+            IPCMNavigatorStructureObject nso = ModuleNode("SPCD3D53", 1);
+            nso.GetParent().GetParent().Dso.SetPropertyValue("ProtocolName", "");
+            IPCMSignalMonitoringDispatcher dispatcher = Dispatcher(nso);
+            bool online;
+            Page[] pages = Open(dispatcher, nso, out online);
+
+            Assert.False(online);
+            Assert.Equal("Default", Assert.Single(pages).Name);
+            Assert.True(m_window.Run(() => dispatcher.SetValuesToBeMonitored(ModulesOf(pages))));
+            Assert.True(m_window.Run(() => dispatcher.StopSignalMonitoringHandling(nso)));
+        }
+
+        [WindowsFact]
+        public void SignalFileTypeAfterOtherChildrenAndUnknownPage()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "<SignalMonitoring><Module name=\"Outputs\" slot=\"1\" type=\"AnalogInput\">"
+                + "<Signal name=\"TRIP\"><ConfigReference>1O2</ConfigReference><Type>BinaryOutput</Type></Signal></Module></SignalMonitoring>");
+            XMLHandling xml = new XMLHandling(path);
+            File.Delete(path);
+
+            Assert.Equal(ChannelType.BO, xml.GetChannelOfSignal("Outputs", "TRIP").Type);
+            Assert.Null(xml.GetChannelOfSignal("Inputs", "TRIP").Name);
+            Assert.Empty(xml.GetSignalsOfPage("Inputs"));
         }
     }
 }
