@@ -454,9 +454,12 @@ namespace DRAVEVIO.PCM.DRCON
         /// <param name="data">parameter information</param>
         protected void deleteReadingReady(ParameterJobStatus status, PCMParameterDescription[] data)
         {
-            LoggerObject lgObj = new LoggerObject("Disturbance in the Relay Deleted",
-                                                    Category.infoToolWindow, userName, moduleName);
-            lgObj.LogToOutputWindow();
+            if (status != ParameterJobStatus.Failed)
+            {
+                LoggerObject lgObj = new LoggerObject("Disturbance in the Relay Deleted",
+                                                        Category.infoToolWindow, userName, moduleName);
+                lgObj.LogToOutputWindow();
+            }
             sendReadyEvent(DRJobStatus.Completed);
        }
 

@@ -146,7 +146,7 @@ namespace DRAVEVIO.PCM.DRCON
 
         /// <summary>
         /// Copies through the setters, so each value goes through the same range checks as the
-        /// original; a result year below 1900 would be dropped and leave the default.
+        /// original; the year is copied directly, since subtract can leave one below 1900.
         /// </summary>
         public TimeStamp Clone() 
         {
@@ -156,7 +156,7 @@ namespace DRAVEVIO.PCM.DRCON
 
             timeStamp.Month = Month;
 
-            timeStamp.Year = Year;
+            timeStamp.year = Year;
 
             timeStamp.Hour = Hour;
 
