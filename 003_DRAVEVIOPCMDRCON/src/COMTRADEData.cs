@@ -422,18 +422,18 @@ namespace DRAVEVIO.PCM.DRCON
 
 					for (index = 0; index < sampleCount; index++)
 					{												
-						// Unlike the ASCII branch, the binary sample number starts at 0 and time
-						// is advanced before it is written.
-						bw.Write(index); //sample no is the index
+						// As in the ASCII branch, sample numbers start at 1 and the first time
+						// stamp is 0 before it is advanced.
+						bw.Write(index + 1); //sample no
 
-						timeStamp += deltaTime;
 						bw.Write((int)(timeStamp + 0.5));
+						timeStamp += deltaTime;
 						for (index2 = 0; index2 < analogChannels.Count; index2++)
 						{
 							AnalogChannel analogChannel = ((AnalogChannel)analogChannels[index2]);
 							// Analog samples are cut to 16 bits; values outside the short range
 							// wrap.
-							bw.Write((short)analogChannel.Samples[index]); //analog sample values
+							bw.Write((short)(int)analogChannel.Samples[index]); //analog sample values
 						}
 
 						int bitCount = 0;
@@ -488,9 +488,9 @@ namespace DRAVEVIO.PCM.DRCON
 		{            
 			string triggerSource;
 			PCMFileDescription infoFile = new PCMFileDescription(FileType.Text, 3);
-			infoFile.Append("[Public Record_Information]");
+			infoFile.Append("[Public Record_Information]\r\n");
 
-			infoFile.Append("Source="+softwareName + "," + softwareVersion);
+			infoFile.Append("Source="+softwareName + "," + softwareVersion + "\r\n");
 			// The analog trigger takes precedence when both are set; the index must be in range
 			// for its list.
 			if ((triggeringChannelA > -1) || (triggeringChannelD > -1))
@@ -503,11 +503,11 @@ namespace DRAVEVIO.PCM.DRCON
 				{
 					triggerSource = ((DigitalChannel)digitalChannels[triggeringChannelD]).ChannelID;
 				}
-				infoFile.Append("Record_Information=Unknown,,"+triggerSource+",");
+				infoFile.Append("Record_Information=Unknown,,"+triggerSource+",\r\n");
 			}
 			else
 			{
-				infoFile.Append("Record_Information=Unknown,,Manual/External,");
+				infoFile.Append("Record_Information=Unknown,,Manual/External,\r\n");
 			}
 			return infoFile;
 		}

@@ -169,9 +169,8 @@ namespace DRAVEVIO.PCM.DRCON
 
             cw.StartParameterWriteJob(pcmSetDescParam, ParameterJobControl.Direct);
 
-            // This wait has no timeout, and WriteParameterStatus does not signal on failure, so a
-            // failed write leaves the caller blocked.
-            boolTimeOuted = readEvent.WaitOne();
+            // WriteParameterStatus signals on every status; a failed write returns no table.
+            boolTimeOuted = readEvent.WaitOne() && parameterJobStatus != ParameterJobStatus.Failed;
 
             if (boolTimeOuted)
             {
@@ -261,8 +260,8 @@ namespace DRAVEVIO.PCM.DRCON
         /// <param name="data">parameter data</param>
         private void WriteParameterStatus(ParameterJobStatus status, PCMParameterDescription[] data)
         {
-            if (status != ParameterJobStatus.Failed)
-                readEvent.Set();
+            parameterJobStatus = status;
+            readEvent.Set();
         }
 
         /// <summary>
@@ -795,6 +794,10 @@ namespace DRAVEVIO.PCM.DRCON
                 Thread.Sleep(100);
 
                 readInformation();
+            }
+            else
+            {
+                sendStatus(DRJobStatus.Failed);
             }
         }
 

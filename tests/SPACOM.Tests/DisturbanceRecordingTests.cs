@@ -5,9 +5,11 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using DRAVEVIO.PCM.Communication;
+using DRAVEVIO.PCM.DRCON;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
 using Xunit;
@@ -184,6 +186,56 @@ namespace SPACOM.Tests
                 {
                     Assert.Equal((held.Binary[k] >> d) & 1, int.Parse(fields[2 + analog + d], inv));
                 }
+            }
+        }
+
+        [Fact]
+        public void InfoFileHasOneEntryPerLineAndBinaryDataNumbersSamplesAsAscii()
+        {
+            COMTRADEData comtrade = new COMTRADEData();
+            comtrade.AddChannel(new AnalogChannel());
+            comtrade.AddChannel(new DigitalChannel());
+            comtrade.AddSamplingRate(1000);
+            for (int k = 0; k < 2; k++)
+            {
+                comtrade.AddAnalogSample(0, 5);
+                comtrade.AddDigitalSample(0, 1);
+            }
+            Assert.Equal("[Public Record_Information]\r\nSource=Unknown,Unknown\r\nRecord_Information=Unknown,,Manual/External,\r\n",
+                Encoding.ASCII.GetString(comtrade.GetInfoFile().Bytes));
+
+            // Binary records: sample number from 1, time in microseconds from 0, analog, digital word.
+            comtrade.COMTRADEDataFileType = DataFileType.BinaryFile;
+            BinaryReader data = new BinaryReader(new MemoryStream(comtrade.getDataFile().Bytes));
+            for (int k = 0; k < 2; k++)
+            {
+                Assert.Equal(new int[] { k + 1, k * 1000, 5, 1 }, new int[] { data.ReadInt32(), data.ReadInt32(), data.ReadInt16(), data.ReadUInt16() });
+            }
+        }
+
+        [WindowsFact]
+        public void UploadAndListReturnWhenTheRelayStopsAnswering()
+        {
+            IPCMNavigatorStructureObject module = Module(1, "SPCD3D53");
+            SimulatedRelay relay = SpaBus.Relay(1);
+            DisturbanceRecorder.Trigger(relay);
+            IPCMDRDispatcher dispatcher = Connect(module);
+            string folder = NewFolder();
+            DataTable table = new DataTable();
+            relay.Online = false;
+            try
+            {
+                // The information read and its restart read fail, then the listing's write.
+                string log = HostLog.During(() => Returns(() => dispatcher.UploadIEDRecordings(module, folder)));
+                Returns(() => table = dispatcher.GetAvailableRecordingsData(module));
+
+                Assert.Contains("Failed to upload the Disturbance", log);
+                Assert.Empty(Directory.GetFiles(folder));
+                Assert.Null(table);
+            }
+            finally
+            {
+                relay.Online = true;
             }
         }
 
