@@ -1010,7 +1010,19 @@ namespace ParameterDispatcher
                 ParameterJobReadyEvent += internalJobReadyEvent;
                 ParameterJobStatusEvent += internalStatusEvent;
                 mre.Reset();
-                StartParameterWriteJob(desc, ParameterJobControl.Direct);
+                try
+                {
+                    StartParameterWriteJob(desc, ParameterJobControl.Direct);
+                }
+                catch (Exception ex)
+                {
+                    // The write did not start (for example the password dialog was cancelled):
+                    // the handlers added for it are taken off again and the reason is shown.
+                    ParameterJobReadyEvent -= internalJobReadyEvent;
+                    ParameterJobStatusEvent -= internalStatusEvent;
+                    MessageBox.Show(ex.Message, caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
 
                 bool signal = mre.WaitOne(10000, false);
                 ParameterJobReadyEvent -= internalJobReadyEvent;

@@ -83,7 +83,8 @@ namespace SPACOM.Tests
 
         /// <summary>
         /// Answers the modal dialogs as a user would: the password dialog with the given password
-        /// and OK, a message box with Yes (or OK); adds to the list "password" or the box's caption.
+        /// and OK (Cancel when none is given), a message box with Yes (or OK); adds to the list
+        /// "password" or the box's caption.
         /// </summary>
         private static DialogAnswer User(string password, List<string> dialogs)
         {
@@ -92,6 +93,11 @@ namespace SPACOM.Tests
                 if (form is PasswordDialog)
                 {
                     dialogs.Add("password");
+                    if (password == null)
+                    {
+                        form.DialogResult = DialogResult.Cancel;
+                        return;
+                    }
                     form.Controls.OfType<TextBox>().Single().Text = password;
                     ((Button)form.AcceptButton).PerformClick();
                 }
@@ -245,6 +251,36 @@ namespace SPACOM.Tests
             Assert.Equal("1.000", SpaBus.Relay(2).Read("V150"));
             Assert.Equal(1, group.GetValue());
             Assert.True(second.Checked);
+            Assert.False(relay.Open);
+        }
+
+        [WindowsFact]
+        public void SettingGroupVerbTakesCancelAndReportsOnlyTheDoneWrite()
+        {
+            IPCMNavigatorStructureObject function;
+            IPCMNavigatorStructureObject module = Module("SPCJ4D28", 2, out function);
+            module.Dso.SetPropertyValue("PwdOpenSpaParamValue", 123);
+            RelaySettings.Memory relay = Relay(2, 123);
+            IPCMParameterDispatcher dispatcher = Dispatcher(module);
+            new Job(dispatcher);
+            PCMVerb second = ((PCMVerb)dispatcher.GetVerbs(function)[0]).PCMVerbs.Cast<PCMVerb>().Single(v => v.Text == "Second settings");
+
+            // Cancel in the password dialog is reported and writes nothing.
+            List<string> dialogs = new List<string>();
+            using (User(null, dialogs))
+            {
+                second.PerformClick(function);
+            }
+            Assert.Equal(new[] { "Settings", "password", "Settings" }, dialogs);
+            Assert.Empty(relay.Settings);
+
+            // A relay slow to answer: the change is reported once written and the password closed.
+            dispatcher.ParameterJobStatusEvent += delegate { Thread.Sleep(1000); };
+            using (User("123", dialogs))
+            {
+                second.PerformClick(function);
+            }
+            Assert.Equal("1.000", SpaBus.Relay(2).Read("V150"));
             Assert.False(relay.Open);
         }
 
