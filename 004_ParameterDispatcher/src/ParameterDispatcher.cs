@@ -180,6 +180,7 @@ namespace ParameterDispatcher
         public void StartParameterWriteJob(PCMParameterDescription[] description, ParameterJobControl jobControl)
         {
             int count = 0;
+            m_ind = 00;
             try
             {
                 #region Open Password Settings, not required for SACO modules
@@ -192,7 +193,6 @@ namespace ParameterDispatcher
                     // below treats 1 as the value to try without asking the user.
                     if (password.Equals(""))
                         password = "001";
-                    m_ind = 00;
                     communicationWrapper.PCMParameterJobReadyEventHandler = OpenPasswordJobReadyEvent;
                     communicationWrapper.PCMParameterJobStatusEventHandler = OpenPasswordStatusEvent;
                     parameterData = new PCMParameterDescription[1];
@@ -790,13 +790,14 @@ namespace ParameterDispatcher
                     }
                 }
             }
+            xReader.Close();
 
             return retVals;
         }
 
         /// <summary>
         /// The stored password is the starting value. A cancelled dialog gives an empty string, and
-        /// a stored or entered value of 0 or above 999 is replaced by "1".
+        /// a stored or entered value that is not a number, 0 or above 999 is replaced by "1".
         /// </summary>
         private string GetIEDPassword(IPCMNavigatorStructureObject nso, bool askPasswordFromUser)
         {
@@ -828,10 +829,9 @@ namespace ParameterDispatcher
 
             if ((password != null) && (password != string.Empty) && (password != ""))
             {
-                // Convert.ToInt32 throws on text that is not a number, so a non-numeric password
-                // entered in the dialog is not caught here.
-                int pass = Convert.ToInt32(password);
-                if ((pass == 0) || (pass > 999))
+                // A password that is not a number is replaced like one out of range.
+                int pass;
+                if (!Int32.TryParse(password, out pass) || (pass == 0) || (pass > 999))
                 {
                     password = "1";
                 }
