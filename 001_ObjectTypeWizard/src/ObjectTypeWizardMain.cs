@@ -1293,9 +1293,8 @@ namespace ObjectTypeWizard
                 // Online: Next from relayModuleSelection (1) goes to 1+1+1 = 3, skipping
                 // generatePage.
                 this.m_WizardPageOnlineOffsetValues[1] = 1;
-                // Offline: Next from generatePage (2) goes to 2+1+1 = 4, which is past the four
-                // pages in this array.
-                this.m_WizardPageOfflineOffsetValues[2] = 1;
+                // Offline: Next from generatePage (2) goes to 2+0+1 = 3, which is finishPage.
+                this.m_WizardPageOfflineOffsetValues[2] = 0;
             }
             else
             {
@@ -3804,9 +3803,10 @@ namespace ObjectTypeWizard
             }
             finally
             {
-                // This runs even when the constructor threw, and then m_ftpSession may still be
-                // null or left over from an earlier session.
-                this.m_ftpSession.End();
+                // This runs even when the constructor threw, and then m_ftpSession is still null
+                // or the already ended session of an earlier scan.
+                if (this.m_ftpSession != null)
+                    this.m_ftpSession.End();
             }
         }
 

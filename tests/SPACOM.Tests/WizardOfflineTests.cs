@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
@@ -171,6 +172,26 @@ namespace SPACOM.Tests
             Assert.Equal("SPACOM100", grid["IEDType"].GetValue(null).ToString());
             Assert.Equal("SPAJ_140C", grid["Spacom100"].GetValue(null).ToString());
             Assert.Null(grid["Spacom300"]);
+        }
+
+        [WindowsFact]
+        public void WithoutCommunicationPagesNextFromTheGeneratePageShowsTheFinishPage()
+        {
+            IPCMNavigatorStructureObject rack = NewProject().Rack;
+
+            RunWizard(rack, dialog =>
+            {
+                // The wizard's pages as the host shows them when the communication wizard has none.
+                object wizard = typeof(DRAVEVIO.PCM.ObjectTypes.FI.SPACOM).GetField("otw", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rack.PCMObjectType);
+                ((IPCMConfigurationWizard)wizard.GetType().GetField("communicationWizard", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wizard)).SetTargetObject(null);
+                dialog.WizardControl.WizardPages.Clear();
+                dialog.WizardControl.WizardPages.AddRange(((IPCMConfigurationWizard)wizard).GetWizardPages());
+                dialog.WizardControl.SelectedIndex = 0;
+                Press(dialog, "_buttonNext");
+                Press(dialog, "_buttonNext");
+                Assert.Equal("generatePage", PageName(dialog));
+                Finish(dialog);
+            });
         }
 
         [WindowsFact]
