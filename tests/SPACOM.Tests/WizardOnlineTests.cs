@@ -130,14 +130,14 @@ namespace SPACOM.Tests
             List<string> shown = new List<string>();
             using (new DialogAnswer(form => { shown.Add(form.Text); form.Close(); }))
             {
-                // SPCD 3D53 at 1 and SACO 16D2B at 3: the first pair is of two families.
-                PCMConfigurationWizard dialog = Online(project.Rack, 1, 3);
+                // SACO 16D2B at 3, SPCD 3D53 at 1, SPCJ 4D28 at 2: only the first pair is of two families.
+                PCMConfigurationWizard dialog = Online(project.Rack, 3, 1, 2);
                 string log = HostLog.During(() => Click(dialog, "scanButton"));
 
                 Assert.Contains("SACO modules and SPACOM Modules cannot co-exist in a given rack", log);
                 Assert.False(Find<Button>(dialog, "_buttonNext").Enabled);
 
-                Find<NumericUpDown>(dialog, "spaAdressNumUpDown2").Value = 2;
+                Find<NumericUpDown>(dialog, "spaAdressNumUpDown1").Value = 8;
                 Click(dialog, "scanButton");
                 Assert.True(Find<Button>(dialog, "_buttonNext").Enabled);
 
