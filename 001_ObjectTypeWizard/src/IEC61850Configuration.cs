@@ -226,10 +226,9 @@ namespace ObjectTypeWizard
                 try {
                     XmlNodeList nodes = doc.SelectNodes(xPath, manager);
                     foreach (XmlNode xNode in nodes) {
-                        // If the text has no underscore, LastIndexOf returns -1 and Substring
-                        // throws. The outer catch then ends the loop and keeps only the names
-                        // collected before that node.
-                        moduleNames.Add(xNode.InnerXml.Substring(0, xNode.InnerXml.LastIndexOf('_')));
+                        // A text without an underscore has no suffix and is taken whole.
+                        int suffix = xNode.InnerXml.LastIndexOf('_');
+                        moduleNames.Add(suffix < 0 ? xNode.InnerXml : xNode.InnerXml.Substring(0, suffix));
                     }
                 }
                 catch (System.Xml.XPath.XPathException) {
@@ -267,6 +266,7 @@ namespace ObjectTypeWizard
                     m_reader.Close();
                     return iedtype;
                 }
+                m_reader.Close();
             }
             catch (Exception) {
                 // A validation failure ends up here, because the handler throws inside Read.

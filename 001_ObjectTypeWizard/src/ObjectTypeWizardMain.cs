@@ -1353,6 +1353,7 @@ namespace ObjectTypeWizard
             Image image;
             image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "PowerSupply.jpg"));
             this.powerModuleImage.Image = image.GetThumbnailImage(112, 200, null, new System.IntPtr());
+            image.Dispose();
             this.ConfigurationModeSelected();
             this.ReadXml = new WizardXML(this.ConnectivityPackagePath);
             this.rackTypeComboBox.Items.AddRange(ReadXml.GetRackNames().ToArray());
@@ -1604,6 +1605,7 @@ namespace ObjectTypeWizard
                 Image image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, "SPACOM.jpg"));
                 Size size = parentWizard.Picture.Size;
                 parentWizard.Picture = image.GetThumbnailImage(size.Width, size.Height, null, new System.IntPtr());
+                image.Dispose();
             }
             catch (FileNotFoundException)
             {
@@ -1624,6 +1626,7 @@ namespace ObjectTypeWizard
             {
                 Image image = Image.FromFile(Path.Combine(Path.Combine(Path.Combine(BackFolderPath, "FI IED Common"), "Configuration Wizard"), "dravevio_SPACOMlogo.gif"));
                 parentWizard.Picture = image.GetThumbnailImage(64, 64, null, new System.IntPtr());
+                image.Dispose();
             }
             catch
             {
@@ -1677,6 +1680,7 @@ namespace ObjectTypeWizard
             {
                 Image image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_RELAY_IMAGES + relayName + ".jpg"));
                 relayPicture.Image = image.GetThumbnailImage(104, 72, null, new System.IntPtr());
+                image.Dispose();
             }
             catch
             {
@@ -1957,6 +1961,7 @@ namespace ObjectTypeWizard
                         {
                             image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + Gname + ".jpg"));
                             p[moduleCounter].Image = image.GetThumbnailImage(152, 200, null, new System.IntPtr());
+                            image.Dispose();
                         }
                         catch
                         {
@@ -1970,6 +1975,7 @@ namespace ObjectTypeWizard
                         {
                             image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + Gname + ".jpg"));
                             p[moduleCounter].Image = image.GetThumbnailImage(76, 200, null, new System.IntPtr());
+                            image.Dispose();
                         }
                         catch
                         {
@@ -2256,6 +2262,7 @@ namespace ObjectTypeWizard
                 catch (System.Exception)
                 {
                     new PCMToolException(resourceManager.GetString("insertobject"));
+                    return;
                 }
             }
             try
@@ -2343,6 +2350,7 @@ namespace ObjectTypeWizard
                 else
                 {
                     MessageBox.Show("SelectedFileNotValid");
+                    return;
                 }
             }
             else
@@ -3286,6 +3294,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "BLANK.jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3299,6 +3308,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + combo.SelectedItem.ToString().ToUpperInvariant() + ".jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3322,6 +3332,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "BLANK.jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3335,6 +3346,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + combo.SelectedItem.ToString().ToUpperInvariant() + ".jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3504,6 +3516,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + scannedLabel.Text + ".jpg"));
                         pic.Image = image.GetThumbnailImage(xSize, ySize, null, new System.IntPtr());
+                        image.Dispose();
 
                         if (i > 0)
                         {
@@ -3609,8 +3622,8 @@ namespace ObjectTypeWizard
                 ftptransferThread.Name = "FTP Thread";
                 ftptransferThread.Priority = ThreadPriority.AboveNormal;
                 ftptransferThread.Start(fTPFilePath);
-                // Join blocks the UI thread until the FTP transfer finishes. The worker's control
-                // updates are therefore made while this thread is blocked.
+                // Join blocks the UI thread until the FTP transfer finishes. The worker leaves the
+                // controls alone; they are set here, on this thread, once it has ended.
                 ftptransferThread.Join();
 
                 if (this.m_GotFile)
@@ -3657,6 +3670,12 @@ namespace ObjectTypeWizard
                             new PCMToolException(resourceManager.GetString("timeout") + err.Message, Category.Error);
                         }
                     }
+                }
+                else
+                {
+                    this.scanButton.Enabled = true;
+                    this.m_Scanned = false;
+                    this.parentWizard.EnableNextButton = Status.No;
                 }
             }
         }
@@ -3778,17 +3797,11 @@ namespace ObjectTypeWizard
                     }
                     else
                     {
-                        this.scanButton.Enabled = true;
-                        this.m_Scanned = false;
-                        this.parentWizard.EnableNextButton = Status.No;
                         new PCMToolMessage("Could not scan the modules as the login failed", DRAVEVIO.PCM.Utility.Logging.Category.Alarm);
                     }
                 }
                 else
                 {
-                    this.scanButton.Enabled = true;
-                    this.m_Scanned = false;
-                    this.parentWizard.EnableNextButton = Status.No;
                     new PCMToolException("FTP Session could not be initialized", DRAVEVIO.PCM.Utility.Logging.Category.Alarm);
                 }
             }
@@ -3797,9 +3810,6 @@ namespace ObjectTypeWizard
                 MessageBox.Show(excepion.Message, "FTP Error",
                    MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 new PCMToolException(excepion.Message, DRAVEVIO.PCM.Utility.Logging.Category.Warning);
-                this.scanButton.Enabled = true;
-                this.m_Scanned = false;
-                this.parentWizard.EnableNextButton = Status.No;
             }
             finally
             {
@@ -4004,6 +4014,7 @@ namespace ObjectTypeWizard
             EndCommunication();
             this.communicationWizard = null;
             this.parentWizard = null;
+            base.Dispose();
         }
 
         // Method to start MMS communication.

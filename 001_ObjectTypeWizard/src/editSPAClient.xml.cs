@@ -185,6 +185,9 @@ namespace ObjectTypeWizard
             // single xReader field while reading.
             lock (this)
             {
+                // A reader left open by a call that threw is closed before the field is reused.
+                if (xReader != null)
+                    xReader.Close();
                 xReader = new XmlTextReader(path);
                 xReader.XmlResolver = null;
             }
