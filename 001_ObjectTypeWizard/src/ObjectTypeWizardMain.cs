@@ -2119,7 +2119,8 @@ namespace ObjectTypeWizard
                 this.parentWizard.EnableBackButton = Status.Yes;
                 foreach (WizardPage w in wizardControl.WizardPages)
                 {
-                    if (string.Compare(w.Name, "SPAAdress", true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+                    if (string.Compare(w.Name, "SPAAdress", true, System.Globalization.CultureInfo.InvariantCulture) == 0
+                        || string.Compare(w.Name, "IEC61850Adress", true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                         this.AddControls(w);
                 }
             }

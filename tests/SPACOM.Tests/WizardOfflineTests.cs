@@ -195,6 +195,18 @@ namespace SPACOM.Tests
         }
 
         [WindowsFact]
+        public void BehindTheGatewayTheAddressPageHasABoxForEachModule()
+        {
+            RunWizard(NewProject().GatewayRack, dialog =>
+            {
+                Press(dialog, "_buttonNext");
+                Press(dialog, "_buttonNext");
+                Assert.Equal("IEC61850Adress", PageName(dialog));
+                Assert.Equal(3, Find<NumericUpDown>(dialog, "spaAdressNumUpDown3").Value);
+            });
+        }
+
+        [WindowsFact]
         public void CancelAfterGenerateDeletesTheCreatedModules()
         {
             IPCMNavigatorStructureObject rack = NewProject().Rack;
