@@ -1293,9 +1293,8 @@ namespace ObjectTypeWizard
                 // Online: Next from relayModuleSelection (1) goes to 1+1+1 = 3, skipping
                 // generatePage.
                 this.m_WizardPageOnlineOffsetValues[1] = 1;
-                // Offline: Next from generatePage (2) goes to 2+1+1 = 4, which is past the four
-                // pages in this array.
-                this.m_WizardPageOfflineOffsetValues[2] = 1;
+                // Offline: Next from generatePage (2) goes to 2+0+1 = 3, which is finishPage.
+                this.m_WizardPageOfflineOffsetValues[2] = 0;
             }
             else
             {
@@ -1354,6 +1353,7 @@ namespace ObjectTypeWizard
             Image image;
             image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "PowerSupply.jpg"));
             this.powerModuleImage.Image = image.GetThumbnailImage(112, 200, null, new System.IntPtr());
+            image.Dispose();
             this.ConfigurationModeSelected();
             this.ReadXml = new WizardXML(this.ConnectivityPackagePath);
             this.rackTypeComboBox.Items.AddRange(ReadXml.GetRackNames().ToArray());
@@ -1605,6 +1605,7 @@ namespace ObjectTypeWizard
                 Image image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, "SPACOM.jpg"));
                 Size size = parentWizard.Picture.Size;
                 parentWizard.Picture = image.GetThumbnailImage(size.Width, size.Height, null, new System.IntPtr());
+                image.Dispose();
             }
             catch (FileNotFoundException)
             {
@@ -1625,6 +1626,7 @@ namespace ObjectTypeWizard
             {
                 Image image = Image.FromFile(Path.Combine(Path.Combine(Path.Combine(BackFolderPath, "FI IED Common"), "Configuration Wizard"), "dravevio_SPACOMlogo.gif"));
                 parentWizard.Picture = image.GetThumbnailImage(64, 64, null, new System.IntPtr());
+                image.Dispose();
             }
             catch
             {
@@ -1678,6 +1680,7 @@ namespace ObjectTypeWizard
             {
                 Image image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_RELAY_IMAGES + relayName + ".jpg"));
                 relayPicture.Image = image.GetThumbnailImage(104, 72, null, new System.IntPtr());
+                image.Dispose();
             }
             catch
             {
@@ -1958,6 +1961,7 @@ namespace ObjectTypeWizard
                         {
                             image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + Gname + ".jpg"));
                             p[moduleCounter].Image = image.GetThumbnailImage(152, 200, null, new System.IntPtr());
+                            image.Dispose();
                         }
                         catch
                         {
@@ -1971,6 +1975,7 @@ namespace ObjectTypeWizard
                         {
                             image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + Gname + ".jpg"));
                             p[moduleCounter].Image = image.GetThumbnailImage(76, 200, null, new System.IntPtr());
+                            image.Dispose();
                         }
                         catch
                         {
@@ -2114,7 +2119,8 @@ namespace ObjectTypeWizard
                 this.parentWizard.EnableBackButton = Status.Yes;
                 foreach (WizardPage w in wizardControl.WizardPages)
                 {
-                    if (string.Compare(w.Name, "SPAAdress", true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+                    if (string.Compare(w.Name, "SPAAdress", true, System.Globalization.CultureInfo.InvariantCulture) == 0
+                        || string.Compare(w.Name, "IEC61850Adress", true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                         this.AddControls(w);
                 }
             }
@@ -2257,6 +2263,7 @@ namespace ObjectTypeWizard
                 catch (System.Exception)
                 {
                     new PCMToolException(resourceManager.GetString("insertobject"));
+                    return;
                 }
             }
             try
@@ -2344,6 +2351,7 @@ namespace ObjectTypeWizard
                 else
                 {
                     MessageBox.Show("SelectedFileNotValid");
+                    return;
                 }
             }
             else
@@ -3287,6 +3295,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "BLANK.jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3300,6 +3309,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + combo.SelectedItem.ToString().ToUpperInvariant() + ".jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3323,6 +3333,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + "BLANK.jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3336,6 +3347,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + combo.SelectedItem.ToString().ToUpperInvariant() + ".jpg"));
                         modulesPictureBox[fillingComboBoxes].Image = image.GetThumbnailImage(modulesPictureBox[fillingComboBoxes].Size.Width, modulesPictureBox[0].Size.Height, null, new System.IntPtr());
+                        image.Dispose();
                     }
                     catch (System.Exception err)
                     {
@@ -3505,6 +3517,7 @@ namespace ObjectTypeWizard
                         Image image;
                         image = Image.FromFile(Path.Combine(this.ConnectivityPackagePath, PATH_MODULE_IMAGES + scannedLabel.Text + ".jpg"));
                         pic.Image = image.GetThumbnailImage(xSize, ySize, null, new System.IntPtr());
+                        image.Dispose();
 
                         if (i > 0)
                         {
@@ -3610,8 +3623,8 @@ namespace ObjectTypeWizard
                 ftptransferThread.Name = "FTP Thread";
                 ftptransferThread.Priority = ThreadPriority.AboveNormal;
                 ftptransferThread.Start(fTPFilePath);
-                // Join blocks the UI thread until the FTP transfer finishes. The worker's control
-                // updates are therefore made while this thread is blocked.
+                // Join blocks the UI thread until the FTP transfer finishes. The worker leaves the
+                // controls alone; they are set here, on this thread, once it has ended.
                 ftptransferThread.Join();
 
                 if (this.m_GotFile)
@@ -3658,6 +3671,12 @@ namespace ObjectTypeWizard
                             new PCMToolException(resourceManager.GetString("timeout") + err.Message, Category.Error);
                         }
                     }
+                }
+                else
+                {
+                    this.scanButton.Enabled = true;
+                    this.m_Scanned = false;
+                    this.parentWizard.EnableNextButton = Status.No;
                 }
             }
         }
@@ -3779,17 +3798,11 @@ namespace ObjectTypeWizard
                     }
                     else
                     {
-                        this.scanButton.Enabled = true;
-                        this.m_Scanned = false;
-                        this.parentWizard.EnableNextButton = Status.No;
                         new PCMToolMessage("Could not scan the modules as the login failed", DRAVEVIO.PCM.Utility.Logging.Category.Alarm);
                     }
                 }
                 else
                 {
-                    this.scanButton.Enabled = true;
-                    this.m_Scanned = false;
-                    this.parentWizard.EnableNextButton = Status.No;
                     new PCMToolException("FTP Session could not be initialized", DRAVEVIO.PCM.Utility.Logging.Category.Alarm);
                 }
             }
@@ -3798,15 +3811,13 @@ namespace ObjectTypeWizard
                 MessageBox.Show(excepion.Message, "FTP Error",
                    MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 new PCMToolException(excepion.Message, DRAVEVIO.PCM.Utility.Logging.Category.Warning);
-                this.scanButton.Enabled = true;
-                this.m_Scanned = false;
-                this.parentWizard.EnableNextButton = Status.No;
             }
             finally
             {
-                // This runs even when the constructor threw, and then m_ftpSession may still be
-                // null or left over from an earlier session.
-                this.m_ftpSession.End();
+                // This runs even when the constructor threw, and then m_ftpSession is still null
+                // or the already ended session of an earlier scan.
+                if (this.m_ftpSession != null)
+                    this.m_ftpSession.End();
             }
         }
 
@@ -4004,6 +4015,7 @@ namespace ObjectTypeWizard
             EndCommunication();
             this.communicationWizard = null;
             this.parentWizard = null;
+            base.Dispose();
         }
 
         // Method to start MMS communication.
